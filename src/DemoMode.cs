@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+
+public class DemoMode : MonoBehaviour
+{
+
+    /// <summary>
+    /// Forces RoundsPlayed to 10 before other scripts' Start runs, so the demo begins in a later
+    /// part of the game.
+    /// </summary>
+    void Awake()
+    {
+        int val;
+        PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out val);
+        print("PLAYED THIS MANY ROUNDS: " + val);
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 10);
+
+    }
+
+    void Start()
+    {   
+        PersistentData.Instance.UpdateAchievementValue("Tutorial", "GoBuySodaMachine", 1);
+
+        PersistentData.Instance.SetItemAvailability("Asada", "Asada00", 3);
+
+        PersistentData.Instance.SetItemAvailability("Onion", "Onion00", 3);
+
+        PersistentData.Instance.SetItemAvailability("Verde", "Verde00", 3);
+
+        List<string> temp;
+        // Runs after the ingredients are made available so the recipe unlock check sees them; the
+        // list of unlocked recipes is not used.
+        RecipeManager.Instance.CheckRecipeUnlocks(out temp);
+
+        PersistentData.Instance.TutorialPopupsOn = false;
+
+    }
+}
