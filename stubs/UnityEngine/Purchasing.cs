@@ -1,0 +1,50 @@
+// Stand-in for the app store (a billing service, not on these machines) behind UnityEngine.Purchasing.
+// It answers unpaid: every purchase fails, with a reason other than UserCancelled. Only a test's own
+// call to ApproveNextPurchaseForTest makes the next purchase succeed.
+using System;
+
+namespace UnityEngine.Purchasing
+{
+    public enum PurchaseFailureReason
+    {
+        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
+        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
+    }
+
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id) { this.id = id; }
+        public string id { get; }
+    }
+
+    public class ProductMetadata
+    {
+        public string localizedPriceString { get; internal set; } = "";
+        public string localizedTitle { get; internal set; } = "";
+    }
+
+    public class Product
+    {
+        internal Product(string id) { definition = new ProductDefinition(id); }
+        public ProductDefinition definition { get; }
+        public ProductMetadata metadata { get; } = new ProductMetadata();
+    }
+
+    public static class Store
+    {
+        static bool _ApproveNext;
+
+        public static Product WithID(string productId) => new Product(productId);
+
+        public static void InitiatePurchase(Product product, Action<Product> onComplete, Action<Product, PurchaseFailureReason> onFail)
+        {
+            bool approve = _ApproveNext;
+            _ApproveNext = false;
+            if (approve) onComplete(product);
+            else onFail(product, PurchaseFailureReason.PurchasingUnavailable);
+        }
+
+        /// <summary>For a test only: the next purchase is approved.</summary>
+        public static void ApproveNextPurchaseForTest() { _ApproveNext = true; }
+    }
+}
