@@ -56,13 +56,13 @@ public class Accessories : BaseItem
     /// </summary>
     public string AccessoryType { private get; set; }
 
-    public FoodTruckAccessory.AccessoryType Type
+    public AccessoryType Type
     {
         get
         {
             // Parsed on every read, so a string that names no AccessoryType member throws each
             // time Type is accessed, and a null string throws as well.
-            return (FoodTruckAccessory.AccessoryType)System.Enum.Parse(typeof(FoodTruckAccessory.AccessoryType), AccessoryType);
+            return (AccessoryType)System.Enum.Parse(typeof(AccessoryType), AccessoryType);
         }
     }
 

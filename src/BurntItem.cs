@@ -25,7 +25,7 @@ public class BurntItem : MonoBehaviour
     void Start()
     {
         if(GetComponent<ItemInfo>() != null
-            && GetComponent<ItemInfo>().TypeOfItem == ItemInfo.ItemType.Filling)
+            && GetComponent<ItemInfo>().TypeOfItem == ItemType.Filling)
             {
             _IsFilling = true;
             }

@@ -307,7 +307,7 @@ public class Character : MonoBehaviour {
         List<string> possibleAccessories = new List<string>();
         foreach (Accessories acc in accessories) {
             // Only accessories whose availability is Owned can be picked.
-            if (PersistentData.Instance.ReturnItemAvailability(acc.ItemID, acc.ItemID) == (int)PersistentData.ItemAvailability.Owned) {
+            if (PersistentData.Instance.ReturnItemAvailability(acc.ItemID, acc.ItemID) == (int)ItemIndicator.OWNED) {
                 possibleAccessories.Add(acc.ItemID);
             }
         }
@@ -460,7 +460,7 @@ public class Character : MonoBehaviour {
         // The int Random.Range excludes its max, and the min here is 1, so index 0 is never
         // picked. It is kept for the special skin below. With 4 materials the pick is 1 to 3.
         int skinToPick = Random.Range(1, _SkinMaterials.Count);
-        if (PersistentData.Instance.ReturnItemAvailability("Special"+UniqueName, "Special" + UniqueName) == (int)PersistentData.ItemAvailability.Owned) {
+        if (PersistentData.Instance.ReturnItemAvailability("Special"+UniqueName, "Special" + UniqueName) == (int)ItemIndicator.OWNED) {
             if (Random.Range(0, 1) > 0.1f) {
                 skinToPick = 0;
                 _SpecialCharacter = true;

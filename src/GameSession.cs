@@ -131,7 +131,7 @@ public class GameSession : MonoBehaviour
         // gives three tacos per order.
         for(int i = 0; i < plate.Upgrades.Length; i++)
         {
-            if(PersistentData.Instance.ReturnItemAvailability(plate.ItemID, plate.Upgrades[i].ItemID) == PersistentData.ItemAquisiton.Purchased)
+            if(PersistentData.Instance.ReturnItemAvailability(plate.ItemID, plate.Upgrades[i].ItemID) == (int)ItemIndicator.OWNED)
             {
                 _MaxTacosPerOrder = i + 1;
             }
@@ -218,7 +218,7 @@ public class GameSession : MonoBehaviour
 
         if (isPositive)
         {
-            if(inTimingSatisfaction == Character.OrderTimingSatisfaction.Happy)
+            if(inTimingSatisfaction == Character.OrderTimingSatisfaction.Tip)
             {
                 SessionAchievementManager.Instance.UpdateAchievementValue("Stats", "TippingCustomers", 1);
 

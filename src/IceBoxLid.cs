@@ -50,7 +50,7 @@ public class IceBoxLid : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
         // the lid disabled.
         if (GameInstance.Instance.CurrentEnvironment == "Baja")
         {
-            if(PersistentData.Instance.ReturnItemAvailability("DeepFryer", "DeepFryer00") == PersistentData.ItemAquisiton.Purchased)
+            if(PersistentData.Instance.ReturnItemAvailability("DeepFryer", "DeepFryer00") == (int)ItemIndicator.OWNED)
             {
                 _InteractiveObject.enabled = true;
                 enabled = true;
@@ -58,7 +58,7 @@ public class IceBoxLid : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
         }
         else if(GameInstance.Instance.CurrentEnvironment == "Oaxaca")
         {
-            if (PersistentData.Instance.ReturnItemAvailability("MoleStation", "MoleStation00") == PersistentData.ItemAquisiton.Purchased)
+            if (PersistentData.Instance.ReturnItemAvailability("MoleStation", "MoleStation00") == (int)ItemIndicator.OWNED)
             {
                 _InteractiveObject.enabled = true;
                 enabled = true;

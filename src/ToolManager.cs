@@ -197,7 +197,7 @@ public class ToolManager : MonoBehaviour {
         foreach (Equipment equip in ItemData.Instance.Equipment) {
             if (equip.ItemID == "Knife") {
                 for (int i = 0; i < equip.Upgrades.Length; i++) {
-                    if (PersistentData.Instance.ReturnItemAvailability(equip.ItemID, equip.Upgrades[i].ItemID) == PersistentData.ItemAvailability.Equipped) {
+                    if (PersistentData.Instance.ReturnItemAvailability(equip.ItemID, equip.Upgrades[i].ItemID) == (int)ItemIndicator.OWNED) {
                         knifeIndex = i;
                     }
                 }

@@ -29,7 +29,7 @@ public class ToppingsContainer : MonoBehaviour {
             // from Resources/Toppings/<ItemID>.
             if (_ToppingSpawnPoints[i].SpawnItem == null 
                 && PersistentData.Instance.ReturnItemAvailability(ItemData.Instance.Toppings[i].ItemID, ItemData.Instance.Toppings[i].ItemID + "00") 
-                == PersistentData.ItemAvailability.Equipped) {
+                == (int)ItemIndicator.OWNED) {
                 string name = "Toppings" + Path.DirectorySeparatorChar + ItemData.Instance.Toppings[i].ItemID;
                 UnityEngine.Object loadedObj = Resources.Load(name);
                 if (loadedObj == null) {

@@ -595,19 +595,19 @@ public class UITabletManager : MonoBehaviour
             case State.ShopFood:
                 foreach (Filling fillIng in ItemData.Instance.Fillings)
                 {
-                    if (fillIng.Upgrades[0].InitialAvailability != ItemData.AvailableAt.Never)
+                    if (fillIng.Upgrades[0].InitialAvailability != (int)ItemIndicator.LOCKED)
                         itemList.Add(fillIng);
                 }
 
                 foreach (Topping toppIng in ItemData.Instance.Toppings)
                 {
-                    if (toppIng.Upgrades[0].InitialAvailability != ItemData.AvailableAt.Never)
+                    if (toppIng.Upgrades[0].InitialAvailability != (int)ItemIndicator.LOCKED)
                         itemList.Add(toppIng);
                 }
 
                 foreach (Salsa salsIng in ItemData.Instance.Salsas)
                 {
-                    if (salsIng.Upgrades[0].InitialAvailability != ItemData.AvailableAt.Never)
+                    if (salsIng.Upgrades[0].InitialAvailability != (int)ItemIndicator.LOCKED)
                         itemList.Add(salsIng);
                 }
                 break;
@@ -616,8 +616,8 @@ public class UITabletManager : MonoBehaviour
                 {
                     // An accessory is listed if either its first upgrade or the item itself is not
                     // marked Never; Upgrades may be null.
-                    if ((accIng.Upgrades != null && accIng.Upgrades[0].InitialAvailability != ItemData.AvailableAt.Never) 
-                        || accIng.InitialAvailability != ItemData.AvailableAt.Never)
+                    if ((accIng.Upgrades != null && accIng.Upgrades[0].InitialAvailability != (int)ItemIndicator.LOCKED) 
+                        || accIng.InitialAvailability != (int)ItemIndicator.LOCKED)
                     {
                         itemList.Add(accIng);
                     }
@@ -626,14 +626,14 @@ public class UITabletManager : MonoBehaviour
             case State.ShopMusic:
                 foreach (Music musIng in ItemData.Instance.Music)
                 {
-                    if (musIng.InitialAvailability != ItemData.AvailableAt.Never)
+                    if (musIng.InitialAvailability != (int)ItemIndicator.LOCKED)
                         itemList.Add(musIng);
                 }
                 break;
             case State.ShopEquipment:
                 foreach (Equipment equipIng in ItemData.Instance.Equipment)
                 {
-                    if (equipIng.Upgrades[0].InitialAvailability != ItemData.AvailableAt.Never)
+                    if (equipIng.Upgrades[0].InitialAvailability != (int)ItemIndicator.LOCKED)
                         itemList.Add(equipIng);
                 }
                 break;

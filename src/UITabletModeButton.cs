@@ -70,7 +70,7 @@ public class UITabletModeButton : UITabletButton
 
                 // The button is shown only while the item linked to the IAP product has not yet
                 // reached the Purchased availability.
-                gameObject.SetActive((PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID) < ItemData.AvailableAt.Purchased));
+                gameObject.SetActive((PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID) < (int)ItemIndicator.OWNED));
             }
         }
 

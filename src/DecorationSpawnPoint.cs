@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// A spot in the truck where a won decoration, such as a postcard, is put up. The decoration's
+/// model is loaded from Resources/Decorations/&lt;ID&gt;.
+/// </summary>
+public class DecorationSpawnPoint : MonoBehaviour
+{
+    private string _DecorationID = string.Empty;
+    private GameObject _SpawnedDecoration;
+
+    /// <summary>
+    /// Replaces whatever decoration was shown here. Works while this object is inactive, so the
+    /// caller may activate it afterwards.
+    /// </summary>
+    public void SetDecorationID(string inDecorationID)
+    {
+        _DecorationID = inDecorationID;
+
+        if (_SpawnedDecoration != null)
+        {
+            Destroy(_SpawnedDecoration);
+            _SpawnedDecoration = null;
+        }
+
+        GameObject decorationPrefab = Resources.Load("Decorations/" + _DecorationID) as GameObject;
+        if (decorationPrefab == null)
+        {
+            Debug.LogError("Unable to load Decoration: " + _DecorationID);
+            return;
+        }
+
+        _SpawnedDecoration = Instantiate(decorationPrefab, transform.position, transform.rotation);
+        _SpawnedDecoration.transform.parent = transform;
+    }
+}

@@ -1,0 +1,72 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One achievement in the tablet's achievements carousel: its name, and whether it is earned and
+/// still new. The carousel shows 8 per page and turns each page's fill on and off as it pages.
+/// </summary>
+public class UITabletAchievementListing : MonoBehaviour
+{
+    [SerializeField]
+    private Text _NameLabel;
+    /// <summary>
+    /// Everything the listing shows; toggled by paging.
+    /// </summary>
+    [SerializeField]
+    private GameObject _Fill;
+    [SerializeField]
+    private GameObject _EarnedIcon;
+    [SerializeField]
+    private GameObject _NewLabel;
+
+    private bool _ActivateOnStart = true;
+    private string _AchievementID;
+
+    void Start()
+    {
+        ActivateFill(_ActivateOnStart);
+    }
+
+    /// <summary>
+    /// Shows the achievement by its ID: status 0 not earned, 1 earned and new, 2 earned and seen.
+    /// An ID missing from the saved status counts as not earned.
+    /// </summary>
+    public void SetStatus(string inAchievementID)
+    {
+        _AchievementID = inAchievementID;
+
+        int status = 0;
+        PersistentData.Instance.ReturnAchievementStatus().TryGetValue(_AchievementID, out status);
+
+        if (_NameLabel != null)
+        {
+            _NameLabel.text = LocalizationManager.Instance.Get(_AchievementID);
+        }
+
+        if (_EarnedIcon != null)
+        {
+            _EarnedIcon.SetActive(status > 0);
+        }
+
+        if (_NewLabel != null)
+        {
+            _NewLabel.SetActive(status == 1);
+        }
+    }
+
+    /// <summary>
+    /// Called right after the listing is made, before its Start; only the first page starts shown.
+    /// </summary>
+    public void SetActivateOnStart(bool inActivate)
+    {
+        _ActivateOnStart = inActivate;
+    }
+
+    public void ActivateFill(bool inActivate)
+    {
+        if (_Fill != null)
+        {
+            _Fill.SetActive(inActivate);
+        }
+    }
+}
