@@ -46,41 +46,24 @@ public class AchievementManager
   public int NumAchievements {get {return _Achievements.Count;}}
 
   /// <summary>
-  /// The first line is a header. Blank lines are skipped, a repeated ID keeps its first row, and a
-  /// row without four columns or with a goal that is not a number is logged and skipped.
+  /// The first line is a header; blank lines are skipped.
   /// </summary>
   private void LoadAchievements()
   {
-    _Achievements.Clear();
-
     TextAsset achievementTBL = Resources.Load(_LoadedFileName) as TextAsset;
     string[] achievementLines = achievementTBL.text.Split('\n');
-    HashSet<string> loadedIDs = new HashSet<string>();
 
     for(int i = 1; i < achievementLines.Length; i++)
     {
-      string line = achievementLines[i].TrimEnd('\r');
-      if(line == string.Empty)
+      if(achievementLines[i] == string.Empty)
         continue;
 
-      string[] segments = line.Split(',');
-      int goal;
-      if(segments.Length < 4 || segments[0] == string.Empty || !int.TryParse(segments[3], out goal))
-      {
-        Debug.LogError("AchievementManager: bad row " + i + " in " + _LoadedFileName + ": \"" + line + "\"");
-        continue;
-      }
-
-      if(loadedIDs.Contains(segments[0]))
-        continue;
-
-      loadedIDs.Add(segments[0]);
-
+      string[] segments = achievementLines[i].Split(',');
       AchievementGoal achievement = new AchievementGoal();
       achievement.ID = segments[0];
       achievement.Category = segments[1];
       achievement.SubCategory = segments[2];
-      achievement.Goal = goal;
+      achievement.Goal = int.Parse(segments[3]);
       _Achievements.Add(achievement);
     }
   }
@@ -107,9 +90,7 @@ public class AchievementManager
   /// </summary>
   public List<string> ReturnNewAchievements()
   {
-    // A slot loaded through SetSaveFile does not pass through UpdateSavedData, so entries missing
-    // from it are added here before their status is read or written.
-    StringIntDictionary status = UpdateSavedData(PersistentData.Instance.ReturnAchievementStatus());
+    StringIntDictionary status = PersistentData.Instance.ReturnAchievementStatus();
 
     List<string> reachedAchievements = new List<string>();
     foreach(AchievementGoal achievement in _Achievements)
@@ -131,12 +112,10 @@ public class AchievementManager
       PersistentData.Instance.UpdateAchievementStatusNew(reachedAchievements);
     }
 
-    status = PersistentData.Instance.ReturnAchievementStatus();
     List<string> newAchievements = new List<string>();
     foreach(AchievementGoal achievement in _Achievements)
     {
-      int value;
-      if(status.TryGetValue(achievement.ID, out value) && value == 1)
+      if(status[achievement.ID] == 1)
         newAchievements.Add(achievement.ID);
     }
 

@@ -67,6 +67,7 @@ namespace UnityEngine
         internal static void Press(KeyCode k) { if (_Held.Add(k)) _Down.Add(k); }
         internal static void Release(KeyCode k) { if (_Held.Remove(k)) _Up.Add(k); }
         internal static void EndFrame() { _Down.Clear(); _Up.Clear(); }
+        internal static void Reset() { _Held.Clear(); EndFrame(); }
         public static bool GetKey(KeyCode k) => _Held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => _Down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => _Up.Contains(k);
@@ -141,6 +142,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> _Assets = new Dictionary<string, Object>();
         internal static void AddAsset(string path, Object asset) => _Assets[path] = asset;
+        internal static void Clear() => _Assets.Clear();
 
         public static Object Load(string path) => Load<Object>(path);
         public static Object Load(string path, Type type) => Find(path, type);

@@ -108,6 +108,14 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
+        internal static void Reset()
+        {
+            _Pending.Clear();
+            _Loaded.Clear();
+            sceneLoaded = null;
+            sceneUnloaded = null;
+        }
+
         public static Scene GetSceneByName(string name) => _Loaded.FirstOrDefault(s => s.name == name);
 
         // The operations started during a frame are done after the next frame.
