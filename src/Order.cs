@@ -230,8 +230,7 @@ public class Order
     }
 
     /// <summary>
-    /// Sums sell prices at the tier given by how many upgrades are fully unlocked (availability 3),
-    /// and records served stats.
+    /// Sums sell prices at the last owned tier (availability 3), and records served stats.
     /// </summary>
     public int GetOrderValue(string currentCustomer)
     {
@@ -258,7 +257,7 @@ public class Order
                         }
                     }
                     //Getting value
-                    value += fillingData.Upgrades[itemAvailability].SellPrice;
+                    value += fillingData.Upgrades[itemAvailability - 1].SellPrice;
                 }
                 SessionAchievementManager.Instance.UpdateAchievementValue(taco.Filling, "Served", 1);
                 if (_CurrentCustomerName == "Bull")
@@ -289,7 +288,7 @@ public class Order
                     
                     //Getting value
                     SessionAchievementManager.Instance.UpdateAchievementValue(toppingData.ItemID, "Served", 1);
-                    value += toppingData.Upgrades[itemAvailability].SellPrice;
+                    value += toppingData.Upgrades[itemAvailability - 1].SellPrice;
                 }
             }
 
@@ -309,7 +308,7 @@ public class Order
                     }
                 }
                 //Getting value
-                value += salsaData.Upgrades[itemAvailability].SellPrice;
+                value += salsaData.Upgrades[itemAvailability - 1].SellPrice;
                 SessionAchievementManager.Instance.UpdateAchievementValue(taco.Salsa, "Served", 1);
                 SessionAchievementManager.Instance.UpdateAchievementValue( "Salsa", "Served", 1);
             }

@@ -43,17 +43,18 @@ namespace UnityEngine
                 if (pair.Key is Component c && !(c is Transform))
                     CopyFields(c, pair.Value, map);
 
+            // Kept switched off while it is placed, so its scripts wake only once it is whole.
             root.name = source.name + "(Clone)";
+            bool active = root._ActiveSelf;
+            root._ActiveSelf = false;
+            foreach (Transform t in root.transform.Subtree()) t.gameObject._IsAsset = false;
             if (parent != null) root.transform.SetParent(parent, worldPositionStays);
             else root._Scene = Engine.CreationScene;
             if (position.HasValue) root.transform.position = position.Value;
             if (rotation.HasValue) root.transform.rotation = rotation.Value;
-            root._IsAsset = false;
-            foreach (Transform t in root.transform.Subtree()) t.gameObject._IsAsset = false;
+            root._ActiveSelf = active;
             foreach (Transform t in root.transform.Subtree())
-                if (t.gameObject.activeInHierarchy)
-                    foreach (Component c in t.gameObject._Components.ToList())
-                        Engine.Awaken(c);
+                if (t.gameObject.activeInHierarchy) Engine.Activate(t.gameObject);
             return map[original];
         }
 

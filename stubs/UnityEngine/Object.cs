@@ -57,7 +57,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
         {
-            foreach (GameObject go in Engine.SceneObjects())
+            foreach (GameObject go in Engine.NewestFirst())
             {
                 if (!go.activeInHierarchy) continue;
                 if (type == typeof(GameObject)) return go;
@@ -69,7 +69,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> found = new List<T>();
-            foreach (GameObject go in Engine.SceneObjects())
+            foreach (GameObject go in Engine.NewestFirst())
                 if (go.activeInHierarchy)
                     found.AddRange(go._Components.OfType<T>().Where(c => !c._Destroyed));
             return found.ToArray();
@@ -207,7 +207,7 @@ namespace UnityEngine
             string[] parts = name.Split('/');
             bool rooted = name.StartsWith("/");
             parts = parts.Where(p => p.Length > 0).ToArray();
-            foreach (GameObject go in Engine.SceneObjects())
+            foreach (GameObject go in Engine.NewestFirst())
             {
                 if (!go.activeInHierarchy) continue;
                 Transform t = go.transform;
@@ -218,8 +218,8 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+        public static GameObject FindWithTag(string tag) => Engine.NewestFirst().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.NewestFirst().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     public class Component : Object

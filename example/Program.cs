@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using DaydreamElements.ObjectManipulation;
+using static Scene;
+
+/// <summary>
+/// The host example: plays the engine's part for one round. It builds the truck, points and clicks
+/// as a player would, drops the ordered ingredients on the taco, pulls the order-up cord, and
+/// prints what the game produced.
+/// </summary>
+public static class Program
+{
+    const float Frame = 1f / 30f;
+    static readonly Queue<Order> _NewOrders = new Queue<Order>();
+    static bool _Ended;
+
+    public static int Main()
+    {
+        Say("Save folder: " + Application.persistentDataPath);
+        Say("Cash " + PersistentData.Instance.Cash + ", rounds played " + Rounds() + ", rank " + PersistentData.Instance.Rank);
+
+        Truck truck = Truck.Build(3, "Armadillo", "Rabbit", "Fox");
+        // The demo scene's settings: rounds, first ingredients and recipes, no tutorials.
+        Add<DemoMode>(Obj("DemoMode"));
+        Listen();
+        Step(5);
+
+        // The map: pick the city, then the start button.
+        Press(truck.Cities["Baja"].gameObject);
+        Press(truck.StartButton.gameObject);
+        RunUntil(() => GameInstance.Instance.GameSessionInPlay, 5);
+        Say("Round started in " + GameInstance.Instance.CurrentEnvironment + "; customers this round: " + truck.Session.MaxCustomersInSession);
+
+        int served = 0;
+        while (!_Ended && Time.time < 900)
+        {
+            Step(1);
+            if (_NewOrders.Count == 0) continue;
+            Order order = _NewOrders.Dequeue();
+            Step(3);
+            Plate plate = truck.PlateSpawn.SpawnedEquipment.GetComponent<Plate>();
+            if (served == 1)
+            {
+                // A wrong filling, thrown away with the trash button, then the right order.
+                Stage(plate, order.Tacos[0].Filling, new List<string>(), WrongSalsa(order.Tacos[0].Salsa));
+                Say("Staged a wrong taco, trashing the order: taco now " + Describe(plate.CurrentTacos[0].CurrentTaco));
+                Press(truck.Trash.gameObject);
+                Step(30);
+                Say("After the trash button: taco " + Describe(plate.CurrentTacos[0].CurrentTaco));
+            }
+            bool wrong = served == 2;
+            foreach (Taco taco in order.Tacos)
+            {
+                int index = order.Tacos.IndexOf(taco);
+                Stage(plate, taco.Filling, taco.Toppings, wrong ? WrongSalsa(taco.Salsa) : taco.Salsa, index);
+            }
+            Say("Served: " + string.Join(" + ", plate.CurrentTacos.Select(t => Describe(t.CurrentTaco))) + (wrong ? "  (wrong on purpose)" : ""));
+            Press(truck.Pulley.gameObject);
+            served++;
+        }
+
+        RunUntil(() => false, 8);
+        Say("");
+        Say("Round over. Money " + truck.Session.MoneyEarned + ", tips " + truck.Session.TipsEarned
+            + ", customers " + SessionAchievementManager.Instance.TryGetAchievementValue("Stats", "NumCustomers")
+            + " (happy " + SessionAchievementManager.Instance.TryGetAchievementValue("Stats", "Happy")
+            + ", unhappy " + SessionAchievementManager.Instance.TryGetAchievementValue("Stats", "Unhappy") + ")");
+        Say("Cash " + PersistentData.Instance.Cash + ", rounds played " + Rounds() + ", rank " + PersistentData.Instance.Rank);
+        Say("Environment after the shutter closed: " + (GameInstance.Instance.CurrentEnvironment == "" ? "unloaded" : GameInstance.Instance.CurrentEnvironment));
+        Say("Save file: " + Path.Combine(Application.persistentDataPath, "User0.ow"));
+        return _Ended ? 0 : 1;
+    }
+
+    static int Rounds()
+    {
+        PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out int rounds);
+        return rounds;
+    }
+
+    static void Listen()
+    {
+        GameInstance.Instance.HandleNewOrder += order =>
+        {
+            Say("");
+            Say("Order (" + GameInstance.Instance.CurrentGameSession.GetCurrentCharacter() + "): " + string.Join(" + ", order.Tacos.Select(Describe))
+                + (order.Drink != null ? " and a " + order.Drink : ""));
+            _NewOrders.Enqueue(order);
+        };
+        GameInstance.Instance.HandleOrderReaction += (happy, money, timing) =>
+            Say("Customer reacts " + (happy ? "happy" : "unhappy") + ", order worth " + money + ", timing " + timing);
+        GameInstance.Instance.HandleGameSessionEnded += session => _Ended = true;
+    }
+
+    static string Describe(Taco taco) =>
+        (taco.Filling ?? "nothing") + (taco.Toppings.Count > 0 ? " with " + string.Join(", ", taco.Toppings) : "")
+        + (string.IsNullOrEmpty(taco.Salsa) ? "" : ", salsa " + taco.Salsa);
+
+    // The salsa left off when one was ordered, else one that was not ordered.
+    static string WrongSalsa(string salsa) => string.IsNullOrEmpty(salsa) ? "Verde" : null;
+
+    static void Stage(Plate plate, string filling, List<string> toppings, string salsa, int index = 0)
+    {
+        Transform taco = plate.CurrentTacos[index].transform;
+        Drop(Truck.Ingredient(ItemType.Filling, filling, taco.position + new Vector3(0, 0, -1)), taco);
+        foreach (string topping in toppings)
+            Drop(Truck.Ingredient(ItemType.Topping, topping, taco.position + new Vector3(0, 0, -1)), taco);
+        if (!string.IsNullOrEmpty(salsa))
+        {
+            // The bottle tilted over the taco until the salsa is full.
+            GameObject stream = Truck.SalsaStream(salsa, taco.position + new Vector3(0, 0.1f, 0));
+            RunUntil(() => false, 1.7f);
+            UnityEngine.Object.Destroy(stream);
+            Step(2);
+        }
+    }
+
+    /// <summary>Picks the item up with the controller, carries it over the taco and lets go.</summary>
+    static void Drop(MoveablePhysicsObject item, Transform onto)
+    {
+        Step(2);
+        ISelectable held = item;
+        held.OnSelected();
+        Step(1);
+        item.transform.position = onto.position + new Vector3(0, 0.05f, 0);
+        Step(1);
+        held.OnUnSelected();
+        Step(3);
+    }
+
+    /// <summary>Points at the object and clicks it, as the controller's ray and button would.</summary>
+    static void Press(GameObject target)
+    {
+        PointerEventData pointer = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerEnterHandler);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
+        EngineHost.PressMouseButton(0);
+        Step(1);
+        EngineHost.ReleaseMouseButton(0);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
+        Step(1);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerExitHandler);
+    }
+
+    static void Step(int frames)
+    {
+        for (int i = 0; i < frames; i++) EngineHost.Step(Frame);
+    }
+
+    static void RunUntil(Func<bool> done, float seconds)
+    {
+        float end = Time.time + seconds;
+        while (!done() && Time.time < end) EngineHost.Step(Frame);
+    }
+}
