@@ -46,12 +46,11 @@ public class CharacterWaypoint : MonoBehaviour
 
         if (character != null && GameInstance.Instance.HandleCharacterExitWaypoint != null)
         {
-            // The occupant is cleared on any character's exit, even if a different character is
-            // still standing on the waypoint.
             GameInstance.Instance.HandleCharacterExitWaypoint(character, this);
 
             // Remove the current character
-            _CurrentCharacter = null;
+            if (_CurrentCharacter == character)
+                _CurrentCharacter = null;
         }
     }
 }

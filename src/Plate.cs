@@ -74,7 +74,7 @@ public class Plate : MonoBehaviour
 
     /// <summary>
     /// Particle i pairs with taco i, so _ParticleSystems needs at least as many entries as
-    /// _CurrentTacos. Salsa hints only tacos with no filling yet, drinks show nothing, any other
+    /// _CurrentTacos. Salsa hints only tacos with no salsa yet, drinks show nothing, any other
     /// item type hints every taco.
     /// </summary>
     void HandleStagingItemSelected(StagingItem inStagingItem)
@@ -84,7 +84,7 @@ public class Plate : MonoBehaviour
             switch (inStagingItem.BaseItemType)
             {
                 case ItemType.Salsa:
-                    if(string.IsNullOrEmpty(_CurrentTacos[i].CurrentTaco.Filling))
+                    if(string.IsNullOrEmpty(_CurrentTacos[i].CurrentTaco.Salsa))
                     {
                         _ParticleSystems[i].SetActive(true);
                     }

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using DaydreamElements.ObjectManipulation;
+
+/// <summary>
+/// What the player's hand and the engine's clock do: point and click, pick up, carry and let go,
+/// and step frames.
+/// </summary>
+public static class Hand
+{
+    const float Frame = 1f / 30f;
+
+    public static void Stage(Plate plate, string filling, List<string> toppings, string salsa, int index = 0)
+    {
+        Transform taco = plate.CurrentTacos[index].transform;
+        Drop(Truck.Ingredient(ItemType.Filling, filling, taco.position + new Vector3(0, 0, -1)), taco);
+        foreach (string topping in toppings)
+            Drop(Truck.Ingredient(ItemType.Topping, topping, taco.position + new Vector3(0, 0, -1)), taco);
+        if (!string.IsNullOrEmpty(salsa))
+        {
+            // The bottle tilted over the taco until the salsa is full.
+            GameObject stream = Truck.SalsaStream(salsa, taco.position + new Vector3(0, 0.1f, 0));
+            RunUntil(() => false, 1.7f);
+            UnityEngine.Object.Destroy(stream);
+            Step(2);
+        }
+    }
+
+    /// <summary>Picks the item up with the controller, carries it over the taco and lets go.</summary>
+    public static void Drop(MoveablePhysicsObject item, Transform onto)
+    {
+        Step(2);
+        ISelectable held = item;
+        held.OnSelected();
+        Step(1);
+        item.transform.position = onto.position + new Vector3(0, 0.05f, 0);
+        Step(1);
+        held.OnUnSelected();
+        Step(3);
+    }
+
+    /// <summary>Points at the object and clicks it, as the controller's ray and button would.</summary>
+    public static void Press(GameObject target)
+    {
+        PointerEventData pointer = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerEnterHandler);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerDownHandler);
+        EngineHost.PressMouseButton(0);
+        Step(1);
+        EngineHost.ReleaseMouseButton(0);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerUpHandler);
+        Step(1);
+        ExecuteEvents.Execute(target, pointer, ExecuteEvents.pointerExitHandler);
+    }
+
+    public static void Step(int frames)
+    {
+        for (int i = 0; i < frames; i++) EngineHost.Step(Frame);
+    }
+
+    public static void RunUntil(Func<bool> done, float seconds)
+    {
+        float end = Time.time + seconds;
+        while (!done() && Time.time < end) EngineHost.Step(Frame);
+    }
+}
