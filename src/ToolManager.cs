@@ -215,7 +215,7 @@ public class ToolManager : MonoBehaviour {
         _PanArmModel.SetActive(false);
         _NonSelectorParent.SetActive(false);
         _MoleArmModel.SetActive(false);
-        _NonSelectorParent.SetActive(false);
+        _KnifeArmModel.SetActive(false);
         _AlPastorKnifeArmModel.SetActive(false);
         if (_ShakerArmModel != null) {
             _ShakerArmModel.SetActive(false);

@@ -2,6 +2,7 @@
 // controller's ray highlights, selects (picks up) and releases (puts down).
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace DaydreamElements.ObjectManipulation
 {
@@ -24,9 +25,10 @@ namespace DaydreamElements.ObjectManipulation
         public Action OnSelected;
         public Action OnReleased;
 
-        void ISelectable.OnHighlighted() { }
+        // The ray on the object is the pointer on it: its own pointer handlers (an item's highlight) hear it.
+        void ISelectable.OnHighlighted() { ExecuteEvents.Execute(gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler); }
         void ISelectable.WhileHighlighted() { }
-        void ISelectable.OnUnHighlighted() { }
+        void ISelectable.OnUnHighlighted() { ExecuteEvents.Execute(gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler); }
         void ISelectable.OnSelected() { Select(); }
         void ISelectable.WhileSelected() { }
         void ISelectable.OnUnSelected() { Deselect(); }
