@@ -294,6 +294,230 @@ public class PlayerTests : GameTest
         Assert.True(onion.GetComponent<BoxCollider>().enabled);
     }
 
+    // ---- the rules J16 rests on ----
+
+    [Fact]
+    public void ToolRules_KnifeUpgradeTabletLimitsHoldingAndSessionEnd()
+    {
+        BuildTools();
+        ToolSelector knifeSelector = BuildSelector(ToolManager.ToolType.Knife);
+        Frames();
+        // The tablet's pages are not part of these rules: its session handlers stay out.
+        _Tablet.gameObject.SetActive(false);
+
+        // The knife in hand is the last upgrade owned.
+        PersistentData.Instance.SetItemAvailability("Knife", "Knife01", (int)ItemIndicator.OWNED);
+        PointerEnter(knifeSelector.gameObject);
+        Press();
+        Assert.True(Knife(1).activeSelf);
+        Assert.False(Knife(0).activeSelf);
+        Lift();
+
+        // The app button does not take the tablet while a tool is held; the session's end puts the tool down.
+        AppButton();
+        Assert.Equal(ToolManager.ToolType.Knife, _Tools.CurrentTool);
+        GameInstance.Instance.HandleGameSessionEnded(null);
+        Assert.Equal(ToolManager.ToolType.Selector, _Tools.CurrentTool);
+        Assert.False(Knife(1).activeSelf);
+        Assert.True(knifeSelector.gameObject.activeSelf);
+        Assert.False(knifeSelector.enabled);
+
+        // No tablet while it is switched off or hidden; a click does not put a held tablet down.
+        _Tools.TabletEnabled = false;
+        AppButton();
+        Assert.Equal(ToolManager.ToolType.Selector, _Tools.CurrentTool);
+        _Tools.TabletEnabled = true;
+        Part("_UITablet").SetActive(false);
+        AppButton();
+        Assert.Equal(ToolManager.ToolType.Selector, _Tools.CurrentTool);
+        Part("_UITablet").SetActive(true);
+        GvrSettings.Handedness = GvrSettings.UserPrefsHandedness.Left;
+        try
+        {
+            AppButton();
+            Assert.True(Get<GameObject>(_Hand, "_LeftHandObject").activeSelf);
+            Assert.False(Get<GameObject>(_Hand, "_HandObject").activeSelf);
+        }
+        finally { GvrSettings.Handedness = GvrSettings.UserPrefsHandedness.Right; }
+        Press();
+        Assert.Equal(ToolManager.ToolType.UITablet, _Tools.CurrentTool);
+        Assert.True(Get<Animation>(_Hand, "_HandAnim").isPlaying);
+        Lift();
+
+        // While a physics object is held the pointer hides and no tool selector lights up or picks.
+        AppButton();
+        GameInstance.Instance.HandleGameSessionStarted(null);
+        MoveablePhysicsObject held = Make<MoveablePhysicsObject>("Held");
+        ((ISelectable)held).OnSelected();
+        Assert.False(Part("_PointerVisual").activeSelf);
+        PointerEnter(knifeSelector.gameObject);
+        Press();
+        Assert.Equal(ToolManager.ToolType.Selector, _Tools.CurrentTool);
+        Lift();
+        held.ForceDeselect();
+        Assert.True(Part("_PointerVisual").activeSelf);
+    }
+
+    [Fact]
+    public void SwipeRules_DirectionKeysStagingAndCooldown()
+    {
+        BuildCounters();
+        Player player = BuildPlayer();
+        List<GameplayZone> entered = new List<GameplayZone>();
+        GameInstance.Instance.HandleGameplayZoneChanged += (from, to) => entered.Add(to);
+        Seconds(1.5f);
+
+        // A touch that moves less than 0.1 is no swipe; the larger axis decides a diagonal.
+        Swipe(0.05f, 0.05f);
+        Assert.Empty(entered);
+        Swipe(-0.3f, 0.2f);
+        Assert.Empty(entered); // left, toward the zone the player is in
+        Swipe(0.3f, -0.2f);
+        Assert.Equal(new[] { GameplayZone.Cooking }, entered);
+
+        // Down (or K) never reaches Staging; I, J and L reach the special, chopping and cooking counters.
+        void Key(KeyCode inKey) { Seconds(1.4f); EngineHost.PressKey(inKey); Frames(); EngineHost.ReleaseKey(inKey); Frames(); }
+        Seconds(1.4f);
+        Swipe(0, -0.3f);
+        Key(KeyCode.K);
+        Assert.Equal(GameplayZone.Cooking, player.CurrentZone);
+        Key(KeyCode.I);
+        Key(KeyCode.J);
+        Key(KeyCode.L);
+        Assert.Equal(new[] { GameplayZone.Cooking, GameplayZone.Special, GameplayZone.Chopping, GameplayZone.Cooking }, entered);
+
+        // A move toward the zone the player is in leaves the next move free at once.
+        Seconds(1.4f);
+        Swipe(0.3f, 0);
+        Swipe(-0.3f, 0);
+        Assert.Equal(GameplayZone.Chopping, player.CurrentZone);
+
+        // Back at chopping, its props slide in again, the spatula goes.
+        Seconds(1.6f);
+        Assert.True(ChoppingProps.activeSelf);
+        Assert.True(Vector3.Distance(new Vector3(2, 0, 0), ChoppingProps.transform.position) < 0.15f);
+        Assert.False(Spatula.activeSelf);
+        Assert.False(Specials.activeSelf);
+    }
+
+    // ---- the rules J17 rests on ----
+
+    static void PointAt(Player inPlayer, Vector3 inTarget) =>
+        inPlayer.GetComponentInChildren<GvrTrackedController>().transform.LookAt(inTarget);
+
+    [Fact]
+    public void PointingRules_LayerSwapHeldClickSessionAndKeys()
+    {
+        int cookable = LayerMask.NameToLayer("Cookable");
+        Player player = BuildPlayer(LayerMask.GetMask("Cookable"));
+        ChoosableItem onion = BuildIngredient("Onion", new Vector3(0, 0, 2), cookable);
+        ChoosableItem tomato = BuildIngredient("Tomato", new Vector3(2, 0, 2), cookable);
+        ChoosableItem wall = BuildIngredient("Wall", new Vector3(-2, 0, 2), 0);
+        ChoosableItem fish = BuildIngredient("Fish", new Vector3(0, 2, 2), cookable);
+        Set(fish, "_CanBeSelectedOutOfGameSession", false);
+        MoveablePhysicsObject onionHold = onion.GetComponent<MoveablePhysicsObject>(), fishHold = fish.GetComponent<MoveablePhysicsObject>();
+        Frames();
+
+        // Off the mask's layers the ray sees nothing.
+        PointAt(player, wall.transform.position);
+        Frames();
+        Assert.False(wall.IsHighlighted);
+        Press();
+        Assert.False(GameInstance.Instance.HasObjectSelected);
+        Lift();
+
+        // The highlight follows the ray from one item to the next.
+        PointAt(player, onion.transform.position);
+        Frames();
+        Assert.True(onion.IsHighlighted);
+        PointAt(player, tomato.transform.position);
+        Frames();
+        Assert.False(onion.IsHighlighted);
+        Assert.True(tomato.IsHighlighted);
+
+        // An item kept for the session neither lights up nor is picked up before it starts.
+        PointAt(player, fish.transform.position);
+        Frames();
+        Assert.False(fish.IsHighlighted);
+        Press();
+        Assert.Equal(BaseInteractiveObject.ObjectState.None, fishHold.State);
+        Lift();
+
+        // Held, the item stays the ray's item while the ray passes another, and the release reaches it.
+        PointAt(player, onion.transform.position);
+        Frames();
+        Press();
+        PointAt(player, tomato.transform.position);
+        Frames(2);
+        Assert.False(tomato.IsHighlighted);
+        PointAt(player, onion.transform.position);
+        Lift();
+        Assert.Equal(BaseInteractiveObject.ObjectState.Released, onionHold.State);
+
+        // Space picks up too; the session's end lets go of what is held.
+        GameInstance.Instance.HandleGameSessionStarted(null);
+        PointAt(player, fish.transform.position);
+        Frames();
+        EngineHost.PressKey(KeyCode.Space);
+        Frames();
+        Assert.Equal(BaseInteractiveObject.ObjectState.Selected, fishHold.State);
+        Assert.True(GameInstance.Instance.HasObjectSelected);
+        GameInstance.Instance.HandleGameSessionEnded(null);
+        Assert.Equal(BaseInteractiveObject.ObjectState.Released, fishHold.State);
+        Assert.False(GameInstance.Instance.HasObjectSelected);
+        EngineHost.ReleaseKey(KeyCode.Space);
+        Frames();
+    }
+
+    [Fact]
+    public void HandednessRules_DepthZonesHandsAndCounterTools()
+    {
+        MoveablePhysicsObjectDepthZone zone = MakeInactive<MoveablePhysicsObjectDepthZone>("DepthZone");
+        zone.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        Set(zone, "_OnEnterDepth", 0.8f);
+        Set(zone, "_OnEnterDepthLeft", 0.6f);
+        zone.gameObject.SetActive(true);
+        MoveablePhysicsObject taco = Make<MoveablePhysicsObject>("Taco");
+        taco.gameObject.AddComponent<BoxCollider>();
+        taco.gameObject.AddComponent<Rigidbody>();
+        taco.transform.position = new Vector3(5, 0, 0);
+        MoveablePhysicsObject plate = Make<MoveablePhysicsObject>("Plate");
+        DepthZoneCollider plateEdge = MakeInactive<DepthZoneCollider>("PlateEdge");
+        plateEdge.gameObject.AddComponent<BoxCollider>();
+        plateEdge.gameObject.AddComponent<Rigidbody>();
+        Set(plateEdge, "_MoveablePhysicsObject", plate);
+        plateEdge.gameObject.SetActive(true);
+        plateEdge.transform.position = new Vector3(-5, 0, 0);
+
+        HandMeshSwapper hands = MakeInactive<HandMeshSwapper>("Hands");
+        Set(hands, "_LeftSlothHand", Child("Left", hands.transform));
+        Set(hands, "_SlothHand", Child("Right", hands.transform));
+        hands.gameObject.SetActive(true);
+        BuildCounters();
+        Frames();
+
+        // Right-handed: the moveable object entering the zone, and the one behind a depth collider, come to the right depth.
+        taco.transform.position = Vector3.zero;
+        Frames();
+        Assert.Equal(0.8f, taco.targetControlZDistance);
+        Assert.True(Get<GameObject>(hands, "_SlothHand").activeSelf);
+        Assert.True(Get<GameObject>(_Chopping, "_KnifeSelector").transform.position == new Vector3(1, 0, 0));
+
+        GvrSettings.Handedness = GvrSettings.UserPrefsHandedness.Left;
+        try
+        {
+            GvrControllerInput.SetTouch(null);
+            plateEdge.transform.position = Vector3.zero;
+            Frames();
+            Assert.Equal(0.6f, plate.targetControlZDistance);
+            Assert.True(Get<GameObject>(hands, "_LeftSlothHand").activeSelf);
+            Assert.False(Get<GameObject>(hands, "_SlothHand").activeSelf);
+            Assert.True(Get<GameObject>(_Chopping, "_KnifeSelector").transform.position == new Vector3(-1, 0, 0));
+            Assert.True(Spatula.transform.position == new Vector3(-1, 0, 0));
+        }
+        finally { GvrSettings.Handedness = GvrSettings.UserPrefsHandedness.Right; }
+    }
+
     // ---- J30 ----
 
     [Fact]
@@ -316,5 +540,10 @@ public class PlayerTests : GameTest
         Frames(3);
         Assert.Equal(1, dispensed);
         Lift();
+
+        // A reading with an empty w is taken as level.
+        GvrControllerInput.SetOrientation(new Quaternion(0, 1, 0, 0));
+        Frames();
+        Assert.True(pan.transform.rotation == Quaternion.identity);
     }
 }
