@@ -403,9 +403,9 @@ public class Character : MonoBehaviour {
                 // then moved onto the foot bones.
                 Shoes ShoeParent = ((GameObject)Instantiate(ShoeObject, transform)).GetComponent<Shoes>();
                 ShoeParent.LeftShoe.transform.parent = _LeftFootBone;
-                ShoeParent.LeftShoe.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
+                ShoeParent.LeftShoe.transform.SetPositionAndRotation(_LeftFootBone.position, _LeftFootBone.rotation);
                 ShoeParent.RightShoe.transform.parent = _RightFootBone;
-                ShoeParent.RightShoe.transform.SetPositionAndRotation(Vector3.zero, Quaternion.identity);
+                ShoeParent.RightShoe.transform.SetPositionAndRotation(_RightFootBone.position, _RightFootBone.rotation);
 
                 foreach (Accessories acc in ItemData.Instance.Accessories) {
                     if (acc.ItemID == accessory) {
@@ -461,7 +461,7 @@ public class Character : MonoBehaviour {
         // picked. It is kept for the special skin below. With 4 materials the pick is 1 to 3.
         int skinToPick = Random.Range(1, _SkinMaterials.Count);
         if (PersistentData.Instance.ReturnItemAvailability("Special"+UniqueName, "Special" + UniqueName) == (int)ItemIndicator.OWNED) {
-            if (Random.Range(0, 1) > 0.1f) {
+            if (Random.Range(0, 1f) > 0.1f) {
                 skinToPick = 0;
                 _SpecialCharacter = true;
             }            

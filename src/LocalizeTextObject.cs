@@ -31,7 +31,7 @@ public class LocalizeTextObject : MonoBehaviour
         // Swap Fonts
         switch (Application.systemLanguage)
         {
-            case SystemLanguage.Chinese:
+            case SystemLanguage.ChineseTraditional:
 
                 textComponent.font = ChangeFont.Instance.FontManager.ChineseFont;
 

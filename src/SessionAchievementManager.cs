@@ -51,6 +51,10 @@ public class SessionAchievementManager
 
   private void NewSessionAchievement()
   {
+    string key = _SearchIndex[UnityEngine.Random.Range(0, _SearchIndex.Count)];
+    _CurrentAchievement = Get(key);
+    if(GameInstance.Instance.HandleNewSessionAchievement != null)
+      GameInstance.Instance.HandleNewSessionAchievement(key);
   }
 
   public int SessionAchievementsCompleted {get{ return _SessionAchievementsCompleted;}}
