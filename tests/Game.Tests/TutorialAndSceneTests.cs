@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -108,6 +109,7 @@ public class TutorialAndSceneTests : GameTest
         new GameObject("GrillEquipmentSpawner");
         ChoppingBlock block = MakeInactive<ChoppingBlock>("ChoppingBlock");
         Set(block, "_SurfaceCollider", MakeInactive<ObjectSurfaceTrigger>("Surface", block.transform));
+        Set(block, "_ItemSpawnTransforms", new List<Transform> { block.transform });
         block.gameObject.SetActive(true);
         GameSession session = Make<GameSession>("GameSession");
         string bought = "";
@@ -133,11 +135,11 @@ public class TutorialAndSceneTests : GameTest
         ((ISelectable)asada.GetComponentInChildren<MoveablePhysicsObject>()).OnSelected();
         Assert.True(Get<GameObject>(run, "_DropOnChoppingBlockInstruction").activeSelf);
         ChoppableItem chopped = asada.GetComponentInChildren<ChoppableItem>(true);
-        Set(block, "_ItemSpawnTransforms", new System.Collections.Generic.List<Transform> { block.transform });
         block.SetChoppableItem(chopped);
         Assert.True(knife.enabled);
         Assert.True(Get<GameObject>(run, "_PickupKnifeInstruction").activeSelf);
 
+        // The kitchen's steps reach the tutorial as the game's events, raised here as the tools, block and cooktop raise them.
         CookableItem cooked = asada.GetComponentInChildren<CookableItem>(true);
         GameInstance.Instance.HandleToolPickedUp(ToolManager.ToolType.Knife);
         Assert.True(Get<GameObject>(run, "_ChopAsadaInstruction").activeSelf);
@@ -350,7 +352,7 @@ public class TutorialAndSceneTests : GameTest
         Set(customer, "_RightFootBone", right);
         Set(customer, "_Animator", customer.gameObject.AddComponent<Animator>());
         Set(customer, "_SkinnedMeshRenderer", customer.gameObject.AddComponent<SkinnedMeshRenderer>());
-        Set(customer, "_SkinMaterials", new System.Collections.Generic.List<Material> { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) });
+        Set(customer, "_SkinMaterials", new List<Material> { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) });
         GameObject bubble = EngineHost.NewPrefab("EmoteBubble");
         bubble.AddComponent<UIEmoteBubble>();
         Set(customer, "_EmoteBubblePrefab", bubble);
@@ -389,7 +391,7 @@ public class TutorialAndSceneTests : GameTest
         Transform leftShoe = leftFoot.GetChild(0);
         Assert.Equal(leftFoot.position, leftShoe.position);
         Assert.Equal(Get<Transform>(dressed, "_RightFootBone").position, Get<Transform>(dressed, "_RightFootBone").GetChild(0).position);
-        Material[] skins = Get<System.Collections.Generic.List<Material>>(dressed, "_SkinMaterials").ToArray();
+        Material[] skins = Get<List<Material>>(dressed, "_SkinMaterials").ToArray();
         Assert.Same(skins[0], dressed.GetComponent<SkinnedMeshRenderer>().materials[0]);
     }
 
