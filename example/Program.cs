@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using DaydreamElements.ObjectManipulation;
@@ -17,6 +18,7 @@ public static class Program
 {
     static readonly Queue<Order> _NewOrders = new Queue<Order>();
     static bool _Ended;
+    static UnityEngine.UI.Text _Bubble;
 
     public static int Main()
     {
@@ -26,6 +28,7 @@ public static class Program
         Truck truck = Truck.Build(3, "Armadillo", "Rabbit", "Fox");
         // The demo scene's settings: rounds, first ingredients and recipes, no tutorials.
         Add<DemoMode>(Obj("DemoMode"));
+        _Bubble = EngineHost.GetField<UnityEngine.UI.Text>(truck.OrderDisplay, "_OrderLabel");
         Listen();
         Step(5);
 
@@ -86,8 +89,8 @@ public static class Program
         GameInstance.Instance.HandleNewOrder += order =>
         {
             Say("");
-            Say("Order (" + GameInstance.Instance.CurrentGameSession.GetCurrentCharacter() + "): " + string.Join(" + ", order.Tacos.Select(Describe))
-                + (order.Drink != null ? " and a " + order.Drink : ""));
+            Say(GameInstance.Instance.CurrentGameSession.GetCurrentCharacter() + " says: " + Regex.Replace(_Bubble.text, "<[^>]*>", ""));
+            Say("Order: " + string.Join(" + ", order.Tacos.Select(Describe)) + (order.Drink != null ? " and a " + order.Drink : ""));
             _NewOrders.Enqueue(order);
         };
         GameInstance.Instance.HandleOrderReaction += (happy, money, timing) =>
