@@ -82,6 +82,10 @@ public class UITabletItemListing : MonoBehaviour {
                 _BuyButton.SetInfo(newListing.Upgrades[tmpInt],newListing.ItemID,_UpgradeButtons[tmpInt]);
                 _UpgradeButtons[tmpInt].SetUnlockedBuyable();
             }
+            else
+            {
+                FullyUpgraded = true;
+            }
 
             _HeaderLabel.text = LocalizationManager.Instance.Get(newListing.Upgrades[tmpInt].ItemID);
             _Description.text = LocalizationManager.Instance.Get(newListing.Upgrades[tmpInt].Description);           
@@ -116,6 +120,7 @@ public class UITabletItemListing : MonoBehaviour {
         }
         else
         {
+			FullyUpgraded = false;
 			if (PersistentData.Instance.ReturnItemAvailability (newListing.ItemID, newListing.ItemID) == 3) 
 			{
 				FullyUpgraded = true;
@@ -150,7 +155,7 @@ public class UITabletItemListing : MonoBehaviour {
             SetSkinButton(false);
         }
 
-        if(GameInstance.Instance.CurrentUITabletManager.CurrentState == UITabletManager.State.ShopMusic)
+        if(newState == UITabletManager.State.ShopMusic)
         {
             LoadedTrack = Resources.Load("Music/" + newListing.ItemID) as AudioClip;
             _AudioSource.clip = LoadedTrack;

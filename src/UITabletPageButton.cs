@@ -114,7 +114,7 @@ public class UITabletPageButton : UITabletButton
             {
                 // The counter shows the page being moved to, numbered from 1. Going right from
                 // page 0 with maxPage 2 shows "2/3".
-                _PageNumTracker.text = (currentPage + 2).ToString() + "/" + (maxPage + 1).ToString();
+                _PageNumTracker.text = (_RightButton ? currentPage + 2 : currentPage).ToString() + "/" + (maxPage + 1).ToString();
             }
             
             tween = true;
