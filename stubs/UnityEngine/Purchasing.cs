@@ -1,7 +1,9 @@
 // Stand-in for the app store (a billing service, not on these machines) behind UnityEngine.Purchasing.
 // It answers unpaid: every purchase fails, with a reason other than UserCancelled. Only a test's own
-// call to ApproveNextPurchaseForTest makes the next purchase succeed.
+// call to ApproveNextPurchaseForTest makes the next purchase succeed. As a remote service does, it
+// answers after the call has returned: at the end of the frame.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
@@ -33,6 +35,7 @@ namespace UnityEngine.Purchasing
     public static class Store
     {
         static bool _ApproveNext;
+        static readonly List<Action> _Answers = new List<Action>();
 
         public static Product WithID(string productId) => new Product(productId);
 
@@ -40,8 +43,21 @@ namespace UnityEngine.Purchasing
         {
             bool approve = _ApproveNext;
             _ApproveNext = false;
-            if (approve) onComplete(product);
-            else onFail(product, PurchaseFailureReason.PurchasingUnavailable);
+            if (approve) _Answers.Add(() => onComplete(product));
+            else _Answers.Add(() => onFail(product, PurchaseFailureReason.PurchasingUnavailable));
+        }
+
+        internal static void EndFrame()
+        {
+            List<Action> due = new List<Action>(_Answers);
+            _Answers.Clear();
+            foreach (Action answer in due) answer();
+        }
+
+        internal static void Reset()
+        {
+            _Answers.Clear();
+            _ApproveNext = false;
         }
 
         /// <summary>For a test only: the next purchase is approved.</summary>

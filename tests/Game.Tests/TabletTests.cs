@@ -33,12 +33,15 @@ public class TabletTests : GameTest
     UITabletUnlockedAchievements Unlocked;
     UITabletAchievementButton Trophy, CloseDesc;
     UITabletIAPButton IAPButton;
+    UITabletModeButton FullGameBack;
     AudioSource Preview;
     Image Filling, Salsa;
     Image[] Toppings;
     TruckDecoration Truck;
     GameObject[] Walls;
     DecorationSpawnPoint PostcardSpot;
+    GameObject Reviews;
+    UITabletBlogButton RankingsBtn, ReviewsBtn;
 
     // ---- building, as the scene would ----
 
@@ -225,11 +228,16 @@ public class TabletTests : GameTest
         Rows = Enumerable.Range(0, 10).Select(i => T("Row" + i, BlogPage.transform)).ToArray();
         Set(BlogPage.gameObject.AddComponent<UITabletBlogRanking>(), "_TextObjs", Rows);
         RankLabel = T("Rank", BlogPage.transform);
+        Reviews = Go("Reviews", BlogPage.transform, false);
+        RankingsBtn = Btn<UITabletBlogButton>("RankingsButton", BlogPage.transform, "_TurnOn", Rows[0].gameObject, "_TurnOff", Reviews);
+        ReviewsBtn = Btn<UITabletBlogButton>("ReviewsButton", BlogPage.transform, "_TurnOn", Reviews, "_TurnOff", Rows[0].gameObject, "_ResetThis", RankingsBtn);
+        Set(RankingsBtn, "_ResetThis", ReviewsBtn);
         Set(BlogPage.gameObject.AddComponent<UITabletBlogSetRank>(), "_RankLabel", RankLabel);
         SuccessFX = Go("SuccessFX", FullGamePage.transform, false);
         IAPButton = Btn<UITabletIAPButton>("IAP", FullGamePage.transform, "_PopupNotification", Popup, "_AchievementsPage", Unlocked,
             "_PriceLabel", T("IAPPrice", FullGamePage.transform), "_IAPPurchaser", purchaser, "_ProductID", "full_game_unlock", "_SuccessFX", SuccessFX);
         Set(IAPButton, "_ButtonCollider", IAPButton.GetComponent<Collider>());
+        FullGameBack = Tab("FullGameBack", FullGamePage.transform, UITabletManager.State.Home);
 
         GameObject achIcon = EngineHost.NewPrefab("AchievementIcon");
         UITabletAchievementListing achListing = achIcon.AddComponent<UITabletAchievementListing>();
@@ -263,6 +271,60 @@ public class TabletTests : GameTest
 
         Root.SetActive(true);
         Frames(1);
+    }
+
+    static Material[] Mats(string name, int count) =>
+        Enumerable.Range(0, count).Select(i => new Material((Shader)null) { name = name + i }).ToArray();
+
+    /// <summary>The truck's dressable parts: walls with their materials, and the lights.</summary>
+    void BuildTruck()
+    {
+        GameObject truck = Go("Truck", null, false);
+        Truck = truck.AddComponent<TruckDecoration>();
+        Walls = Enumerable.Range(0, 3).Select(i => Go("Wall" + i, truck.transform)).ToArray();
+        Set(Truck, "_WallOptions", Walls);
+        Set(Truck, "_WallMaterials", Mats("Wall", 3));
+        Set(Truck, "_ShelfMaterials", Mats("Shelf", 3));
+        Set(Truck, "_FloorMaterials", Mats("Floor", 3));
+        Set(Truck, "_LightingOptions", new[] { Go("Light0", truck.transform), Go("Light1", truck.transform) });
+        Set(Truck, "_CounterOptions", new GameObject[0]);
+        Set(Truck, "_WallRenderers", new Renderer[] { C<MeshRenderer>("WallMesh", truck.transform) });
+        Set(Truck, "_ShelfRenderers", new Renderer[] { C<MeshRenderer>("ShelfMesh", truck.transform) });
+        Set(Truck, "_FloorRenderer", C<MeshRenderer>("FloorMesh", truck.transform));
+        truck.SetActive(true);
+        Frames(1);
+    }
+
+    /// <summary>The full-game poster in the truck, a locked city on the map, and the tool manager that hands over the tablet.</summary>
+    (UIUnlockGamePoster poster, UIMapCityLock cityLock, GameObject city) BuildStoreEntries()
+    {
+        GameObject scene = Go("Scene", null, false);
+        ToolManager tools = C<ToolManager>("Tools", scene.transform, "_UITablet", Anim(Go("TabletModel", scene.transform), "UITablet_PickUp").gameObject);
+        foreach (string f in new[] { "_UITabletArm", "_UITabletHand", "_Selector", "_NonSelectorParent", "_PointerVisual" }) Set(tools, f, Go(f, scene.transform));
+        UIUnlockGamePoster poster = C<UIUnlockGamePoster>("Poster", scene.transform, "_UITabletManager", M, "_IAPProductIDToCheck", "full_game_unlock",
+            "_ClickSFX", C<AudioSource>("PosterClick", scene.transform), "_HoverSFX", C<AudioSource>("PosterHover", scene.transform));
+        poster.gameObject.AddComponent<Image>();
+        GameObject city = Go("Oaxaca", scene.transform, false);
+        UIMapCityLock cityLock = C<UIMapCityLock>("OaxacaLock", scene.transform, "_CityButton", city.AddComponent<UIMapCityButton>(),
+            "_TextLabel", T("LockLabel", scene.transform), "_RequiredRank", 100, "_ThisCityName", "Oaxaca", "_IAPProductIDToCheck", "full_game_unlock",
+            "_ClickSFX", C<AudioSource>("LockClick", scene.transform), "_HoverSFX", C<AudioSource>("LockHover", scene.transform));
+        cityLock.gameObject.AddComponent<Image>();
+        scene.SetActive(true);
+        Frames(1);
+        return (poster, cityLock, city);
+    }
+
+    /// <summary>Points at the poster and clicks it, then waits for the tablet to show the full-game page.</summary>
+    void OpenStoreFromPoster(UIUnlockGamePoster poster)
+    {
+        PointerEnter(poster.gameObject);
+        EngineHost.PressMouseButton(0);
+        Frames(1);
+        EngineHost.ReleaseMouseButton(0);
+        PointerExit(poster.gameObject);
+        Seconds(1.8f);
+        Assert.Equal(UITabletManager.State.UnlockFullGame, M.CurrentState);
+        Assert.True(FullGamePage.gameObject.activeSelf);
     }
 
     // ---- the player's hand ----
@@ -479,5 +541,244 @@ public class TabletTests : GameTest
         Assert.False(Get<GameObject>(Icons[29].GetComponent<UITabletAchievementListing>(), "_EarnedIcon").activeSelf);
         Assert.True(Get<GameObject>(Icons[7].GetComponent<UITabletAchievementListing>(), "_Fill").activeSelf);
         Assert.False(Get<GameObject>(Icons[8].GetComponent<UITabletAchievementListing>(), "_Fill").activeSelf);
+    }
+
+    // ---- J20: truck skins ----
+
+    [Fact]
+    public void SetAndRemoveAWallSkinKeptForTheNextStart()
+    {
+        foreach (string wall in new[] { "Wall01", "Wall02" }) PersistentData.Instance.SetItemAvailability("WallSkin", wall, 3);
+        BuildTruck();
+        Assert.True(Walls[0].activeSelf);
+        BuildTablet();
+        Set(SetSkin, "_TruckDecoration", Truck);
+        Go(ShopTab);
+        Press(Right);
+        Seconds(1.5f);
+        Go(Icon("WallSkin"));
+        Assert.False(PriceGroup.activeSelf);
+        Assert.True(SetSkin.gameObject.activeSelf);
+        Assert.Equal(LocalizationManager.Instance.Get("SetSkin"), SkinLabel.text);
+
+        Press(SetSkin);
+        Assert.True(Walls[2].activeSelf);
+        Assert.False(Walls[0].activeSelf);
+        Assert.Equal("Wall2", Get<Renderer[]>(Truck, "_WallRenderers")[0].material.name);
+        Assert.Equal(2, PersistentData.Instance.TruckWall);
+        Seconds(0.5f);
+        Assert.Equal(LocalizationManager.Instance.Get("RemoveSkin"), SkinLabel.text);
+
+        Press(SetSkin);
+        Assert.True(Walls[0].activeSelf);
+        Assert.False(Walls[2].activeSelf);
+        Assert.Equal(0, PersistentData.Instance.TruckWall);
+        Seconds(0.5f);
+
+        // Another tier of the same skin, picked on the item page.
+        Press(Tiers[1]);
+        Assert.True(SetSkin.gameObject.activeSelf);
+        Press(SetSkin);
+        Assert.True(Walls[1].activeSelf);
+
+        // The next start reads the save and dresses the truck again.
+        EngineHost.Reset();
+        typeof(PersistentData).GetField("_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        BuildTruck();
+        Assert.True(Walls[1].activeSelf);
+        Assert.False(Walls[0].activeSelf);
+        Assert.Equal("Floor1", Get<Renderer>(Truck, "_FloorRenderer").material.name);
+    }
+
+    // ---- J21: recipes book ----
+
+    [Fact]
+    public void RecipeBookShowsARecipeWithItsIngredients()
+    {
+        foreach (string recipe in new[] { "Recipe05", "Recipe10", "Recipe12" }) PersistentData.Instance.UpdateRecipeAvailability(recipe, 1);
+        Dictionary<string, Sprite> art = new[] { "Asada", "Roja", "Onion", "Cilantro" }.ToDictionary(n => n, n => new Sprite { name = n });
+        foreach (var pair in art) EngineHost.AddAsset("RecipeIngredients/" + pair.Key, pair.Value);
+        BuildTablet();
+
+        Go(RecipesTab);
+        Assert.Equal(UITabletManager.State.Recipes, M.CurrentState);
+        Assert.Equal(2, Icons.Count);
+        UITabletItemListingButton street = Icons.Select(i => i.GetComponent<UITabletItemListingButton>())
+            .Single(b => Get<Text>(b, "_IconLabel").text == "Street Taco");
+        Assert.True(Get<GameObject>(street, "_NewLabel").activeSelf);
+
+        Go(street);
+        Assert.Equal(UITabletManager.State.RecipeListing, M.CurrentState);
+        Assert.Equal("Street Taco", RecipeHeader.text);
+        Assert.Same(art["Asada"], Filling.sprite);
+        Assert.Same(art["Roja"], Salsa.sprite);
+        Assert.False(Toppings[0].gameObject.activeSelf);
+        Assert.Same(art["Onion"], Toppings[1].sprite);
+        Assert.Same(art["Cilantro"], Toppings[2].sprite);
+        Assert.True(Toppings[2].gameObject.activeSelf);
+        Assert.Equal(LocalizationManager.Instance.GetSpanish("Cilantro"), Get<string>(Toppings[2].GetComponent<ShowSpanishSub>(), "_TranslatedName"));
+        Assert.True(PersistentData.Instance.TryGetRecipeAvailability("Recipe10", out int seen));
+        Assert.Equal(2, seen);
+
+        GameObject icon = street.gameObject;
+        Go(RecipeBack);
+        Assert.Equal(UITabletManager.State.Recipes, M.CurrentState);
+        Assert.Contains(icon, Icons);
+    }
+
+    // ---- J23: blog ranking ----
+
+    [Fact]
+    public void BlogListsTheRankingWithThePlayersTruck()
+    {
+        Tutorials("RankingsPage");
+        PersistentData.Instance.Rank = 7;
+        BuildTablet();
+        Go(BlogTab);
+        Assert.Equal(UITabletManager.State.Blog, M.CurrentState);
+        Assert.Equal("1. " + LocalizationManager.Instance.Get("TacoTruck01"), Rows[0].text);
+        Assert.Equal("6. " + LocalizationManager.Instance.Get("TacoTruck06"), Rows[5].text);
+        Assert.Equal("7. Taco Sloth", Rows[6].text);
+        Assert.Equal("#7", RankLabel.text);
+
+        Press(ReviewsBtn);
+        Assert.True(Reviews.activeSelf);
+        Assert.False(Rows[0].gameObject.activeSelf);
+        Press(RankingsBtn);
+        Assert.True(Rows[0].gameObject.activeSelf);
+        Assert.False(Reviews.activeSelf);
+    }
+
+    // ---- J24: radio ----
+
+    static void ClickOn(Component target)
+    {
+        PointerEnter(target.gameObject);
+        GvrControllerInput.SetClickButton(true);
+        Frames(1);
+        GvrControllerInput.SetClickButton(false);
+        PointerExit(target.gameObject);
+    }
+
+    [Fact]
+    public void RadioPlaysPausesSkipsAndAdvances()
+    {
+        PersistentData.Instance.SetItemAvailability("Music02", "Music02", 3);
+        AudioClip[] songs = Enumerable.Range(0, 3).Select(i => AudioClip.Create("Song" + i, 44100 * 3, 1, 44100, false)).ToArray();
+        GameObject cab = Go("Cab", null, false);
+        Radio radio = cab.AddComponent<Radio>();
+        AudioSource speaker = cab.AddComponent<AudioSource>();
+        Text title = T("Title", cab.transform);
+        GameObject pauseIcon = Go("Pause", cab.transform), playIcon = Go("Play", cab.transform), repeatIcon = Go("Repeat", cab.transform);
+        Set(radio, "_AudioSource", speaker);
+        Set(radio, "_ButtonSFX", C<AudioSource>("Click", cab.transform));
+        Set(radio, "_PauseIcon", pauseIcon);
+        Set(radio, "_PlayIcon", playIcon);
+        Set(radio, "_PlayRepeatIcon", repeatIcon);
+        Set(radio, "_Songs", songs);
+        Set(radio, "_Text", title);
+        PlayPauseButton playPause = C<PlayPauseButton>("PlayPause", cab.transform, "_Radio", radio, "_HighlightMat", new Material((Shader)null));
+        NextTrackButton next = C<NextTrackButton>("Next", cab.transform, "_Radio", radio, "_RightButton", true, "_HighlightMat", new Material((Shader)null));
+        foreach (Component button in new Component[] { playPause, next })
+        {
+            Anim(button.gameObject, "Press");
+            Set(button, "_ButtonSFX", button.gameObject.AddComponent<AudioSource>());
+        }
+        cab.SetActive(true);
+        Frames(1);
+
+        Assert.True(radio.IsPlaying);
+        Assert.Same(songs[0], speaker.clip);
+        Assert.Equal("• " + LocalizationManager.Instance.Get("Music00") + " ", title.text);
+
+        // Next skips the track not owned.
+        ClickOn(next);
+        Assert.Same(songs[2], speaker.clip);
+        Assert.Equal("• " + LocalizationManager.Instance.Get("Music02") + " ", title.text);
+        Assert.Equal(1, SessionAchievementManager.Instance.SessionTracking["Special"]["Music"]);
+
+        ClickOn(playPause);
+        Assert.Equal(Radio.RadioState.Paused, radio.ReturnState());
+        Assert.False(radio.IsPlaying);
+        Assert.True(pauseIcon.activeSelf);
+        Assert.Equal("", title.text);
+        Seconds(4);
+        Assert.Same(songs[2], speaker.clip);
+
+        // Play again: first it repeats the track, a second press plays on through the list.
+        ClickOn(playPause);
+        Assert.Equal(Radio.RadioState.PlayRepeat, radio.ReturnState());
+        Assert.True(repeatIcon.activeSelf);
+        Seconds(3.5f);
+        Assert.True(radio.IsPlaying);
+        Assert.Same(songs[2], speaker.clip);
+        ClickOn(playPause);
+        Assert.Equal(Radio.RadioState.Play, radio.ReturnState());
+        Assert.True(playIcon.activeSelf);
+        Seconds(6);
+        Assert.Same(songs[0], speaker.clip);
+        Assert.True(radio.IsPlaying);
+    }
+
+    // ---- J19: buy with real money ----
+
+    [Fact]
+    public void StoreRefusesTheFullGameAndNothingUnlocks()
+    {
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
+        BuildTablet();
+        var (poster, cityLock, city) = BuildStoreEntries();
+        int purchases = 0;
+        GameInstance.Instance.HandleItemPurchaseSuccessful += (category, id) => purchases++;
+        OpenStoreFromPoster(poster);
+
+        Press(IAPButton);
+        Frames(2);
+        Assert.True(Popup.gameObject.activeSelf);
+        Assert.Contains(LocalizationManager.Instance.Get("PurchaseFailureTitle"), PopupLabel.text);
+        Assert.Contains(LocalizationManager.Instance.Get("PurchaseFailureMessage"), PopupLabel.text);
+        Assert.Equal((int)ItemIndicator.LOCKED, Availability("TruckEngine", "TruckEngine"));
+        Assert.Equal(0, purchases);
+        Assert.False(SuccessFX.activeSelf);
+        Assert.True(poster.gameObject.activeSelf);
+        Assert.False(city.activeSelf);
+        Assert.True(cityLock.gameObject.activeSelf);
+        // The button can be pressed again.
+        Assert.True(IAPButton.GetComponent<Collider>().enabled);
+
+        Go(FullGameBack);
+        Assert.True(FullGameTab.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void StoreApprovingUnlocksTheFullGame()
+    {
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
+        BuildTablet();
+        var (poster, _, _) = BuildStoreEntries();
+        List<string> purchases = new List<string>();
+        GameInstance.Instance.HandleItemPurchaseSuccessful += (category, id) => purchases.Add(category + "/" + id);
+        OpenStoreFromPoster(poster);
+
+        Store.ApproveNextPurchaseForTest();
+        Press(IAPButton);
+        Frames(2);
+        Assert.Equal((int)ItemIndicator.OWNED, Availability("TruckEngine", "TruckEngine"));
+        Assert.Equal(new[] { "TruckEngine/TruckEngine" }, purchases);
+        Assert.True(Popup.gameObject.activeSelf);
+        Assert.Contains(LocalizationManager.Instance.Get("PurchaseSuccessTitle"), PopupLabel.text);
+        Assert.Contains(LocalizationManager.Instance.Get("TruckEngine"), PopupLabel.text);
+        Assert.True(SuccessFX.activeSelf);
+        Assert.False(poster);
+
+        // Five rounds played earned an achievement, shown next; then home, where the offer is gone.
+        Seconds(1.2f);
+        Assert.Equal(UITabletManager.State.UnlockedAchievements, M.CurrentState);
+        Assert.Equal("1", NumNew.text);
+        Press(Trophy);
+        Press(CloseDesc);
+        Go(Continue);
+        Assert.Equal(UITabletManager.State.Home, M.CurrentState);
+        Assert.False(FullGameTab.gameObject.activeSelf);
     }
 }
