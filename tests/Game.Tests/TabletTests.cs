@@ -90,7 +90,11 @@ public class TabletTests : GameTest
         p.AddComponent<BoxCollider>().size = Vector3.one * 0.05f;
         UITabletItemListingButton b = p.AddComponent<UITabletItemListingButton>();
         Set(b, "_IconLabel", T("Label", p.transform));
-        Set(b, "_NewLabel", Go("New", p.transform, false));
+        GameObject banner = Go("New", p.transform, false);
+        banner.AddComponent<Image>();
+        banner.AddComponent<UIAnimateBorder>();
+        T("NewText", banner.transform).gameObject.AddComponent<UITabletFlashingColors>();
+        Set(b, "_NewLabel", banner);
         Set(b, "_IconImage", p.GetComponent<Image>());
         Set(b, "_Frames", new[] { new Sprite(), new Sprite() });
         Set(b, "_IsRecipe", recipe);
@@ -383,6 +387,19 @@ public class TabletTests : GameTest
         Assert.Equal(UITabletManager.State.ShopFood, M.CurrentState);
         Assert.Equal(10, Icons.Count);
         Assert.Equal(1, M._NumPages);
+        // A new item's banner blinks and its text flashes through its colours.
+        GameObject banner = Get<GameObject>(Icon("Pollo"), "_NewLabel");
+        Assert.True(banner.activeSelf);
+        Assert.False(Get<GameObject>(Icon("Asada"), "_NewLabel").activeSelf);
+        List<bool> shown = new List<bool>();
+        HashSet<Color> colours = new HashSet<Color>();
+        for (int i = 0; i < 46; i++, Frames(1))
+        {
+            shown.Add(banner.GetComponent<Image>().enabled);
+            colours.Add(banner.GetComponentInChildren<Text>().color);
+        }
+        Assert.Equal(2, shown.Zip(shown.Skip(1), (a, b) => a != b).Count(changed => changed));
+        Assert.Equal(3, colours.Count);
         Assert.Equal("1/2", PageNum.text);
         Assert.False(Left.GetComponent<Collider>().enabled);
 
@@ -780,5 +797,100 @@ public class TabletTests : GameTest
         Go(Continue);
         Assert.Equal(UITabletManager.State.Home, M.CurrentState);
         Assert.False(FullGameTab.gameObject.activeSelf);
+    }
+
+    // ---- the rules the jobs rest on ----
+
+    [Fact]
+    public void ItemPageOffersOnlyWhatCanBeBoughtAndPreviewsMusic()
+    {
+        PersistentData.Instance.Cash = 100;
+        AudioClip track = AudioClip.Create("Music01", 44100 * 5, 1, 44100, false);
+        EngineHost.AddAsset("Music/Music01", track);
+        BuildTablet();
+        Go(ShopTab);
+        // Until the soda-machine tutorial is done only the first item can be opened.
+        Assert.True(Icon("Knife").GetComponent<Collider>().enabled);
+        Assert.False(Icon("Plate").GetComponent<Collider>().enabled);
+
+        // An owned tier whose next tier is still locked leaves nothing to buy.
+        Go(Icon("Knife"));
+        Assert.Equal(LocalizationManager.Instance.Get("Knife00"), Header.text);
+        Assert.False(PriceGroup.activeSelf);
+
+        Tutorials("GoBuySodaMachine");
+        Go(ListingBack);
+        Go(MusicTab);
+        Assert.All(Icons, i => Assert.True(i.GetComponent<Collider>().enabled));
+        Go(Icon("Music00"));
+        Assert.False(PriceGroup.activeSelf);
+        Go(ListingBack);
+
+        // A track not owned, opened after an owned one: for sale, and its preview plays.
+        Go(Icon("Music01"));
+        Assert.True(PriceGroup.activeSelf);
+        Assert.True(Buy.GetComponent<Collider>().enabled);
+        Assert.Equal("20", Price.text);
+        Assert.Same(track, Preview.clip);
+        Assert.True(Preview.isPlaying);
+        Go(ListingBack);
+        Assert.False(Preview.isPlaying);
+        Assert.Null(Preview.clip);
+        Assert.Equal(100, PersistentData.Instance.Cash);
+    }
+
+    [Fact]
+    public void PurchasesNeedTheCashAndBringTheirExtras()
+    {
+        Tutorials("GoBuySodaMachine");
+        PersistentData.Instance.Cash = 50;
+        PersistentData.Instance.SetItemAvailability("Plate", "Plate01", (int)ItemIndicator.NEW);
+        Assert.False(PurchaseManager.Instance.TryPurchaseItem("Wristwatch", null));
+        Assert.False(PurchaseManager.Instance.TryPurchaseItem("Plate01", "Plate"));
+        Assert.False(PurchaseManager.Instance.TryPurchaseItem("Nothing", null));
+        Assert.Equal(50, PersistentData.Instance.Cash);
+        Assert.Equal((int)ItemIndicator.NEW, Availability("Wristwatch", "Wristwatch"));
+        Assert.Equal((int)ItemIndicator.NEW, Availability("Plate", "Plate01"));
+
+        // A soda machine brings its flavour with it.
+        BuildTablet();
+        Go(ShopTab);
+        Go(Icon("SodaMachine"));
+        Press(Buy);
+        Assert.Equal(10, PersistentData.Instance.Cash);
+        Assert.Equal((int)ItemIndicator.OWNED, Availability("SodaMachine", "SodaMachine00"));
+        Assert.Equal((int)ItemIndicator.OWNED, Availability("Cola", "Cola00"));
+        Assert.True(PersistentData.Instance.TryGetAchievementValue("Money", "TotalSpent", out int spent));
+        Assert.Equal(40, spent);
+    }
+
+    [Fact]
+    public void TabletPiecesOpenWithRoundsPlayedAndKeepTheRank()
+    {
+        PersistentData.Instance.Rank = 3;
+        GameObject scene = Go("Scene", null, false);
+        UITabletModeButton tab = Btn<UITabletModeButton>("Tab", scene.transform, "_ButtonFunction", UITabletManager.State.Blog, "_NumberOfRoundsForActivation", 5);
+        UIUnlockGamePoster poster = C<UIUnlockGamePoster>("Poster", scene.transform, "_IAPProductIDToCheck", "full_game_unlock");
+        Text[] rows = Enumerable.Range(0, 10).Select(i => T("Row" + i, scene.transform)).ToArray();
+        C<UITabletBlogRanking>("Ranking", scene.transform, "_TextObjs", rows);
+        scene.SetActive(true);
+        Frames(1);
+        Assert.False(tab.GetComponent<Collider>().enabled);
+        Assert.False(poster.gameObject.activeSelf);
+        Assert.Equal("3. Taco Sloth", rows[2].text);
+
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 4);
+        GameInstance.Instance.HandleGameSessionEnded(null);
+        Assert.False(tab.GetComponent<Collider>().enabled);
+        Assert.False(poster.gameObject.activeSelf);
+
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 1);
+        GameInstance.Instance.HandleGameSessionEnded(null);
+        Assert.True(tab.GetComponent<Collider>().enabled);
+        Assert.True(poster.gameObject.activeSelf);
+        // The blog reshuffles the other trucks after a round; the leader and the player keep their rows.
+        Assert.Equal("1. " + LocalizationManager.Instance.Get("TacoTruck01"), rows[0].text);
+        Assert.Equal("3. Taco Sloth", rows[2].text);
+        Assert.Equal(9, rows.Select(r => r.text).Distinct().Count(t => t != "3. Taco Sloth"));
     }
 }
