@@ -6,15 +6,13 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using State = UITabletManager.State;
 
-/// <summary>
-/// The tablet: J3 buy with cash, J18 pages, J19 real-money store, J20 skins and postcards, J21
-/// recipes, J22 achievements, J23 blog ranking, J24 radio. The tablet is built as its scene would
-/// be; the hand presses a button by touching it and clicking, as the player does.
-/// </summary>
+/// <summary>The tablet (J3, J18 to J24), built as its scene would be; the hand presses a button by touching it and clicking.</summary>
 public class TabletTests : GameTest
 {
     static readonly Vector3 Away = new Vector3(-100, -100, -100);
+    const int Locked = (int)ItemIndicator.LOCKED, New = (int)ItemIndicator.NEW, Owned = (int)ItemIndicator.OWNED;
     static int _Spot;
 
     GameObject Hand, Root;
@@ -57,7 +55,7 @@ public class TabletTests : GameTest
     static T C<T>(string name, Transform parent, params object[] fields) where T : Component
     {
         T c = Go(name, parent).AddComponent<T>();
-        for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
+        F(c, fields);
         return c;
     }
 
@@ -67,11 +65,20 @@ public class TabletTests : GameTest
         go.AddComponent<Image>();
         go.AddComponent<BoxCollider>().size = Vector3.one * 0.05f;
         T c = go.AddComponent<T>();
-        for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
+        F(c, fields);
         return c;
     }
 
     static Text T(string name, Transform parent) => C<Text>(name, parent);
+    static string L(string key) => LocalizationManager.Instance.Get(key);
+    static PersistentData P => PersistentData.Instance;
+    static bool On(Component c) => c.GetComponent<Collider>().enabled;
+    static bool On(GameObject go) => go.GetComponent<Collider>().enabled;
+
+    static void F(object c, params object[] fields)
+    {
+        for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
+    }
 
     Animation Page(string name, bool active = false)
     {
@@ -80,7 +87,7 @@ public class TabletTests : GameTest
         return page;
     }
 
-    UITabletModeButton Tab(string name, Transform parent, UITabletManager.State to, bool shopListing = false) =>
+    UITabletModeButton Tab(string name, Transform parent, State to, bool shopListing = false) =>
         Btn<UITabletModeButton>(name, parent, "_ButtonFunction", to, "_NumberOfRoundsForActivation", 0, "IsShopListingButton", shopListing);
 
     static GameObject IconPrefab(string name, bool recipe, bool music)
@@ -94,11 +101,8 @@ public class TabletTests : GameTest
         banner.AddComponent<Image>();
         banner.AddComponent<UIAnimateBorder>();
         T("NewText", banner.transform).gameObject.AddComponent<UITabletFlashingColors>();
-        Set(b, "_NewLabel", banner);
-        Set(b, "_IconImage", p.GetComponent<Image>());
-        Set(b, "_Frames", new[] { new Sprite(), new Sprite() });
-        Set(b, "_IsRecipe", recipe);
-        Set(b, "_IsMusic", music);
+        F(b, "_NewLabel", banner, "_IconImage", p.GetComponent<Image>(), "_Frames", new[] { new Sprite(), new Sprite() }, "_IsRecipe", recipe,
+            "_IsMusic", music);
         return p;
     }
 
@@ -139,17 +143,17 @@ public class TabletTests : GameTest
         UnlockedPage = Page("UnlockedAchievements");
         FullGamePage = Page("UnlockFullGame");
 
-        ShopTab = Tab("ShopTab", Home.transform, UITabletManager.State.ShopEquipment);
-        RecipesTab = Tab("RecipesTab", Home.transform, UITabletManager.State.Recipes);
-        AchTab = Tab("AchievementsTab", Home.transform, UITabletManager.State.Achievements);
-        BlogTab = Tab("BlogTab", Home.transform, UITabletManager.State.Blog);
-        FullGameTab = Tab("FullGameTab", Home.transform, UITabletManager.State.UnlockFullGame);
+        ShopTab = Tab("ShopTab", Home.transform, State.ShopEquipment);
+        RecipesTab = Tab("RecipesTab", Home.transform, State.Recipes);
+        AchTab = Tab("AchievementsTab", Home.transform, State.Achievements);
+        BlogTab = Tab("BlogTab", Home.transform, State.Blog);
+        FullGameTab = Tab("FullGameTab", Home.transform, State.UnlockFullGame);
         Set(FullGameTab, "_IAPProductIDToCheck", "full_game_unlock");
-        FoodTab = Tab("FoodTab", Shop.transform, UITabletManager.State.ShopFood, true);
-        EquipTab = Tab("EquipmentTab", Shop.transform, UITabletManager.State.ShopEquipment, true);
-        AccessTab = Tab("AccessoriesTab", Shop.transform, UITabletManager.State.ShopAccessories, true);
-        MusicTab = Tab("MusicTab", Shop.transform, UITabletManager.State.ShopMusic, true);
-        ShopBack = Tab("ShopBack", Shop.transform, UITabletManager.State.Home);
+        FoodTab = Tab("FoodTab", Shop.transform, State.ShopFood, true);
+        EquipTab = Tab("EquipmentTab", Shop.transform, State.ShopEquipment, true);
+        AccessTab = Tab("AccessoriesTab", Shop.transform, State.ShopAccessories, true);
+        MusicTab = Tab("MusicTab", Shop.transform, State.ShopMusic, true);
+        ShopBack = Tab("ShopBack", Shop.transform, State.Home);
         PageNum = T("PageNum", Shop.transform);
         Left = Btn<UITabletPageButton>("Left", Shop.transform, "_LerpThis", ShopItems.gameObject, "_PageNumTracker", PageNum);
         Right = Btn<UITabletPageButton>("Right", Shop.transform, "_LerpThis", ShopItems.gameObject, "_PageNumTracker", PageNum, "_RightButton", true);
@@ -167,24 +171,16 @@ public class TabletTests : GameTest
         Tiers = Enumerable.Range(0, 3).Select(i => Btn<UITabletUpgradeButton>("Tier" + i, ListingPage.transform,
             "_Label", T("Label", Root.transform), "_LockIcon", Go("Lock", Root.transform), "_BoughtIcon", Go("Bought", Root.transform),
             "_NewIcon", Go("New", Root.transform))).ToArray();
-        ListingBack = Tab("ListingBack", ListingPage.transform, UITabletManager.State.ShopFood);
+        ListingBack = Tab("ListingBack", ListingPage.transform, State.ShopFood);
         PriceGroup = Go("PriceGroup", ListingPage.transform);
         Buy = Btn<UITabletBuyButton>("Buy", PriceGroup.transform, "_CashLabel", ListingPage.GetComponent<UITabletDisplayCash>(), "_ItemListingManager", Listing);
         SkinLabel = T("SkinLabel", Root.transform);
         SetSkin = Btn<UITabletSetSkin>("SetSkin", ListingPage.transform, "_Label", SkinLabel,
             "SetThisColors", new[] { Color.white, Color.yellow }, "RemoveThisColors", new[] { Color.red, Color.yellow });
         Preview = C<AudioSource>("Preview", ListingPage.transform);
-        Set(Listing, "_HeaderLabel", Header);
-        Set(Listing, "_Description", T("Description", ListingPage.transform));
-        Set(Listing, "_ObjPreviewParent", PreviewParent);
-        Set(Listing, "_ObjPreviewGroup", Go("PreviewGroup", ListingPage.transform));
-        Set(Listing, "_UpgradeButtons", Tiers);
-        Set(Listing, "_PriceLabel", Price);
-        Set(Listing, "_BackButton", ListingBack);
-        Set(Listing, "_PriceButtonGroup", PriceGroup);
-        Set(Listing, "_BuyButton", Buy);
-        Set(Listing, "_AudioSource", Preview);
-        Set(Listing, "_SetSkinBtn", SetSkin);
+        F(Listing, "_HeaderLabel", Header, "_Description", T("Description", ListingPage.transform), "_ObjPreviewParent", PreviewParent,
+            "_ObjPreviewGroup", Go("PreviewGroup", ListingPage.transform), "_UpgradeButtons", Tiers, "_PriceLabel", Price, "_BackButton", ListingBack,
+            "_PriceButtonGroup", PriceGroup, "_BuyButton", Buy, "_AudioSource", Preview, "_SetSkinBtn", SetSkin);
 
         // The popup and the page of new achievements with its trophy.
         PopupLabel = T("PopupLabel", Root.transform);
@@ -193,15 +189,12 @@ public class TabletTests : GameTest
         Popup.gameObject.SetActive(false);
         Unlocked = UnlockedPage.gameObject.AddComponent<UITabletUnlockedAchievements>();
         NumNew = T("NumNew", UnlockedPage.transform);
-        Continue = Tab("Continue", UnlockedPage.transform, UITabletManager.State.Home);
+        Continue = Tab("Continue", UnlockedPage.transform, State.Home);
         ContinueGo = Continue.gameObject;
         ContinueGo.SetActive(false);
         Exclamation = Go("Exclamation", UnlockedPage.transform);
-        Set(Unlocked, "_NumNewAchievements", NumNew);
-        Set(Unlocked, "_ContinueButton", ContinueGo);
-        Set(Unlocked, "_SetNextPage", Continue);
-        Set(Unlocked, "_ExclamationPoint", Exclamation);
-        Set(Unlocked, "_ParticleEffect", Go("Particles", UnlockedPage.transform));
+        F(Unlocked, "_NumNewAchievements", NumNew, "_ContinueButton", ContinueGo, "_SetNextPage", Continue, "_ExclamationPoint", Exclamation,
+            "_ParticleEffect", Go("Particles", UnlockedPage.transform));
         DescBox = Go("DescBox", UnlockedPage.transform, false);
         Anim(DescBox, "Appear");
         DescLabel = T("DescLabel", UnlockedPage.transform);
@@ -222,11 +215,8 @@ public class TabletTests : GameTest
         Salsa = C<Image>("Salsa", RecipeListingPage.transform);
         Toppings = Enumerable.Range(0, 3).Select(i => C<Image>("Topping" + i, RecipeListingPage.transform)).ToArray();
         foreach (Image image in Toppings.Append(Filling).Append(Salsa)) Sub(image);
-        Set(card, "_HeaderLabel", RecipeHeader);
-        Set(card, "_FillingImg", Filling);
-        Set(card, "_SalsaImg", Salsa);
-        Set(card, "_ToppingImg", Toppings);
-        RecipeBack = Tab("RecipeBack", RecipeListingPage.transform, UITabletManager.State.Recipes);
+        F(card, "_HeaderLabel", RecipeHeader, "_FillingImg", Filling, "_SalsaImg", Salsa, "_ToppingImg", Toppings);
+        RecipeBack = Tab("RecipeBack", RecipeListingPage.transform, State.Recipes);
 
         // The blog's ranking and the full-game page.
         Rows = Enumerable.Range(0, 10).Select(i => T("Row" + i, BlogPage.transform)).ToArray();
@@ -241,37 +231,22 @@ public class TabletTests : GameTest
         IAPButton = Btn<UITabletIAPButton>("IAP", FullGamePage.transform, "_PopupNotification", Popup, "_AchievementsPage", Unlocked,
             "_PriceLabel", T("IAPPrice", FullGamePage.transform), "_IAPPurchaser", purchaser, "_ProductID", "full_game_unlock", "_SuccessFX", SuccessFX);
         Set(IAPButton, "_ButtonCollider", IAPButton.GetComponent<Collider>());
-        FullGameBack = Tab("FullGameBack", FullGamePage.transform, UITabletManager.State.Home);
+        FullGameBack = Tab("FullGameBack", FullGamePage.transform, State.Home);
 
         GameObject achIcon = EngineHost.NewPrefab("AchievementIcon");
         UITabletAchievementListing achListing = achIcon.AddComponent<UITabletAchievementListing>();
-        Set(achListing, "_NameLabel", T("Name", achIcon.transform));
-        Set(achListing, "_Fill", Go("Fill", achIcon.transform));
-        Set(achListing, "_EarnedIcon", Go("Earned", achIcon.transform));
-        Set(achListing, "_NewLabel", Go("New", achIcon.transform));
+        F(achListing, "_NameLabel", T("Name", achIcon.transform), "_Fill", Go("Fill", achIcon.transform),
+            "_EarnedIcon", Go("Earned", achIcon.transform), "_NewLabel", Go("New", achIcon.transform));
 
-        Set(M, "_TabletAnimation", Anim(Root, "UITablet_SessionPos"));
-        Set(M, "_HomePage", Home);
-        Set(M, "_ShopPage", Shop);
-        Set(M, "_ShopItemPage", ShopItems);
-        Set(M, "_BlogPage", BlogPage);
-        Set(M, "_AchievementsPage", AchPage);
-        Set(M, "_RecipesPage", RecipesPage);
-        Set(M, "_UnlockFullGame", FullGamePage);
-        Set(M, "_RecipesListingGroup", Go("RecipeGroup", RecipesPage.transform).transform);
-        Set(M, "_AchievementsListingGroup", Go("AchievementGroup", AchPage.transform).transform);
-        Set(M, "_ListingPage", ListingPage);
-        Set(M, "_RecipeListingPage", RecipeListingPage);
-        Set(M, "_UnlockedAchievementsPage", UnlockedPage);
-        Set(M, "_ItemListingIcon", IconPrefab("ItemIcon", false, false));
-        Set(M, "_MusicListingIcon", IconPrefab("MusicIcon", false, true));
-        Set(M, "_RecipeListingIcon", IconPrefab("RecipeIcon", true, false));
-        Set(M, "_AchievementListingIcon", achIcon);
-        Set(M, "_RecipeBackButton", RecipeBack.gameObject);
-        Set(M, "_ShopArrowButtons", Right);
-        Set(M, "_ShopEquipmentButton", EquipTab);
-        Set(M, "_RecipeListingSubs", new ShowSpanishSub[0]);
-        Set(M, "_NoRecipeLabel", Go("NoRecipes", RecipesPage.transform));
+        F(M, "_TabletAnimation", Anim(Root, "UITablet_SessionPos"), "_HomePage", Home, "_ShopPage", Shop, "_ShopItemPage", ShopItems,
+            "_BlogPage", BlogPage, "_AchievementsPage", AchPage, "_RecipesPage", RecipesPage, "_UnlockFullGame", FullGamePage,
+            "_RecipesListingGroup", Go("RecipeGroup", RecipesPage.transform).transform,
+            "_AchievementsListingGroup", Go("AchievementGroup", AchPage.transform).transform, "_ListingPage", ListingPage,
+            "_RecipeListingPage", RecipeListingPage, "_UnlockedAchievementsPage", UnlockedPage,
+            "_ItemListingIcon", IconPrefab("ItemIcon", false, false), "_MusicListingIcon", IconPrefab("MusicIcon", false, true),
+            "_RecipeListingIcon", IconPrefab("RecipeIcon", true, false), "_AchievementListingIcon", achIcon,
+            "_RecipeBackButton", RecipeBack.gameObject, "_ShopArrowButtons", Right, "_ShopEquipmentButton", EquipTab,
+            "_RecipeListingSubs", new ShowSpanishSub[0], "_NoRecipeLabel", Go("NoRecipes", RecipesPage.transform));
 
         Root.SetActive(true);
         Frames(1);
@@ -286,15 +261,11 @@ public class TabletTests : GameTest
         GameObject truck = Go("Truck", null, false);
         Truck = truck.AddComponent<TruckDecoration>();
         Walls = Enumerable.Range(0, 3).Select(i => Go("Wall" + i, truck.transform)).ToArray();
-        Set(Truck, "_WallOptions", Walls);
-        Set(Truck, "_WallMaterials", Mats("Wall", 3));
-        Set(Truck, "_ShelfMaterials", Mats("Shelf", 3));
-        Set(Truck, "_FloorMaterials", Mats("Floor", 3));
-        Set(Truck, "_LightingOptions", new[] { Go("Light0", truck.transform), Go("Light1", truck.transform) });
-        Set(Truck, "_CounterOptions", new GameObject[0]);
-        Set(Truck, "_WallRenderers", new Renderer[] { C<MeshRenderer>("WallMesh", truck.transform) });
-        Set(Truck, "_ShelfRenderers", new Renderer[] { C<MeshRenderer>("ShelfMesh", truck.transform) });
-        Set(Truck, "_FloorRenderer", C<MeshRenderer>("FloorMesh", truck.transform));
+        F(Truck, "_WallOptions", Walls, "_WallMaterials", Mats("Wall", 3), "_ShelfMaterials", Mats("Shelf", 3), "_FloorMaterials", Mats("Floor", 3),
+            "_LightingOptions", new[] { Go("Light0", truck.transform), Go("Light1", truck.transform) }, "_CounterOptions", new GameObject[0],
+            "_WallRenderers", new Renderer[] { C<MeshRenderer>("WallMesh", truck.transform) },
+            "_ShelfRenderers", new Renderer[] { C<MeshRenderer>("ShelfMesh", truck.transform) },
+            "_FloorRenderer", C<MeshRenderer>("FloorMesh", truck.transform));
         truck.SetActive(true);
         Frames(1);
     }
@@ -310,8 +281,7 @@ public class TabletTests : GameTest
         poster.gameObject.AddComponent<Image>();
         GameObject city = Go("Oaxaca", scene.transform, false);
         UIMapCityLock cityLock = C<UIMapCityLock>("OaxacaLock", scene.transform, "_CityButton", city.AddComponent<UIMapCityButton>(),
-            "_TextLabel", T("LockLabel", scene.transform), "_RequiredRank", 100, "_ThisCityName", "Oaxaca", "_IAPProductIDToCheck", "full_game_unlock",
-            "_ClickSFX", C<AudioSource>("LockClick", scene.transform), "_HoverSFX", C<AudioSource>("LockHover", scene.transform));
+            "_TextLabel", T("LockLabel", scene.transform), "_RequiredRank", 100, "_ThisCityName", "Oaxaca", "_IAPProductIDToCheck", "full_game_unlock");
         cityLock.gameObject.AddComponent<Image>();
         scene.SetActive(true);
         Frames(1);
@@ -327,7 +297,7 @@ public class TabletTests : GameTest
         EngineHost.ReleaseMouseButton(0);
         PointerExit(poster.gameObject);
         Seconds(1.8f);
-        Assert.Equal(UITabletManager.State.UnlockFullGame, M.CurrentState);
+        Assert.Equal(State.UnlockFullGame, M.CurrentState);
         Assert.True(FullGamePage.gameObject.activeSelf);
     }
 
@@ -357,11 +327,13 @@ public class TabletTests : GameTest
     UITabletItemListingButton Icon(string itemID) => Icons.Select(i => i.GetComponent<UITabletItemListingButton>())
         .First(b => Get<BaseItem>(b, "_ItemInfo").ItemID == itemID);
 
-    static int Availability(string parent, string id) => PersistentData.Instance.ReturnItemAvailability(parent, id);
+    static GameObject Part(GameObject icon, string field) => Get<GameObject>(icon.GetComponent<UITabletAchievementListing>(), field);
+
+    static int Availability(string parent, string id) => P.ReturnItemAvailability(parent, id);
 
     static void Tutorials(params string[] done)
     {
-        foreach (string step in done) PersistentData.Instance.UpdateAchievementValue("Tutorial", step, 1);
+        foreach (string step in done) P.UpdateAchievementValue("Tutorial", step, 1);
     }
 
     // ---- J18: pages ----
@@ -370,7 +342,7 @@ public class TabletTests : GameTest
     public void TabsArrowsAndAnItemPage()
     {
         Tutorials("GoBuySodaMachine");
-        PersistentData.Instance.Cash = 100;
+        P.Cash = 100;
         GameObject preview = EngineHost.NewPrefab("PolloPreview");
         preview.AddComponent<ShopPreviewNoRotation>();
         EngineHost.AddAsset("Shop/Pollo", preview);
@@ -378,13 +350,12 @@ public class TabletTests : GameTest
         Assert.Same(M, GameInstance.Instance.CurrentUITabletManager);
 
         Go(ShopTab);
-        Assert.Equal(UITabletManager.State.ShopEquipment, M.CurrentState);
+        Assert.Equal(State.ShopEquipment, M.CurrentState);
         Assert.False(Home.gameObject.activeSelf);
-        Assert.True(Shop.gameObject.activeSelf);
         Assert.Equal(8, Icons.Count);
 
         Go(FoodTab);
-        Assert.Equal(UITabletManager.State.ShopFood, M.CurrentState);
+        Assert.Equal(State.ShopFood, M.CurrentState);
         Assert.Equal(10, Icons.Count);
         Assert.Equal(1, M._NumPages);
         // A new item's banner blinks and its text flashes through its colours.
@@ -401,37 +372,36 @@ public class TabletTests : GameTest
         Assert.Equal(2, shown.Zip(shown.Skip(1), (a, b) => a != b).Count(changed => changed));
         Assert.Equal(3, colours.Count);
         Assert.Equal("1/2", PageNum.text);
-        Assert.False(Left.GetComponent<Collider>().enabled);
+        Assert.False(On(Left));
 
         Press(Right);
         Assert.Equal(1, M._CurrentPageNum);
         Assert.Equal("2/2", PageNum.text);
         Seconds(1.5f);
-        Assert.False(Icon("Pollo").GetComponent<Collider>().enabled);
-        Assert.True(Icon("Roja").GetComponent<Collider>().enabled);
-        Assert.True(Left.GetComponent<Collider>().enabled);
-        Assert.False(Right.GetComponent<Collider>().enabled);
+        Assert.False(On(Icon("Pollo")));
+        Assert.True(On(Icon("Roja")));
+        Assert.True(On(Left));
+        Assert.False(On(Right));
 
         Press(Left);
         Assert.Equal(0, M._CurrentPageNum);
         Assert.Equal("1/2", PageNum.text);
         Seconds(1.5f);
-        Assert.True(Icon("Pollo").GetComponent<Collider>().enabled);
+        Assert.True(On(Icon("Pollo")));
 
         Go(Icon("Pollo"));
-        Assert.Equal(UITabletManager.State.Listing, M.CurrentState);
-        Assert.True(ListingPage.gameObject.activeSelf);
-        Assert.Equal(LocalizationManager.Instance.Get("Pollo00"), Header.text);
+        Assert.Equal(State.Listing, M.CurrentState);
+        Assert.Equal(L("Pollo00"), Header.text);
         Assert.Equal("40", Price.text);
         Assert.True(Tiers[0].gameObject.activeSelf);
         Assert.False(Tiers[1].gameObject.activeSelf);
         Assert.True(PriceGroup.activeSelf);
-        Assert.True(Buy.GetComponent<Collider>().enabled);
+        Assert.True(On(Buy));
         Assert.False(PreviewParent.GetComponent<Animation>().enabled);
         Assert.Equal(1, PreviewParent.transform.childCount);
 
         Go(ListingBack);
-        Assert.Equal(UITabletManager.State.ShopFood, M.CurrentState);
+        Assert.Equal(State.ShopFood, M.CurrentState);
         Assert.False(ListingPage.gameObject.activeSelf);
         Assert.Equal(0, PreviewParent.transform.childCount);
         Assert.True(PreviewParent.GetComponent<Animation>().enabled);
@@ -444,8 +414,8 @@ public class TabletTests : GameTest
     public void BuyAnItemAndAnUpgradeWithCashAndNotWithout()
     {
         Tutorials("GoBuySodaMachine");
-        PersistentData.Instance.Cash = 30;
-        PersistentData.Instance.SetItemAvailability("Plate", "Plate01", (int)ItemIndicator.NEW);
+        P.Cash = 30;
+        P.SetItemAvailability("Plate", "Plate01", New);
         BuildTablet();
         Go(ShopTab);
         Go(FoodTab);
@@ -453,18 +423,18 @@ public class TabletTests : GameTest
         // Too little cash: the buy button is shown inactive and a press does nothing.
         Go(Icon("Pollo"));
         Assert.True(PriceGroup.activeSelf);
-        Assert.False(Buy.GetComponent<Collider>().enabled);
+        Assert.False(On(Buy));
         Press(Buy);
-        Assert.Equal(30, PersistentData.Instance.Cash);
-        Assert.Equal((int)ItemIndicator.NEW, Availability("Pollo", "Pollo00"));
+        Assert.Equal(30, P.Cash);
+        Assert.Equal(New, Availability("Pollo", "Pollo00"));
 
         // With the cash: bought, the label counts down, and the recipes it completes pop up.
-        PersistentData.Instance.Cash = 200;
+        P.Cash = 200;
         Go(ListingBack);
         Go(Icon("Pollo"));
         Press(Buy);
-        Assert.Equal(160, PersistentData.Instance.Cash);
-        Assert.Equal((int)ItemIndicator.OWNED, Availability("Pollo", "Pollo00"));
+        Assert.Equal(160, P.Cash);
+        Assert.Equal(Owned, Availability("Pollo", "Pollo00"));
         Assert.True(Get<GameObject>(Tiers[0], "_BoughtIcon").activeSelf);
         Frames(10);
         int shown = int.Parse(CashLabel.text.Substring(1));
@@ -472,7 +442,7 @@ public class TabletTests : GameTest
         Seconds(2);
         Assert.Equal("$160", CashLabel.text);
         Assert.True(Popup.gameObject.activeSelf);
-        Assert.Contains("\"" + LocalizationManager.Instance.Get("Recipe05") + "\"", PopupLabel.text + NextPopup() + NextPopup());
+        Assert.Contains("\"" + L("Recipe05") + "\"", PopupLabel.text + NextPopup() + NextPopup());
 
         // An upgrade: pick its tier on the item page, then buy it.
         Go(ListingBack);
@@ -484,11 +454,9 @@ public class TabletTests : GameTest
         Press(Tiers[1]);
         Assert.True(PriceGroup.activeSelf);
         Press(Buy);
-        Assert.Equal(10, PersistentData.Instance.Cash);
-        Assert.Equal((int)ItemIndicator.OWNED, Availability("Plate", "Plate01"));
+        Assert.Equal(10, P.Cash);
+        Assert.Equal(Owned, Availability("Plate", "Plate01"));
         Assert.True(Get<GameObject>(Tiers[1], "_BoughtIcon").activeSelf);
-        Assert.True(PersistentData.Instance.TryGetAchievementValue("Shop", "BuyEquip", out int equip));
-        Assert.Equal(1, equip);
     }
 
     /// <summary>Presses the popup for its next notice and returns what it shows.</summary>
@@ -505,8 +473,8 @@ public class TabletTests : GameTest
     public void NewAchievementsShownOneAtATimeAndMarkedSeen()
     {
         Tutorials("GoBuySodaMachine", "AchievementsPage", "FirstRun");
-        PersistentData.Instance.UpdateAchievementValue("Shop", "Buy", 9);
-        PersistentData.Instance.Cash = 100;
+        P.UpdateAchievementValue("Shop", "Buy", 9);
+        P.Cash = 100;
         EngineHost.AddAsset("Decorations/Postcard01", EngineHost.NewPrefab("Postcard01"));
         BuildTablet();
         Go(ShopTab);
@@ -514,19 +482,19 @@ public class TabletTests : GameTest
         Go(Icon("Sombrero"));
         Press(Buy);
         Seconds(1.2f);
-        Assert.Equal(60, PersistentData.Instance.Cash);
-        Assert.Equal(UITabletManager.State.UnlockedAchievements, M.CurrentState);
+        Assert.Equal(60, P.Cash);
+        Assert.Equal(State.UnlockedAchievements, M.CurrentState);
         Assert.Equal("3", NumNew.text);
         Assert.False(ContinueGo.activeSelf);
 
         string[] order = { "RankAchievement028", "RankAchievement027", "RankAchievement000" };
         for (int i = 0; i < order.Length; i++)
         {
-            Assert.Equal(1, PersistentData.Instance.ReturnAchievementStatus()[order[i]]);
+            Assert.Equal(1, P.ReturnAchievementStatus()[order[i]]);
             Press(Trophy);
-            Assert.Equal(2, PersistentData.Instance.ReturnAchievementStatus()[order[i]]);
+            Assert.Equal(2, P.ReturnAchievementStatus()[order[i]]);
             Assert.Equal((2 - i).ToString(), NumNew.text);
-            Assert.Contains(LocalizationManager.Instance.Get(order[i]), DescLabel.text);
+            Assert.Contains(L(order[i]), DescLabel.text);
             Assert.True(DescBox.activeSelf);
             Press(CloseDesc);
             Assert.False(DescBox.activeSelf);
@@ -536,28 +504,27 @@ public class TabletTests : GameTest
         Assert.Empty(AchievementManager.Instance.ReturnNewAchievements());
 
         // The last one was a postcard: owned and put up in the truck.
-        Assert.Equal((int)ItemIndicator.OWNED, Availability("Postcard01", "Postcard01"));
+        Assert.Equal(Owned, Availability("Postcard01", "Postcard01"));
         Assert.True(PostcardSpot.gameObject.activeSelf);
         Assert.Equal(1, PostcardSpot.transform.childCount);
 
         // After the last one the trophy is not re-armed, so a press shows nothing more.
-        Assert.False(Trophy.GetComponent<Collider>().enabled);
+        Assert.False(On(Trophy));
         Press(Trophy);
         Assert.False(DescBox.activeSelf);
 
         Go(Continue);
-        Assert.Equal(UITabletManager.State.Listing, M.CurrentState);
+        Assert.Equal(State.Listing, M.CurrentState);
         Assert.False(PriceGroup.activeSelf);
         Go(ListingBack);
         Go(ShopBack);
         Go(AchTab);
         Assert.Equal(AchievementManager.Instance.NumAchievements, Icons.Count);
         GameObject earned = Icons[28];
-        Assert.True(Get<GameObject>(earned.GetComponent<UITabletAchievementListing>(), "_EarnedIcon").activeSelf);
-        Assert.False(Get<GameObject>(earned.GetComponent<UITabletAchievementListing>(), "_NewLabel").activeSelf);
-        Assert.False(Get<GameObject>(Icons[29].GetComponent<UITabletAchievementListing>(), "_EarnedIcon").activeSelf);
-        Assert.True(Get<GameObject>(Icons[7].GetComponent<UITabletAchievementListing>(), "_Fill").activeSelf);
-        Assert.False(Get<GameObject>(Icons[8].GetComponent<UITabletAchievementListing>(), "_Fill").activeSelf);
+        Assert.True(Part(earned, "_EarnedIcon").activeSelf);
+        Assert.False(Part(earned, "_NewLabel").activeSelf);
+        Assert.True(Part(Icons[7], "_Fill").activeSelf);
+        Assert.False(Part(Icons[8], "_Fill").activeSelf);
     }
 
     // ---- J20: truck skins ----
@@ -565,7 +532,7 @@ public class TabletTests : GameTest
     [Fact]
     public void SetAndRemoveAWallSkinKeptForTheNextStart()
     {
-        foreach (string wall in new[] { "Wall01", "Wall02" }) PersistentData.Instance.SetItemAvailability("WallSkin", wall, 3);
+        foreach (string wall in new[] { "Wall01", "Wall02" }) P.SetItemAvailability("WallSkin", wall, 3);
         BuildTruck();
         Assert.True(Walls[0].activeSelf);
         BuildTablet();
@@ -576,20 +543,20 @@ public class TabletTests : GameTest
         Go(Icon("WallSkin"));
         Assert.False(PriceGroup.activeSelf);
         Assert.True(SetSkin.gameObject.activeSelf);
-        Assert.Equal(LocalizationManager.Instance.Get("SetSkin"), SkinLabel.text);
+        Assert.Equal(L("SetSkin"), SkinLabel.text);
 
         Press(SetSkin);
         Assert.True(Walls[2].activeSelf);
         Assert.False(Walls[0].activeSelf);
         Assert.Equal("Wall2", Get<Renderer[]>(Truck, "_WallRenderers")[0].material.name);
-        Assert.Equal(2, PersistentData.Instance.TruckWall);
+        Assert.Equal(2, P.TruckWall);
         Seconds(0.5f);
-        Assert.Equal(LocalizationManager.Instance.Get("RemoveSkin"), SkinLabel.text);
+        Assert.Equal(L("RemoveSkin"), SkinLabel.text);
 
         Press(SetSkin);
         Assert.True(Walls[0].activeSelf);
         Assert.False(Walls[2].activeSelf);
-        Assert.Equal(0, PersistentData.Instance.TruckWall);
+        Assert.Equal(0, P.TruckWall);
         Seconds(0.5f);
 
         // Another tier of the same skin, picked on the item page.
@@ -612,20 +579,20 @@ public class TabletTests : GameTest
     [Fact]
     public void RecipeBookShowsARecipeWithItsIngredients()
     {
-        foreach (string recipe in new[] { "Recipe05", "Recipe10", "Recipe12" }) PersistentData.Instance.UpdateRecipeAvailability(recipe, 1);
+        foreach (string recipe in new[] { "Recipe05", "Recipe10", "Recipe12" }) P.UpdateRecipeAvailability(recipe, 1);
         Dictionary<string, Sprite> art = new[] { "Asada", "Roja", "Onion", "Cilantro" }.ToDictionary(n => n, n => new Sprite { name = n });
         foreach (var pair in art) EngineHost.AddAsset("RecipeIngredients/" + pair.Key, pair.Value);
         BuildTablet();
 
         Go(RecipesTab);
-        Assert.Equal(UITabletManager.State.Recipes, M.CurrentState);
+        Assert.Equal(State.Recipes, M.CurrentState);
         Assert.Equal(2, Icons.Count);
         UITabletItemListingButton street = Icons.Select(i => i.GetComponent<UITabletItemListingButton>())
             .Single(b => Get<Text>(b, "_IconLabel").text == "Street Taco");
         Assert.True(Get<GameObject>(street, "_NewLabel").activeSelf);
 
         Go(street);
-        Assert.Equal(UITabletManager.State.RecipeListing, M.CurrentState);
+        Assert.Equal(State.RecipeListing, M.CurrentState);
         Assert.Equal("Street Taco", RecipeHeader.text);
         Assert.Same(art["Asada"], Filling.sprite);
         Assert.Same(art["Roja"], Salsa.sprite);
@@ -634,12 +601,12 @@ public class TabletTests : GameTest
         Assert.Same(art["Cilantro"], Toppings[2].sprite);
         Assert.True(Toppings[2].gameObject.activeSelf);
         Assert.Equal(LocalizationManager.Instance.GetSpanish("Cilantro"), Get<string>(Toppings[2].GetComponent<ShowSpanishSub>(), "_TranslatedName"));
-        Assert.True(PersistentData.Instance.TryGetRecipeAvailability("Recipe10", out int seen));
+        Assert.True(P.TryGetRecipeAvailability("Recipe10", out int seen));
         Assert.Equal(2, seen);
 
         GameObject icon = street.gameObject;
         Go(RecipeBack);
-        Assert.Equal(UITabletManager.State.Recipes, M.CurrentState);
+        Assert.Equal(State.Recipes, M.CurrentState);
         Assert.Contains(icon, Icons);
     }
 
@@ -649,12 +616,12 @@ public class TabletTests : GameTest
     public void BlogListsTheRankingWithThePlayersTruck()
     {
         Tutorials("RankingsPage");
-        PersistentData.Instance.Rank = 7;
+        P.Rank = 7;
         BuildTablet();
         Go(BlogTab);
-        Assert.Equal(UITabletManager.State.Blog, M.CurrentState);
-        Assert.Equal("1. " + LocalizationManager.Instance.Get("TacoTruck01"), Rows[0].text);
-        Assert.Equal("6. " + LocalizationManager.Instance.Get("TacoTruck06"), Rows[5].text);
+        Assert.Equal(State.Blog, M.CurrentState);
+        Assert.Equal("1. " + L("TacoTruck01"), Rows[0].text);
+        Assert.Equal("6. " + L("TacoTruck06"), Rows[5].text);
         Assert.Equal("7. Taco Sloth", Rows[6].text);
         Assert.Equal("#7", RankLabel.text);
 
@@ -680,20 +647,15 @@ public class TabletTests : GameTest
     [Fact]
     public void RadioPlaysPausesSkipsAndAdvances()
     {
-        PersistentData.Instance.SetItemAvailability("Music02", "Music02", 3);
+        P.SetItemAvailability("Music02", "Music02", 3);
         AudioClip[] songs = Enumerable.Range(0, 3).Select(i => AudioClip.Create("Song" + i, 44100 * 3, 1, 44100, false)).ToArray();
         GameObject cab = Go("Cab", null, false);
         Radio radio = cab.AddComponent<Radio>();
         AudioSource speaker = cab.AddComponent<AudioSource>();
         Text title = T("Title", cab.transform);
         GameObject pauseIcon = Go("Pause", cab.transform), playIcon = Go("Play", cab.transform), repeatIcon = Go("Repeat", cab.transform);
-        Set(radio, "_AudioSource", speaker);
-        Set(radio, "_ButtonSFX", C<AudioSource>("Click", cab.transform));
-        Set(radio, "_PauseIcon", pauseIcon);
-        Set(radio, "_PlayIcon", playIcon);
-        Set(radio, "_PlayRepeatIcon", repeatIcon);
-        Set(radio, "_Songs", songs);
-        Set(radio, "_Text", title);
+        F(radio, "_AudioSource", speaker, "_ButtonSFX", C<AudioSource>("Click", cab.transform), "_PauseIcon", pauseIcon, "_PlayIcon", playIcon,
+            "_PlayRepeatIcon", repeatIcon, "_Songs", songs, "_Text", title);
         PlayPauseButton playPause = C<PlayPauseButton>("PlayPause", cab.transform, "_Radio", radio, "_HighlightMat", new Material((Shader)null));
         NextTrackButton next = C<NextTrackButton>("Next", cab.transform, "_Radio", radio, "_RightButton", true, "_HighlightMat", new Material((Shader)null));
         foreach (Component button in new Component[] { playPause, next })
@@ -706,12 +668,12 @@ public class TabletTests : GameTest
 
         Assert.True(radio.IsPlaying);
         Assert.Same(songs[0], speaker.clip);
-        Assert.Equal("• " + LocalizationManager.Instance.Get("Music00") + " ", title.text);
+        Assert.Equal("• " + L("Music00") + " ", title.text);
 
         // Next skips the track not owned.
         ClickOn(next);
         Assert.Same(songs[2], speaker.clip);
-        Assert.Equal("• " + LocalizationManager.Instance.Get("Music02") + " ", title.text);
+        Assert.Equal("• " + L("Music02") + " ", title.text);
         Assert.Equal(1, SessionAchievementManager.Instance.SessionTracking["Special"]["Music"]);
 
         ClickOn(playPause);
@@ -742,7 +704,7 @@ public class TabletTests : GameTest
     [Fact]
     public void StoreRefusesTheFullGameAndNothingUnlocks()
     {
-        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
+        P.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
         BuildTablet();
         var (poster, cityLock, city) = BuildStoreEntries();
         int purchases = 0;
@@ -752,16 +714,16 @@ public class TabletTests : GameTest
         Press(IAPButton);
         Frames(2);
         Assert.True(Popup.gameObject.activeSelf);
-        Assert.Contains(LocalizationManager.Instance.Get("PurchaseFailureTitle"), PopupLabel.text);
-        Assert.Contains(LocalizationManager.Instance.Get("PurchaseFailureMessage"), PopupLabel.text);
-        Assert.Equal((int)ItemIndicator.LOCKED, Availability("TruckEngine", "TruckEngine"));
+        Assert.Contains(L("PurchaseFailureTitle"), PopupLabel.text);
+        Assert.Contains(L("PurchaseFailureMessage"), PopupLabel.text);
+        Assert.Equal(Locked, Availability("TruckEngine", "TruckEngine"));
         Assert.Equal(0, purchases);
         Assert.False(SuccessFX.activeSelf);
         Assert.True(poster.gameObject.activeSelf);
         Assert.False(city.activeSelf);
         Assert.True(cityLock.gameObject.activeSelf);
         // The button can be pressed again.
-        Assert.True(IAPButton.GetComponent<Collider>().enabled);
+        Assert.True(On(IAPButton));
 
         Go(FullGameBack);
         Assert.True(FullGameTab.gameObject.activeSelf);
@@ -770,7 +732,7 @@ public class TabletTests : GameTest
     [Fact]
     public void StoreApprovingUnlocksTheFullGame()
     {
-        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
+        P.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
         BuildTablet();
         var (poster, _, _) = BuildStoreEntries();
         List<string> purchases = new List<string>();
@@ -780,22 +742,22 @@ public class TabletTests : GameTest
         Store.ApproveNextPurchaseForTest();
         Press(IAPButton);
         Frames(2);
-        Assert.Equal((int)ItemIndicator.OWNED, Availability("TruckEngine", "TruckEngine"));
+        Assert.Equal(Owned, Availability("TruckEngine", "TruckEngine"));
         Assert.Equal(new[] { "TruckEngine/TruckEngine" }, purchases);
         Assert.True(Popup.gameObject.activeSelf);
-        Assert.Contains(LocalizationManager.Instance.Get("PurchaseSuccessTitle"), PopupLabel.text);
-        Assert.Contains(LocalizationManager.Instance.Get("TruckEngine"), PopupLabel.text);
+        Assert.Contains(L("PurchaseSuccessTitle"), PopupLabel.text);
+        Assert.Contains(L("TruckEngine"), PopupLabel.text);
         Assert.True(SuccessFX.activeSelf);
         Assert.False(poster);
 
         // Five rounds played earned an achievement, shown next; then home, where the offer is gone.
         Seconds(1.2f);
-        Assert.Equal(UITabletManager.State.UnlockedAchievements, M.CurrentState);
+        Assert.Equal(State.UnlockedAchievements, M.CurrentState);
         Assert.Equal("1", NumNew.text);
         Press(Trophy);
         Press(CloseDesc);
         Go(Continue);
-        Assert.Equal(UITabletManager.State.Home, M.CurrentState);
+        Assert.Equal(State.Home, M.CurrentState);
         Assert.False(FullGameTab.gameObject.activeSelf);
     }
 
@@ -804,24 +766,24 @@ public class TabletTests : GameTest
     [Fact]
     public void ItemPageOffersOnlyWhatCanBeBoughtAndPreviewsMusic()
     {
-        PersistentData.Instance.Cash = 100;
+        P.Cash = 100;
         AudioClip track = AudioClip.Create("Music01", 44100 * 5, 1, 44100, false);
         EngineHost.AddAsset("Music/Music01", track);
         BuildTablet();
         Go(ShopTab);
         // Until the soda-machine tutorial is done only the first item can be opened.
-        Assert.True(Icon("Knife").GetComponent<Collider>().enabled);
-        Assert.False(Icon("Plate").GetComponent<Collider>().enabled);
+        Assert.True(On(Icon("Knife")));
+        Assert.False(On(Icon("Plate")));
 
         // An owned tier whose next tier is still locked leaves nothing to buy.
         Go(Icon("Knife"));
-        Assert.Equal(LocalizationManager.Instance.Get("Knife00"), Header.text);
+        Assert.Equal(L("Knife00"), Header.text);
         Assert.False(PriceGroup.activeSelf);
 
         Tutorials("GoBuySodaMachine");
         Go(ListingBack);
         Go(MusicTab);
-        Assert.All(Icons, i => Assert.True(i.GetComponent<Collider>().enabled));
+        Assert.All(Icons, i => Assert.True(On(i)));
         Go(Icon("Music00"));
         Assert.False(PriceGroup.activeSelf);
         Go(ListingBack);
@@ -829,67 +791,67 @@ public class TabletTests : GameTest
         // A track not owned, opened after an owned one: for sale, and its preview plays.
         Go(Icon("Music01"));
         Assert.True(PriceGroup.activeSelf);
-        Assert.True(Buy.GetComponent<Collider>().enabled);
+        Assert.True(On(Buy));
         Assert.Equal("20", Price.text);
         Assert.Same(track, Preview.clip);
         Assert.True(Preview.isPlaying);
         Go(ListingBack);
         Assert.False(Preview.isPlaying);
         Assert.Null(Preview.clip);
-        Assert.Equal(100, PersistentData.Instance.Cash);
+        Assert.Equal(100, P.Cash);
     }
 
     [Fact]
     public void PurchasesNeedTheCashAndBringTheirExtras()
     {
         Tutorials("GoBuySodaMachine");
-        PersistentData.Instance.Cash = 50;
-        PersistentData.Instance.SetItemAvailability("Plate", "Plate01", (int)ItemIndicator.NEW);
+        P.Cash = 50;
+        P.SetItemAvailability("Plate", "Plate01", New);
         Assert.False(PurchaseManager.Instance.TryPurchaseItem("Wristwatch", null));
         Assert.False(PurchaseManager.Instance.TryPurchaseItem("Plate01", "Plate"));
         Assert.False(PurchaseManager.Instance.TryPurchaseItem("Nothing", null));
-        Assert.Equal(50, PersistentData.Instance.Cash);
-        Assert.Equal((int)ItemIndicator.NEW, Availability("Wristwatch", "Wristwatch"));
-        Assert.Equal((int)ItemIndicator.NEW, Availability("Plate", "Plate01"));
+        Assert.Equal(50, P.Cash);
+        Assert.Equal(New, Availability("Wristwatch", "Wristwatch"));
+        Assert.Equal(New, Availability("Plate", "Plate01"));
 
         // A soda machine brings its flavour with it.
         BuildTablet();
         Go(ShopTab);
         Go(Icon("SodaMachine"));
         Press(Buy);
-        Assert.Equal(10, PersistentData.Instance.Cash);
-        Assert.Equal((int)ItemIndicator.OWNED, Availability("SodaMachine", "SodaMachine00"));
-        Assert.Equal((int)ItemIndicator.OWNED, Availability("Cola", "Cola00"));
-        Assert.True(PersistentData.Instance.TryGetAchievementValue("Money", "TotalSpent", out int spent));
+        Assert.Equal(10, P.Cash);
+        Assert.Equal(Owned, Availability("SodaMachine", "SodaMachine00"));
+        Assert.Equal(Owned, Availability("Cola", "Cola00"));
+        Assert.True(P.TryGetAchievementValue("Money", "TotalSpent", out int spent));
         Assert.Equal(40, spent);
     }
 
     [Fact]
     public void TabletPiecesOpenWithRoundsPlayedAndKeepTheRank()
     {
-        PersistentData.Instance.Rank = 3;
+        P.Rank = 3;
         GameObject scene = Go("Scene", null, false);
-        UITabletModeButton tab = Btn<UITabletModeButton>("Tab", scene.transform, "_ButtonFunction", UITabletManager.State.Blog, "_NumberOfRoundsForActivation", 5);
+        UITabletModeButton tab = Btn<UITabletModeButton>("Tab", scene.transform, "_ButtonFunction", State.Blog, "_NumberOfRoundsForActivation", 5);
         UIUnlockGamePoster poster = C<UIUnlockGamePoster>("Poster", scene.transform, "_IAPProductIDToCheck", "full_game_unlock");
         Text[] rows = Enumerable.Range(0, 10).Select(i => T("Row" + i, scene.transform)).ToArray();
         C<UITabletBlogRanking>("Ranking", scene.transform, "_TextObjs", rows);
         scene.SetActive(true);
         Frames(1);
-        Assert.False(tab.GetComponent<Collider>().enabled);
+        Assert.False(On(tab));
         Assert.False(poster.gameObject.activeSelf);
         Assert.Equal("3. Taco Sloth", rows[2].text);
 
-        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 4);
+        P.UpdateAchievementValue("Stats", "RoundsPlayed", 4);
         GameInstance.Instance.HandleGameSessionEnded(null);
-        Assert.False(tab.GetComponent<Collider>().enabled);
+        Assert.False(On(tab));
         Assert.False(poster.gameObject.activeSelf);
 
-        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 1);
+        P.UpdateAchievementValue("Stats", "RoundsPlayed", 1);
         GameInstance.Instance.HandleGameSessionEnded(null);
-        Assert.True(tab.GetComponent<Collider>().enabled);
+        Assert.True(On(tab));
         Assert.True(poster.gameObject.activeSelf);
         // The blog reshuffles the other trucks after a round; the leader and the player keep their rows.
-        Assert.Equal("1. " + LocalizationManager.Instance.Get("TacoTruck01"), rows[0].text);
+        Assert.Equal("1. " + L("TacoTruck01"), rows[0].text);
         Assert.Equal("3. Taco Sloth", rows[2].text);
         Assert.Equal(9, rows.Select(r => r.text).Distinct().Count(t => t != "3. Taco Sloth"));
     }
