@@ -66,8 +66,12 @@ public static class Program
             served++;
         }
 
-        RunUntil(() => false, 8);
+        RunUntil(() => false, 12);
         Say("");
+        UIWrapupScreen wrapup = truck.Tablet.Wrapup;
+        Say("Wrap-up on the tablet: pesos " + Line(wrapup, "_PesosEarned") + ", tips " + Line(wrapup, "_Tips") + ", total " + Line(wrapup, "_TotalEarnings")
+            + "; customers " + Line(wrapup, "_CustomersServed") + " (happy " + Line(wrapup, "_HappyCustomersServed") + ", unhappy "
+            + Line(wrapup, "_UnhappyCustomersServed") + ", neither " + Line(wrapup, "_NormalCustomersServed") + ")");
         Say("Round over. Money " + truck.Session.MoneyEarned + ", tips " + truck.Session.TipsEarned
             + ", customers " + SessionAchievementManager.Instance.TryGetAchievementValue("Stats", "NumCustomers")
             + " (happy " + SessionAchievementManager.Instance.TryGetAchievementValue("Stats", "Happy")
@@ -77,6 +81,8 @@ public static class Program
         Say("Save file: " + Path.Combine(Application.persistentDataPath, "User0.ow"));
         return _Ended ? 0 : 1;
     }
+
+    static string Line(UIWrapupScreen wrapup, string field) => EngineHost.GetField<UnityEngine.UI.Text>(wrapup, field).text;
 
     static int Rounds()
     {

@@ -26,6 +26,7 @@ public class Truck
     public CharacterSpawner Spawner;
     public TruckCounterManager Stations;
     public RuntimeAnimatorController CustomerAnimator;
+    public Tablet Tablet;
 
     /// <summary>Builds the truck; customers use the given animal names.</summary>
     public static Truck Build(int customersPerRound, params string[] customerNames)
@@ -125,6 +126,8 @@ public class Truck
         truck.Stations = Add<TruckCounterManager>(stations, "_SpecialtyCookingStations", stationSpawns.ToArray(), "_BoxLid", Add<MeshFilter>(lid),
             "_BoxLidVFX", Particles(Off("LidVFX", lid)), "_SpecialtyBoxLids", new[] { new Mesh(), new Mesh(), new Mesh() },
             "_PlayStationAnimation", Anim(Obj("StationLift", stations), 1f, "Station_Raise"));
+
+        truck.Tablet = Tablet.Build(root);
 
         // The rank update looks the tutorial loader up by name; the start sphere switches it on.
         Add<TutorialScriptLoader>(Off("TutorialScriptLoader", root));

@@ -147,7 +147,10 @@ public class RoundTests : GameTest
         Assert.Contains("RankAchievement002", AchievementManager.Instance.ReturnNewAchievements());
         Assert.Equal("Shutter_Close", truck.Shutter.GetComponent<Animation>().clip.name);
 
-        Seconds(1.5f);
+        Seconds(7f);
+        Assert.Equal(UITabletManager.State.Wrapup, truck.Tablet.Manager.CurrentState);
+        Assert.Equal(saved.Cash.ToString("C"), Get<UnityEngine.UI.Text>(truck.Tablet.Wrapup, "_TotalEarnings").text);
+        Assert.Equal("1", Get<UnityEngine.UI.Text>(truck.Tablet.Wrapup, "_CustomersServed").text);
         Assert.Equal("", GameInstance.Instance.CurrentEnvironment);
         Assert.Null(Object.FindObjectOfType<CustomerNavigationData>());
         Assert.Null(Object.FindObjectOfType<Character>());
