@@ -58,6 +58,32 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void TruckStartButtonLoadsItsLevelAndStartsTheRound()
+    {
+        RecipeManager.Instance.CheckRecipeUnlocks(out _);
+        Truck truck = Truck.Build(1, "Armadillo");
+        UIStartGameButton button = MakeInactive<UIStartGameButton>("TruckStart");
+        TextMesh label = Make<TextMesh>("StartText");
+        GameObject ui = new GameObject("StartUI");
+        Set(button, "_TruckShutterObject", truck.Shutter.gameObject);
+        Set(button, "_HighlightObject", new GameObject("Highlight"));
+        Set(button, "_Collider", button.gameObject.AddComponent<BoxCollider>());
+        Set(button, "_UIObject", ui);
+        Set(button, "_StartGameText", label);
+        Set(button, "_LevelLoader", truck.Loader);
+        button.gameObject.SetActive(true);
+        Step(2);
+
+        Press(button.gameObject);
+        RunUntil(() => GameInstance.Instance.GameSessionInPlay, 3);
+        Assert.Equal("Baja_Artist", GameInstance.Instance.CurrentEnvironment);
+        Assert.False(button.GetComponent<Collider>().enabled);
+        Seconds(1.2f);
+        Assert.False(label.gameObject.activeSelf);
+        Assert.False(ui.activeSelf);
+    }
+
+    [Fact]
     public void FrontCustomerOrdersInTheBubbleWhileTheNextOneQueues()
     {
         Truck truck = StartRound(2, "Baja", "Armadillo");
