@@ -32,11 +32,11 @@ public class ChoppingBlockRigidBodyLimiter : MonoBehaviour
     {
 		// Sinking more than 2 cm below the floor snaps the body to 2 cm above it; smaller dips are
 		// clamped to 1 mm above.
-		if(GetComponent<Rigidbody>() != null && _RigidBody.position.y < (_ChoppingFloor - 0.02f))
+		if(_RigidBody != null && _RigidBody.position.y < (_ChoppingFloor - 0.02f))
         {
             _RigidBody.position = new Vector3(_RigidBody.position.x, (_ChoppingFloor + 0.02f), _RigidBody.position.z);
         }
-        else if(GetComponent<Rigidbody>() != null)
+        else if(_RigidBody != null)
         {
             _RigidBody.position = new Vector3(_RigidBody.position.x, Mathf.Max(_ChoppingFloor + 0.001f, _RigidBody.position.y), _RigidBody.position.z);
         }

@@ -27,7 +27,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         EngineHost.Reset();
-        Directory.Delete(DataDir, true);
+        if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
     }
 
     protected static T Make<T>(string name, Transform parent = null) where T : Component

@@ -1,0 +1,360 @@
+using System.Collections.Generic;
+using System.Linq;
+using DaydreamElements.ObjectManipulation;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// J6 to J11, the kitchen stations: each built as its scene would be, driven as a player would
+/// (pick up, move onto a surface so the contact fires, use the tool), its result staged on a taco
+/// or the drink area. Then the rules they rest on.
+/// </summary>
+public class StationTests : GameTest
+{
+    public StationTests()
+    {
+        GvrControllerInput.SetClickButton(false);
+        GvrControllerInput.SetOrientation(Quaternion.identity);
+    }
+
+    // ---- scene building ----
+
+    static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, float z = 0, bool active = true)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(active);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.transform.localPosition = new Vector3(x, y, z);
+        return go;
+    }
+
+    static BoxCollider Box(GameObject go, bool trigger, float size = 0.2f)
+    {
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.isTrigger = trigger;
+        box.size = Vector3.one * size;
+        return box;
+    }
+
+    static Rigidbody Body(GameObject go)
+    {
+        Rigidbody body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        return body;
+    }
+
+    static ParticleSystem Particle(Transform parent) => Obj("Particle", parent).AddComponent<ParticleSystem>();
+
+    static AudioSource Sound(Transform parent, string clip = "Clip")
+    {
+        AudioSource source = Obj("Sound", parent).AddComponent<AudioSource>();
+        source.clip = AudioClip.Create(clip, 44100, 1, 44100, false);
+        return source;
+    }
+
+    static T Set<T>(T component, params (string field, object value)[] fields)
+    {
+        foreach (var (field, value) in fields) Set(component, field, value);
+        return component;
+    }
+
+    static GameObject Activate(Component component)
+    {
+        component.gameObject.SetActive(true);
+        return component.gameObject;
+    }
+
+    static ItemInfo Info(GameObject go, ItemType type, string name) =>
+        Set(go.AddComponent<ItemInfo>(), ("_ItemType", type), ("_UniqueName", name));
+
+    /// <summary>A Spanish subtitle with its own label, as the items that turn it off carry one.</summary>
+    static void Subtitle(GameObject go)
+    {
+        Text label = Obj("Label", go.transform).AddComponent<Text>();
+        Set(go.AddComponent<ShowSpanishSub>(), ("_TextLabel", label), ("_2DObj", true));
+    }
+
+    /// <summary>A picked-up ingredient ready to stage: a StagingItem held through its physics object.</summary>
+    static StagingItem Staging(GameObject go, bool solid = true)
+    {
+        MoveablePhysicsObject held = go.AddComponent<MoveablePhysicsObject>();
+        Body(go);
+        Box(go, !solid, 0.1f);
+        return Set(go.AddComponent<StagingItem>(), ("_MoveablePhysicsObject", held), ("_HighlightSlothHand", Obj("Hand", go.transform)),
+            ("_SelectedSlothHand", Obj("HeldHand", go.transform)), ("_DestructionParticle", Particle(go.transform)));
+    }
+
+    /// <summary>A shelf item: picked through its physics object, with a solid collider and a grab trigger.</summary>
+    static ChoosableItem Choosable(GameObject go, ChoppableItem choppable = null, bool grabTrigger = true)
+    {
+        go.AddComponent<MeshRenderer>();
+        MoveablePhysicsObject held = go.AddComponent<MoveablePhysicsObject>();
+        Body(go);
+        BoxCollider solid = Box(go, false, 0.1f);
+        if (grabTrigger) Box(go, true, 0.1f);
+        return Set(go.AddComponent<ChoosableItem>(), ("_ChoppableItem", choppable), ("_InteractiveObject", held), ("_Collider", solid),
+            ("_IndividualPieces", new GameObject[0]), ("_IndividualPieceParticles", new ParticleSystem[0]), ("_DestructionParticle", Particle(go.transform)));
+    }
+
+    static GameObject Prefab(string path, string name)
+    {
+        GameObject prefab = EngineHost.NewPrefab(name);
+        if (path != null) EngineHost.AddAsset(path, prefab);
+        return prefab;
+    }
+
+    static void Plated(params string[] names)
+    {
+        foreach (string name in names)
+        {
+            GameObject plated = Prefab("PlatedItems/" + name + "Plated", name + "Plated");
+            Obj("Mesh", plated.transform).AddComponent<MeshRenderer>();
+        }
+    }
+
+    /// <summary>The truck's ready sounds, which the stations look up by path.</summary>
+    static void AudioObjects()
+    {
+        GameObject audio = new GameObject("Audio");
+        for (int i = 0; i < 3; i++)
+            Obj("FoodProcessing" + i, audio.transform).AddComponent<AudioSource>().clip = AudioClip.Create("Ready", 44100, 1, 44100, false);
+    }
+
+    static StagingTaco Taco(float x)
+    {
+        StagingTaco taco = MakeInactive<StagingTaco>("Taco");
+        taco.transform.position = new Vector3(x, 0, 0);
+        Box(taco.gameObject, true, 0.6f);
+        ObjectSurfaceTrigger surface = Obj("Surface", taco.transform).AddComponent<ObjectSurfaceTrigger>();
+        Box(surface.gameObject, true, 0.4f);
+        Set(taco, ("_ParticleSystem", Obj("Particle", taco.transform)), ("_DestructionParticleSystem", Obj("Destruction", taco.transform)),
+            ("_SalsaFullLabel", Obj("Full", taco.transform)), ("_SalsaOverfillLabel", Obj("Overfill", taco.transform)),
+            ("_MixedSalsaSkullVFX", Obj("Skull", taco.transform, active: false)), ("_SurfaceCollider", surface));
+        Activate(taco);
+        return taco;
+    }
+
+    /// <summary>The player's tools: the arm models, attach points and the knife and spoon they show.</summary>
+    static ToolManager Tools(GameObject knife = null, GameObject spoon = null)
+    {
+        ToolManager tools = MakeInactive<ToolManager>("Tools");
+        foreach (string field in new[] { "_NonSelectorParent", "_PanArmModel", "_KnifeArmModel", "_AlPastorKnifeArmModel", "_MoleArmModel", "_Selector", "_UITablet", "_PointerVisual" })
+            Set(tools, field, Obj(field, tools.transform));
+        Set(tools, ("_PanAttachPoint", Obj("PanAttach", tools.transform, y: 1).transform), ("_FryerAttachPoint", Obj("FryerAttach", tools.transform, y: 1).transform),
+            ("_Knives", new List<GameObject> { knife ?? Obj("Knife", null, active: false) }), ("_Spoon", spoon ?? Obj("Spoon", null, active: false)));
+        Activate(tools);
+        tools.TabletEnabled = false; // this scene has no tablet
+        return tools;
+    }
+
+    static ToolSelector ToolSelector(GameObject go, ToolManager.ToolType type)
+    {
+        go.AddComponent<MeshRenderer>();
+        return Set(go.AddComponent<ToolSelector>(), ("_ToolType", type), ("_OnHighlightSlothHand", Obj("Hand", go.transform)));
+    }
+
+    static void ClickController()
+    {
+        GvrControllerInput.SetClickButton(true);
+        Frames(1);
+        GvrControllerInput.SetClickButton(false);
+        Frames(1);
+    }
+
+    /// <summary>Points at a tool and clicks, as the player takes it; a second click sets it down.</summary>
+    static void TakeTool(ToolSelector selector)
+    {
+        PointerEnter(selector.gameObject);
+        ClickController();
+    }
+
+    static void Select(Component item) => ((ISelectable)item.GetComponent<BaseInteractiveObject>()).OnSelected();
+    static void Release(Component item) => ((ISelectable)item.GetComponent<BaseInteractiveObject>()).OnUnSelected();
+
+    static void MoveTo(Component item, float x, float y, float z = 0) => item.transform.position = new Vector3(x, y, z);
+
+    /// <summary>Picks an item up, carries it to a spot and lets go there, then steps a frame for the contact.</summary>
+    static void PutDown(Component item, float x, float y, float z = 0)
+    {
+        Select(item);
+        Frames(1);
+        MoveTo(item, x, y, z);
+        Frames(1);
+        Release(item);
+        Frames(1);
+    }
+
+    static GameSession StartSession()
+    {
+        GameSession session = MakeInactive<GameSession>("Session");
+        GameInstance.Instance.HandleGameSessionStarted(session);
+        return session;
+    }
+
+    /// <summary>Toppings/&lt;id&gt;: a shelf item that becomes, on the block, a choppable of two pieces hiding the chopped topping.</summary>
+    static void ToppingPrefab(string id)
+    {
+        GameObject root = Prefab("Toppings/" + id, id);
+        Info(root, ItemType.Topping, id);
+        GameObject choppableObject = Obj("Choppable", root.transform, active: false);
+        ChoppableItem choppable = choppableObject.AddComponent<ChoppableItem>();
+        choppableObject.AddComponent<AudioSource>();
+        Body(choppableObject);
+        List<ChoppablePiece> pieces = Enumerable.Range(0, 2).Select(i => Obj("Piece" + i, choppableObject.transform, i * 0.3f - 0.15f)).Select(piece =>
+        {
+            Box(piece, true, 0.1f);
+            return Set(piece.AddComponent<ChoppablePiece>(), ("_ChoppableParent", choppable));
+        }).ToList();
+        GameObject chopped = Obj("Chopped", choppableObject.transform, active: false);
+        Staging(chopped);
+        Set(choppable, ("_ChoppingPieces", pieces), ("_FinalPiece", chopped), ("_ChopSFX", new[] { AudioClip.Create("Chop", 4410, 1, 44100, false) }));
+        Choosable(Obj("Choosable", root.transform), choppable);
+    }
+
+    static ChoppingBlock Block(int slots)
+    {
+        ChoppingBlock block = MakeInactive<ChoppingBlock>("Block");
+        ObjectSurfaceTrigger surface = Obj("Surface", block.transform).AddComponent<ObjectSurfaceTrigger>();
+        Box(surface.gameObject, true, 1f);
+        Set(block, ("_ParticleSystem", Particle(block.transform)), ("_SurfaceCollider", surface), ("_NumberOfItemsAllowed", slots),
+            ("_ItemSpawnTransforms", Enumerable.Range(0, slots).Select(i => Obj("Slot" + i, block.transform, i * 0.8f - 0.4f, 0.1f).transform).ToList()));
+        GameObject zone = Obj("DropZone", block.transform, y: 0.8f);
+        Set(zone.AddComponent<ChoosableItemDropZone>(), ("_ParticleSystem", Particle(zone.transform)), ("_ChoppingBlock", block), ("_ChoosableTrigger", Box(zone, true, 1f)));
+        Activate(block);
+        return block;
+    }
+
+    static GameObject KnifeObject()
+    {
+        GameObject knife = Obj("Knife", null, y: 5, active: false);
+        knife.AddComponent<Knife>();
+        Body(knife);
+        Box(knife, true, 0.1f);
+        return knife;
+    }
+
+    static void Chop(GameObject knife, ChoppablePiece piece)
+    {
+        knife.transform.position = piece.transform.position;
+        Frames(1);
+        knife.transform.position = Vector3.up * 5;
+        Frames(1);
+    }
+
+    [Fact]
+    public void ChopTwoToppingsAndStageThemOnATaco()
+    {
+        foreach (string id in new[] { "Onion", "Cilantro" })
+        {
+            PersistentData.Instance.SetItemAvailability(id, id + "00", (int)ItemIndicator.OWNED);
+            ToppingPrefab(id);
+        }
+        Plated("Onion", "Cilantro");
+        AudioObjects();
+        GameObject knife = KnifeObject();
+        Tools(knife);
+        ToolSelector knifeSelector = ToolSelector(Obj("KnifeSelector", null, x: 5), ToolManager.ToolType.Knife);
+        ToppingsContainer shelf = MakeInactive<ToppingsContainer>("Shelf");
+        List<ItemSpawnPoint> spots = Enumerable.Range(0, 4).Select(i => Obj("Spot" + i, shelf.transform, -10 + i, 2).AddComponent<ItemSpawnPoint>()).ToList();
+        Set(shelf, "_ToppingSpawnPoints", spots);
+        Activate(shelf);
+        ChoppingBlock block = Block(2);
+        StagingTaco taco = Taco(20);
+        Frames(1);
+        StartSession();
+        Frames(1);
+
+        ChoosableItem onion = spots[0].GetComponentInChildren<ChoosableItem>();
+        ChoosableItem cilantro = spots[1].GetComponentInChildren<ChoosableItem>();
+        Assert.Equal("Cilantro", cilantro.BaseItemName);
+        Assert.Null(spots[2].SpawnItem);
+        // The onion is let go in the block's drop zone; the cilantro beside the block, and rolls onto it.
+        PutDown(onion, 0, 0.8f);
+        Select(cilantro);
+        MoveTo(cilantro, 3, 0.8f);
+        Release(cilantro);
+        Frames(1);
+        MoveTo(cilantro, 0, 0.1f);
+        Frames(1);
+        Assert.Equal(new[] { onion.GetChoppableItem(), cilantro.GetChoppableItem() }, block.CurrentChoppableItems);
+        Assert.False(onion.gameObject.activeSelf);
+        Assert.True(onion.GetChoppableItem().gameObject.activeInHierarchy);
+
+        TakeTool(knifeSelector);
+        Assert.True(knife.activeSelf);
+        foreach (ChoppableItem item in block.CurrentChoppableItems.ToList())
+            foreach (ChoppablePiece piece in item.GetComponentsInChildren<ChoppablePiece>())
+            {
+                Chop(knife, piece);
+                Seconds(0.2f);
+            }
+        ClickController();
+        Assert.False(knife.activeSelf);
+        Assert.All(block.CurrentChoppableItems, item => Assert.Equal(ChoppableItem.State.Completed, item.CurrentState));
+        Assert.Equal(2, SessionAchievementManager.Instance.TryGetAchievementValue("Toppings", "Chop"));
+        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Cilantro", "Chop"));
+        Seconds(0.4f);
+
+        List<ItemInfo> staged = new List<ItemInfo>();
+        GameInstance.Instance.HandleItemStaged += staged.Add;
+        foreach (ChoosableItem topping in new[] { onion, cilantro })
+        {
+            StagingItem chopped = topping.GetChoppableItem().GetComponentInChildren<StagingItem>();
+            Assert.True(chopped.gameObject.activeInHierarchy);
+            PutDown(chopped, 20, 0.1f);
+        }
+        Assert.Empty(block.CurrentChoppableItems);
+        Assert.Equal(new[] { "Onion", "Cilantro" }, taco.CurrentTaco.Toppings);
+        Assert.Equal(new[] { "Onion", "Cilantro" }, staged.Select(info => info.UniqueName));
+        Assert.NotNull(taco.transform.Find("OnionPlated(Clone)"));
+        // Two seconds after each pick-up, the shelf restocks the spot.
+        Seconds(0.5f);
+        ChoosableItem restocked = spots[0].GetComponentInChildren<ChoosableItem>();
+        Assert.True(spots[0].IsOccupied);
+        Assert.NotEqual(onion, restocked);
+    }
+
+    [Fact]
+    public void AFullBlockRefusesAnItemAndAPieceCutTooSoonStaysWhole()
+    {
+        foreach (string id in new[] { "Onion", "Cilantro" }) ToppingPrefab(id);
+        GameObject knife = KnifeObject();
+        knife.SetActive(true);
+        ChoppingBlock block = Block(1);
+        ChoosableItem onion = Object.Instantiate(Resources.Load<GameObject>("Toppings/Onion")).GetComponentInChildren<ChoosableItem>();
+        ChoosableItem cilantro = Object.Instantiate(Resources.Load<GameObject>("Toppings/Cilantro"), new Vector3(3, 1, 0), Quaternion.identity).GetComponentInChildren<ChoosableItem>();
+        Frames(1);
+        StartSession();
+        PutDown(onion, 0, 0.8f);
+        Assert.False(block.HasSpaceForNewChoppable);
+        // Its pieces, whose body is the choppable's, are kept above the block's surface.
+        MoveTo(onion.GetChoppableItem(), -0.4f, -0.5f);
+        Frames(1);
+        Assert.Equal(0.02f, onion.GetChoppableItem().transform.position.y, 3);
+
+        // Full: the drop zone glows red, and neither a drop in it nor a roll onto the surface places the item.
+        Select(cilantro);
+        Assert.Equal(Color.red, block.GetComponentInChildren<ChoosableItemDropZone>().GetComponentInChildren<ParticleSystem>().main.startColor.color);
+        MoveTo(cilantro, 0, 0.8f);
+        Frames(1);
+        Release(cilantro);
+        Frames(1);
+        MoveTo(cilantro, 0, 0.1f);
+        Frames(1);
+        Assert.True(cilantro.gameObject.activeSelf);
+        Assert.Equal(new[] { onion.GetChoppableItem() }, block.CurrentChoppableItems);
+
+        // A second piece touched within 0.2 s of a chop is not cut; after the pause it is.
+        ChoppablePiece[] pieces = onion.GetChoppableItem().GetComponentsInChildren<ChoppablePiece>();
+        Chop(knife, pieces[0]);
+        Chop(knife, pieces[1]);
+        Assert.True(pieces[0].HasBeenChopped);
+        Assert.False(pieces[1].HasBeenChopped);
+        Assert.Equal(ChoppableItem.State.Chopping, onion.GetChoppableItem().CurrentState);
+        Seconds(0.2f);
+        Chop(knife, pieces[1]);
+        Assert.Equal(ChoppableItem.State.Completed, onion.GetChoppableItem().CurrentState);
+
+    }
+}
