@@ -91,9 +91,8 @@ public class ItemSpawnPoint : MonoBehaviour
 
             InstaniatedItem = instantiated.GetComponent<ItemInfo>();
             
-            // Records the prefab's ItemInfo rather than the new instance's, since pickups are
-            // matched against the prefab.
-            HandleSpawned(_ItemToSpawnOnStart.GetComponent<ItemInfo>());
+            // Records the new instance's ItemInfo, the one its pickup reports.
+            HandleSpawned(InstaniatedItem);
         }
     }
     

@@ -357,4 +357,30 @@ public class StationTests : GameTest
         Assert.Equal(ChoppableItem.State.Completed, onion.GetChoppableItem().CurrentState);
 
     }
+
+    [Fact]
+    public void AShelfSpotRespawnsTheItemItStartedWith()
+    {
+        ItemSpawnPoint spot = MakeInactive<ItemSpawnPoint>("Spot");
+        GameObject particle = Obj("Particle", spot.transform);
+        GameObject prefab = Prefab(null, "Lime");
+        Choosable(prefab, grabTrigger: false);
+        Set(spot, ("_ItemToSpawnOnStart", Info(prefab, ItemType.Topping, "Lime")), ("_RespawnTimer", 1f));
+        Activate(spot);
+        Frames(1);
+        StartSession();
+        Frames(1);
+        ItemInfo first = spot.InstaniatedItem;
+        Assert.False(particle.activeSelf);
+
+        Select(first);
+        Assert.False(spot.IsOccupied);
+        Seconds(1.1f);
+        Assert.True(spot.IsOccupied);
+        Assert.True(particle.activeSelf);
+        Assert.NotEqual(first, spot.InstaniatedItem);
+        Assert.Equal("Lime", spot.InstaniatedItem.UniqueName);
+        Seconds(1.5f);
+        Assert.False(particle.activeSelf);
+    }
 }
