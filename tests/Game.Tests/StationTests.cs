@@ -81,7 +81,9 @@ public class StationTests : GameTest
         MoveablePhysicsObject held = go.AddComponent<MoveablePhysicsObject>();
         Body(go);
         Box(go, !solid, 0.1f);
+        Material plain = new Material((Shader)null);
         return Set(go.AddComponent<StagingItem>(), ("_MoveablePhysicsObject", held), ("_HighlightSlothHand", Obj("Hand", go.transform)),
+            ("_Renderers", new List<Renderer> { go.AddComponent<MeshRenderer>() }), ("_DefaultMaterial", plain), ("_HighlightMaterial", plain),
             ("_SelectedSlothHand", Obj("HeldHand", go.transform)), ("_DestructionParticle", Particle(go.transform)));
     }
 
@@ -382,5 +384,178 @@ public class StationTests : GameTest
         Assert.Equal("Lime", spot.InstaniatedItem.UniqueName);
         Seconds(1.5f);
         Assert.False(particle.activeSelf);
+    }
+
+    static BurntItem Burnable(GameObject go, Renderer renderer)
+    {
+        BurntItem burnt = Set(go.AddComponent<BurntItem>(), ("_Renderer", new[] { renderer }), ("_SmokingParticles", new[] { Obj("Smoke", go.transform, active: false) }));
+        burnt._BurntMat = burnt._BurntHighlightMat = new Material((Shader)null) { name = "Burnt" };
+        return burnt;
+    }
+
+    static readonly Color Raw = new Color(1, 0.5f, 0.5f), Flipped = new Color(0.8f, 0.4f, 0.2f), Done = new Color(0.5f, 0.25f, 0.1f);
+
+    /// <summary>A filling ready for the pan, as the block gives it: the cookable with two chunks, and its cooked staging item beside it.</summary>
+    static GameObject FillingPrefab(string id)
+    {
+        GameObject root = Prefab(null, id);
+        Info(root, ItemType.Filling, id);
+        GameObject cookableObject = Obj("Cookable", root.transform);
+        Renderer renderer = cookableObject.AddComponent<MeshRenderer>();
+        MoveablePhysicsObject held = cookableObject.AddComponent<MoveablePhysicsObject>();
+        Rigidbody body = Body(cookableObject);
+        BoxCollider collider = Box(cookableObject, false, 0.1f);
+        Subtitle(cookableObject);
+        List<CookableChunk> chunks = Enumerable.Range(0, 2).Select(i =>
+        {
+            GameObject chunk = Obj("Chunk" + i, cookableObject.transform, i * 0.1f - 0.05f);
+            Box(chunk, false, 0.04f);
+            CookableChunk cookableChunk = chunk.AddComponent<CookableChunk>();
+            cookableChunk._RigidBody = Body(chunk);
+            cookableChunk.enabled = false;
+            return cookableChunk;
+        }).ToList();
+        GameObject cooked = Obj("Cooked", root.transform, active: false);
+        Set(cookableObject.AddComponent<CookableItem>(), ("_StagingItem", Staging(cooked)), ("_RigidBody", body), ("_CookCollider", collider), ("_CookingTime", 2f),
+            ("_CookingPieces", chunks), ("_StartColor", Raw), ("_FlipColor", Flipped), ("_FinishedColor", Done), ("_Renderer", new[] { renderer }),
+            ("_ParticleSystem", Particle(cookableObject.transform)), ("_TutorialText", Obj("Tutorial", cookableObject.transform)), ("_FlipText", Obj("Flip", cookableObject.transform, active: false)),
+            ("_OnHighlightSlothHand", Obj("Hand", cookableObject.transform)), ("_OnSelectedSlothHand", Obj("HeldHand", cookableObject.transform)),
+            ("_InteractiveObject", held), ("_ColliderToToggleOnSelection", collider), ("_DestructionParticle", Particle(cookableObject.transform)));
+        Burnable(root, renderer);
+        return root;
+    }
+
+    /// <summary>The cooktop at x = 10, its pan and the pan's handle, which is the pan tool's selector.</summary>
+    static Cooktop CooktopObject()
+    {
+        Cooktop cooktop = MakeInactive<Cooktop>("Cooktop");
+        cooktop.transform.position = new Vector3(10, 0, 0);
+        ObjectSurfaceTrigger surface = Obj("Surface", cooktop.transform).AddComponent<ObjectSurfaceTrigger>();
+        Box(surface.gameObject, true, 0.4f);
+        GameObject panObject = Obj("Pan", cooktop.transform, y: 0.05f);
+        Pan pan = panObject.AddComponent<Pan>();
+        pan.enabled = false;
+        Set(pan, ("_RigidBody", Body(panObject)), ("_ContainCookableCollider", Box(panObject, true, 0.3f)), ("_SlothHand", Obj("Hand", panObject.transform)),
+            ("_LeftSlothHand", Obj("LeftHand", panObject.transform)), ("_PanBaseLimiter", Obj("Limit", cooktop.transform).transform));
+        GameObject handle = Obj("PanHandle", cooktop.transform, x: 0.4f);
+        ToolSelector(handle, ToolManager.ToolType.Pan);
+        Set(cooktop, ("_ParticleSystem", Particle(cooktop.transform)), ("_ItemSpawnTransform", Obj("Spawn", cooktop.transform, y: 0.1f).transform), ("_Pan", pan),
+            ("_PanOnCooktopLocation", Obj("PanSpot", cooktop.transform, y: 0.05f).transform), ("_PanHandleCollider", Box(handle, false, 0.1f)), ("_Timer", Obj("Timer", cooktop.transform)),
+            ("_SurfaceCollider", surface), ("_SetDownPanMessage", Obj("SetDownPan", cooktop.transform, active: false)), ("_GrillLightRenderer", Obj("Light", cooktop.transform).AddComponent<MeshRenderer>()),
+            ("_GrillPadRenderer", Obj("Pad", cooktop.transform).AddComponent<MeshRenderer>()), ("_TimerBellSFX", Sound(cooktop.transform)),
+            ("_TimerSpeedsSFX", Enumerable.Range(0, 4).Select(i => AudioClip.Create("Tick" + i, 44100, 1, 44100, false)).ToArray()),
+            ("_SizzleSFX", Sound(cooktop.transform)), ("_CookingParticleFX", Particle(cooktop.transform)));
+        Activate(cooktop);
+        return cooktop;
+    }
+
+    /// <summary>Tosses each chunk out of the pan and back onto the cooktop's surface.</summary>
+    static void Saute(CookableItem cookable, int times)
+    {
+        for (int i = 0; i < times; i++)
+            foreach (CookableChunk chunk in cookable.CookingPieces)
+            {
+                chunk.transform.position += Vector3.up * 0.5f;
+                Frames(1);
+                chunk.transform.position -= Vector3.up * 0.5f;
+                Frames(1);
+            }
+    }
+
+    [Fact]
+    public void CookTwoFillingsFlipOneWithThePanAndStageIt()
+    {
+        GameObject asada = FillingPrefab("Asada"), pollo = FillingPrefab("Pollo");
+        Plated("Asada");
+        AudioObjects();
+        ToolManager tools = Tools();
+        Cooktop cooktop = CooktopObject();
+        StagingTaco taco = Taco(20);
+        CookableItem first = Object.Instantiate(asada, new Vector3(12, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
+        CookableItem second = Object.Instantiate(pollo, new Vector3(13, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
+        Frames(1);
+        StartSession();
+        GameObject dial = Get<GameObject>(cooktop, "_Timer");
+        Collider handle = Get<Collider>(cooktop, "_PanHandleCollider");
+
+        PutDown(first, 10, 0.1f);
+        Assert.Equal(CookableItem.Stage.FirstStageCooking, first.CurrentStage);
+        Assert.Equal(cooktop.transform, first.transform.parent.parent);
+        Seconds(1f);
+        Assert.InRange(dial.transform.localEulerAngles.y, 150f, 210f);
+        Seconds(1.1f);
+        Assert.Equal(CookableItem.Stage.ReadyToFlip, first.CurrentStage);
+        Assert.Equal(Flipped, first.GetComponent<Renderer>().material.GetColor("_BaseColor"));
+
+        // The handle lights up to take the pan; tossing every chunk five times flips the filling.
+        Assert.True(handle.enabled);
+        TakeTool(handle.GetComponent<ToolSelector>());
+        Assert.Equal(ToolManager.ToolType.Pan, tools.CurrentTool);
+        Assert.True(Get<Pan>(cooktop, "_Pan").enabled);
+        Seconds(0.3f);
+        Saute(first, 4);
+        Seconds(0.2f);
+        Assert.Equal(CookableItem.Stage.ReadyToFlip, first.CurrentStage);
+        Saute(first, 1);
+        Seconds(0.2f);
+        Assert.Equal(CookableItem.Stage.WaitingForPanRelease, first.CurrentStage);
+        Assert.True(Get<GameObject>(cooktop, "_SetDownPanMessage").activeSelf);
+        ClickController();
+        Assert.Equal(CookableItem.Stage.SecondStageCooking, first.CurrentStage);
+        Assert.False(Get<Pan>(cooktop, "_Pan").enabled);
+        Seconds(2.1f);
+
+        Assert.Equal(CookableItem.Stage.Finished, first.CurrentStage);
+        Assert.False(first.gameObject.activeSelf);
+        StagingItem cooked = first.transform.parent.Find("Cooked").GetComponent<StagingItem>();
+        Assert.True(cooked.gameObject.activeInHierarchy);
+        Assert.Equal(Done, cooked.GetComponent<Renderer>().material.GetColor("_Color"));
+        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Fillings", "Cooked"));
+        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Asada", "Cooked"));
+
+        PutDown(cooked, 20, 0.1f);
+        Assert.Equal("Asada", taco.CurrentTaco.Filling);
+        Assert.NotNull(taco.transform.Find("AsadaPlated(Clone)"));
+
+        // The cooktop is free for the next filling.
+        PutDown(second, 10, 0.1f);
+        Assert.Equal(CookableItem.Stage.FirstStageCooking, second.CurrentStage);
+    }
+
+    [Fact]
+    public void AFillingLeftUnflippedBurnsAndIsStagedAsBurnt()
+    {
+        GameObject asada = FillingPrefab("Asada");
+        Plated("Burnt");
+        AudioObjects();
+        Tools();
+        CooktopObject();
+        StagingTaco taco = Taco(20);
+        CookableItem filling = Object.Instantiate(asada, new Vector3(12, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
+        BurntItem burnt = filling.GetComponentInParent<BurntItem>();
+        Frames(1);
+        StartSession();
+        int burntEvents = 0;
+        GameInstance.Instance.HandleObjectBurnt += () => burntEvents++;
+
+        PutDown(filling, 10, 0.1f);
+        Seconds(2.1f);
+        Assert.Equal(CookableItem.Stage.ReadyToFlip, filling.CurrentStage);
+        Assert.True(burnt.IsBurning());
+        // Four seconds' grace, then six of darkening.
+        Seconds(7f);
+        Assert.Equal(CookableItem.Stage.ReadyToFlip, filling.CurrentStage);
+        Assert.NotEqual(Flipped, filling.GetComponent<Renderer>().material.GetColor("_BaseColor"));
+        Seconds(3.2f);
+        Assert.True(burnt.IsBurnt);
+        Assert.Equal(CookableItem.Stage.Finished, filling.CurrentStage);
+        Assert.Equal(1, burntEvents);
+        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Asada", "Burned"));
+        StagingItem cooked = filling.transform.parent.Find("Cooked").GetComponent<StagingItem>();
+        Assert.True(cooked.IsBurned);
+
+        PutDown(cooked, 20, 0.1f);
+        Assert.Equal("Burnt", taco.CurrentTaco.Filling);
+        Assert.NotNull(taco.transform.Find("BurntPlated(Clone)"));
     }
 }
