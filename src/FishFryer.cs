@@ -89,7 +89,7 @@ public class FishFryer : MonoBehaviour
 		var choosable = newItem.GetComponentInChildren<ChoosableItem>();
         if (choosable == null)
         {
-            Debug.LogError("Created a topping that is missing a choosable item! (" + choosable.BaseItemInfo.UniqueName + ")");
+            Debug.LogError("Created a topping that is missing a choosable item! (" + newItem.name + ")");
         }
 		_FishSpawnPoint.HandleSpawned(choosable.BaseItemInfo);
 

@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Linq;
 using DaydreamElements.ObjectManipulation;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,7 +32,7 @@ public class StationTests : GameTest
         return go;
     }
 
-    static BoxCollider Box(GameObject go, bool trigger, float size = 0.2f)
+    static BoxCollider Box(GameObject go, bool trigger, float size = 0.1f)
     {
         BoxCollider box = go.AddComponent<BoxCollider>();
         box.isTrigger = trigger;
@@ -44,18 +47,27 @@ public class StationTests : GameTest
         return body;
     }
 
-    static ParticleSystem Particle(Transform parent) => Obj("Particle", parent).AddComponent<ParticleSystem>();
+    static AudioClip Sound(string name = "Clip") => AudioClip.Create(name, 44100, 1, 44100, false);
 
-    static AudioSource Sound(Transform parent, string clip = "Clip")
-    {
-        AudioSource source = Obj("Sound", parent).AddComponent<AudioSource>();
-        source.clip = AudioClip.Create(clip, 44100, 1, 44100, false);
-        return source;
-    }
-
-    static T Set<T>(T component, params (string field, object value)[] fields)
+    /// <summary>Sets the named fields, then gives every serialized art slot still empty (objects, transforms,
+    /// effects, sounds, renderers, labels, clips, materials) a blank placeholder child, as the scene's art fills them.</summary>
+    static T Set<T>(T component, params (string field, object value)[] fields) where T : Component
     {
         foreach (var (field, value) in fields) Set(component, field, value);
+        for (Type t = component.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(component) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                Type type = f.FieldType == typeof(Renderer) ? typeof(MeshRenderer) : f.FieldType;
+                object value = type == typeof(GameObject) ? Obj(f.Name, component.transform)
+                    : type == typeof(Transform) ? Obj(f.Name, component.transform).transform
+                    : new[] { typeof(ParticleSystem), typeof(AudioSource), typeof(MeshRenderer), typeof(Text) }.Contains(type) ? Obj(f.Name, component.transform).AddComponent(type)
+                    : type == typeof(AudioClip) ? Sound(f.Name)
+                    : type == typeof(AudioClip[]) ? Enumerable.Range(0, 4).Select(i => Sound(f.Name + i)).ToArray()
+                    : type == typeof(Material) ? new Material((Shader)null) { name = f.Name } : null;
+                if (value is AudioSource source) source.clip = Sound(f.Name);
+                if (value != null) f.SetValue(component, value);
+            }
         return component;
     }
 
@@ -68,23 +80,16 @@ public class StationTests : GameTest
     static ItemInfo Info(GameObject go, ItemType type, string name) =>
         Set(go.AddComponent<ItemInfo>(), ("_ItemType", type), ("_UniqueName", name));
 
-    /// <summary>A Spanish subtitle with its own label, as the items that turn it off carry one.</summary>
-    static void Subtitle(GameObject go)
-    {
-        Text label = Obj("Label", go.transform).AddComponent<Text>();
-        Set(go.AddComponent<ShowSpanishSub>(), ("_TextLabel", label), ("_2DObj", true));
-    }
+    /// <summary>The Spanish subtitle that the items turning it off carry.</summary>
+    static void Subtitle(GameObject go) => Set(go.AddComponent<ShowSpanishSub>(), ("_2DObj", true));
 
-    /// <summary>A picked-up ingredient ready to stage: a StagingItem held through its physics object.</summary>
+    /// <summary>An ingredient ready to stage: a StagingItem held through its physics object.</summary>
     static StagingItem Staging(GameObject go, bool solid = true)
     {
         MoveablePhysicsObject held = go.AddComponent<MoveablePhysicsObject>();
         Body(go);
-        Box(go, !solid, 0.1f);
-        Material plain = new Material((Shader)null);
-        return Set(go.AddComponent<StagingItem>(), ("_MoveablePhysicsObject", held), ("_HighlightSlothHand", Obj("Hand", go.transform)),
-            ("_Renderers", new List<Renderer> { go.AddComponent<MeshRenderer>() }), ("_DefaultMaterial", plain), ("_HighlightMaterial", plain),
-            ("_SelectedSlothHand", Obj("HeldHand", go.transform)), ("_DestructionParticle", Particle(go.transform)));
+        Box(go, !solid);
+        return Set(go.AddComponent<StagingItem>(), ("_MoveablePhysicsObject", held), ("_Renderers", new List<Renderer> { go.AddComponent<MeshRenderer>() }));
     }
 
     /// <summary>A shelf item: picked through its physics object, with a solid collider and a grab trigger.</summary>
@@ -93,10 +98,10 @@ public class StationTests : GameTest
         go.AddComponent<MeshRenderer>();
         MoveablePhysicsObject held = go.AddComponent<MoveablePhysicsObject>();
         Body(go);
-        BoxCollider solid = Box(go, false, 0.1f);
-        if (grabTrigger) Box(go, true, 0.1f);
+        BoxCollider solid = Box(go, false);
+        if (grabTrigger) Box(go, true);
         return Set(go.AddComponent<ChoosableItem>(), ("_ChoppableItem", choppable), ("_InteractiveObject", held), ("_Collider", solid),
-            ("_IndividualPieces", new GameObject[0]), ("_IndividualPieceParticles", new ParticleSystem[0]), ("_DestructionParticle", Particle(go.transform)));
+            ("_IndividualPieces", new GameObject[0]), ("_IndividualPieceParticles", new ParticleSystem[0]));
     }
 
     static GameObject Prefab(string path, string name)
@@ -108,19 +113,14 @@ public class StationTests : GameTest
 
     static void Plated(params string[] names)
     {
-        foreach (string name in names)
-        {
-            GameObject plated = Prefab("PlatedItems/" + name + "Plated", name + "Plated");
-            Obj("Mesh", plated.transform).AddComponent<MeshRenderer>();
-        }
+        foreach (string name in names) Obj("Mesh", Prefab("PlatedItems/" + name + "Plated", name + "Plated").transform).AddComponent<MeshRenderer>();
     }
 
     /// <summary>The truck's ready sounds, which the stations look up by path.</summary>
     static void AudioObjects()
     {
         GameObject audio = new GameObject("Audio");
-        for (int i = 0; i < 3; i++)
-            Obj("FoodProcessing" + i, audio.transform).AddComponent<AudioSource>().clip = AudioClip.Create("Ready", 44100, 1, 44100, false);
+        for (int i = 0; i < 3; i++) Obj("FoodProcessing" + i, audio.transform).AddComponent<AudioSource>().clip = Sound();
     }
 
     static StagingTaco Taco(float x)
@@ -130,19 +130,15 @@ public class StationTests : GameTest
         Box(taco.gameObject, true, 0.6f);
         ObjectSurfaceTrigger surface = Obj("Surface", taco.transform).AddComponent<ObjectSurfaceTrigger>();
         Box(surface.gameObject, true, 0.4f);
-        Set(taco, ("_ParticleSystem", Obj("Particle", taco.transform)), ("_DestructionParticleSystem", Obj("Destruction", taco.transform)),
-            ("_SalsaFullLabel", Obj("Full", taco.transform)), ("_SalsaOverfillLabel", Obj("Overfill", taco.transform)),
-            ("_MixedSalsaSkullVFX", Obj("Skull", taco.transform, active: false)), ("_SurfaceCollider", surface));
+        Set(taco, ("_MixedSalsaSkullVFX", Obj("Skull", taco.transform, active: false)), ("_SurfaceCollider", surface));
         Activate(taco);
         return taco;
     }
 
-    /// <summary>The player's tools: the arm models, attach points and the knife and spoon they show.</summary>
+    /// <summary>The player's tools: arm models, attach points, and the knife and spoon they show.</summary>
     static ToolManager Tools(GameObject knife = null, GameObject spoon = null)
     {
         ToolManager tools = MakeInactive<ToolManager>("Tools");
-        foreach (string field in new[] { "_NonSelectorParent", "_PanArmModel", "_KnifeArmModel", "_AlPastorKnifeArmModel", "_MoleArmModel", "_Selector", "_UITablet", "_PointerVisual" })
-            Set(tools, field, Obj(field, tools.transform));
         Set(tools, ("_PanAttachPoint", Obj("PanAttach", tools.transform, y: 1).transform), ("_FryerAttachPoint", Obj("FryerAttach", tools.transform, y: 1).transform),
             ("_Knives", new List<GameObject> { knife ?? Obj("Knife", null, active: false) }), ("_Spoon", spoon ?? Obj("Spoon", null, active: false)));
         Activate(tools);
@@ -153,7 +149,7 @@ public class StationTests : GameTest
     static ToolSelector ToolSelector(GameObject go, ToolManager.ToolType type)
     {
         go.AddComponent<MeshRenderer>();
-        return Set(go.AddComponent<ToolSelector>(), ("_ToolType", type), ("_OnHighlightSlothHand", Obj("Hand", go.transform)));
+        return Set(go.AddComponent<ToolSelector>(), ("_ToolType", type));
     }
 
     static void ClickController()
@@ -164,7 +160,7 @@ public class StationTests : GameTest
         Frames(1);
     }
 
-    /// <summary>Points at a tool and clicks, as the player takes it; a second click sets it down.</summary>
+    /// <summary>Points at a tool and clicks, as the player takes it; a click with the tool in hand sets it down.</summary>
     static void TakeTool(ToolSelector selector)
     {
         PointerEnter(selector.gameObject);
@@ -173,10 +169,9 @@ public class StationTests : GameTest
 
     static void Select(Component item) => ((ISelectable)item.GetComponent<BaseInteractiveObject>()).OnSelected();
     static void Release(Component item) => ((ISelectable)item.GetComponent<BaseInteractiveObject>()).OnUnSelected();
-
     static void MoveTo(Component item, float x, float y, float z = 0) => item.transform.position = new Vector3(x, y, z);
 
-    /// <summary>Picks an item up, carries it to a spot and lets go there, then steps a frame for the contact.</summary>
+    /// <summary>Picks an item up, carries it to a spot, lets go there and steps a frame for the contact.</summary>
     static void PutDown(Component item, float x, float y, float z = 0)
     {
         Select(item);
@@ -210,7 +205,7 @@ public class StationTests : GameTest
         }).ToList();
         GameObject chopped = Obj("Chopped", choppableObject.transform, active: false);
         Staging(chopped);
-        Set(choppable, ("_ChoppingPieces", pieces), ("_FinalPiece", chopped), ("_ChopSFX", new[] { AudioClip.Create("Chop", 4410, 1, 44100, false) }));
+        Set(choppable, ("_ChoppingPieces", pieces), ("_FinalPiece", chopped));
         Choosable(Obj("Choosable", root.transform), choppable);
     }
 
@@ -219,10 +214,10 @@ public class StationTests : GameTest
         ChoppingBlock block = MakeInactive<ChoppingBlock>("Block");
         ObjectSurfaceTrigger surface = Obj("Surface", block.transform).AddComponent<ObjectSurfaceTrigger>();
         Box(surface.gameObject, true, 1f);
-        Set(block, ("_ParticleSystem", Particle(block.transform)), ("_SurfaceCollider", surface), ("_NumberOfItemsAllowed", slots),
+        Set(block, ("_SurfaceCollider", surface), ("_NumberOfItemsAllowed", slots),
             ("_ItemSpawnTransforms", Enumerable.Range(0, slots).Select(i => Obj("Slot" + i, block.transform, i * 0.8f - 0.4f, 0.1f).transform).ToList()));
         GameObject zone = Obj("DropZone", block.transform, y: 0.8f);
-        Set(zone.AddComponent<ChoosableItemDropZone>(), ("_ParticleSystem", Particle(zone.transform)), ("_ChoppingBlock", block), ("_ChoosableTrigger", Box(zone, true, 1f)));
+        Set(zone.AddComponent<ChoosableItemDropZone>(), ("_ChoppingBlock", block), ("_ChoosableTrigger", Box(zone, true, 1f)));
         Activate(block);
         return block;
     }
@@ -364,10 +359,10 @@ public class StationTests : GameTest
     public void AShelfSpotRespawnsTheItemItStartedWith()
     {
         ItemSpawnPoint spot = MakeInactive<ItemSpawnPoint>("Spot");
-        GameObject particle = Obj("Particle", spot.transform);
+        GameObject particle = Obj("Particle", spot.transform, active: false);
         GameObject prefab = Prefab(null, "Lime");
         Choosable(prefab, grabTrigger: false);
-        Set(spot, ("_ItemToSpawnOnStart", Info(prefab, ItemType.Topping, "Lime")), ("_RespawnTimer", 1f));
+        Set(spot, ("_ItemToSpawnOnStart", Info(prefab, ItemType.Topping, "Lime")), ("_RespawnTimer", 1f), ("_RespawnParticlePrefab", particle));
         Activate(spot);
         Frames(1);
         StartSession();
@@ -388,7 +383,7 @@ public class StationTests : GameTest
 
     static BurntItem Burnable(GameObject go, Renderer renderer)
     {
-        BurntItem burnt = Set(go.AddComponent<BurntItem>(), ("_Renderer", new[] { renderer }), ("_SmokingParticles", new[] { Obj("Smoke", go.transform, active: false) }));
+        BurntItem burnt = Set(go.AddComponent<BurntItem>(), ("_Renderer", new[] { renderer }), ("_SmokingParticles", new GameObject[0]));
         burnt._BurntMat = burnt._BurntHighlightMat = new Material((Shader)null) { name = "Burnt" };
         return burnt;
     }
@@ -418,9 +413,7 @@ public class StationTests : GameTest
         GameObject cooked = Obj("Cooked", root.transform, active: false);
         Set(cookableObject.AddComponent<CookableItem>(), ("_StagingItem", Staging(cooked)), ("_RigidBody", body), ("_CookCollider", collider), ("_CookingTime", 2f),
             ("_CookingPieces", chunks), ("_StartColor", Raw), ("_FlipColor", Flipped), ("_FinishedColor", Done), ("_Renderer", new[] { renderer }),
-            ("_ParticleSystem", Particle(cookableObject.transform)), ("_TutorialText", Obj("Tutorial", cookableObject.transform)), ("_FlipText", Obj("Flip", cookableObject.transform, active: false)),
-            ("_OnHighlightSlothHand", Obj("Hand", cookableObject.transform)), ("_OnSelectedSlothHand", Obj("HeldHand", cookableObject.transform)),
-            ("_InteractiveObject", held), ("_ColliderToToggleOnSelection", collider), ("_DestructionParticle", Particle(cookableObject.transform)));
+            ("_InteractiveObject", held), ("_ColliderToToggleOnSelection", collider));
         Burnable(root, renderer);
         return root;
     }
@@ -435,16 +428,11 @@ public class StationTests : GameTest
         GameObject panObject = Obj("Pan", cooktop.transform, y: 0.05f);
         Pan pan = panObject.AddComponent<Pan>();
         pan.enabled = false;
-        Set(pan, ("_RigidBody", Body(panObject)), ("_ContainCookableCollider", Box(panObject, true, 0.3f)), ("_SlothHand", Obj("Hand", panObject.transform)),
-            ("_LeftSlothHand", Obj("LeftHand", panObject.transform)), ("_PanBaseLimiter", Obj("Limit", cooktop.transform).transform));
+        Set(pan, ("_RigidBody", Body(panObject)), ("_ContainCookableCollider", Box(panObject, true, 0.3f)));
         GameObject handle = Obj("PanHandle", cooktop.transform, x: 0.4f);
         ToolSelector(handle, ToolManager.ToolType.Pan);
-        Set(cooktop, ("_ParticleSystem", Particle(cooktop.transform)), ("_ItemSpawnTransform", Obj("Spawn", cooktop.transform, y: 0.1f).transform), ("_Pan", pan),
-            ("_PanOnCooktopLocation", Obj("PanSpot", cooktop.transform, y: 0.05f).transform), ("_PanHandleCollider", Box(handle, false, 0.1f)), ("_Timer", Obj("Timer", cooktop.transform)),
-            ("_SurfaceCollider", surface), ("_SetDownPanMessage", Obj("SetDownPan", cooktop.transform, active: false)), ("_GrillLightRenderer", Obj("Light", cooktop.transform).AddComponent<MeshRenderer>()),
-            ("_GrillPadRenderer", Obj("Pad", cooktop.transform).AddComponent<MeshRenderer>()), ("_TimerBellSFX", Sound(cooktop.transform)),
-            ("_TimerSpeedsSFX", Enumerable.Range(0, 4).Select(i => AudioClip.Create("Tick" + i, 44100, 1, 44100, false)).ToArray()),
-            ("_SizzleSFX", Sound(cooktop.transform)), ("_CookingParticleFX", Particle(cooktop.transform)));
+        Set(cooktop, ("_ItemSpawnTransform", Obj("Spawn", cooktop.transform, y: 0.1f).transform), ("_Pan", pan), ("_PanHandleCollider", Box(handle, false)),
+            ("_SurfaceCollider", surface), ("_SetDownPanMessage", Obj("SetDownPan", cooktop.transform, active: false)));
         Activate(cooktop);
         return cooktop;
     }
@@ -557,5 +545,93 @@ public class StationTests : GameTest
         PutDown(cooked, 20, 0.1f);
         Assert.Equal("Burnt", taco.CurrentTaco.Filling);
         Assert.NotNull(taco.transform.Find("BurntPlated(Clone)"));
+    }
+
+    /// <summary>A shelf item of its own kind (a fish, a chicken): the choosable in a container, its cooked staging item inside it.</summary>
+    static GameObject WholePrefab(string name, string id, out GameObject item, out GameObject cooked)
+    {
+        GameObject root = Prefab(null, name);
+        item = Obj(name, root.transform);
+        Info(item, ItemType.Filling, id);
+        Choosable(item, grabTrigger: false);
+        Subtitle(item);
+        cooked = Obj("Cooked", item.transform, active: false);
+        Staging(cooked);
+        Burnable(item, item.GetComponent<Renderer>());
+        return root;
+    }
+
+    static void Lift(ToolManager tools, ToolSelector basket, float by)
+    {
+        TakeTool(basket);
+        tools.FryerAttachPoint.position += Vector3.up * by;
+        Frames(1);
+        ClickController();
+    }
+
+    [Fact]
+    public void FryTwoFishStageTheFirstAndBurnTheSecond()
+    {
+        PersistentData.Instance.SetItemAvailability("DeepFryer", "DeepFryer00", (int)ItemIndicator.OWNED);
+        Plated("Snapper");
+        AudioObjects();
+        ToolManager tools = Tools();
+        Set(Make<Player>("Player"), ("_Controller", Make<GvrTrackedController>("Controller")));
+        GameObject fishPrefab = WholePrefab("Fish", "Snapper", out GameObject fishObject, out GameObject fried);
+        Set(fishObject.AddComponent<FryableFish>(), ("_FriedFish", fried), ("_FriedFishAnimator", fried.AddComponent<Animator>()), ("_BurntItem", fishObject.GetComponent<BurntItem>()));
+        ItemSpawnPoint iceBox = Obj("IceBoxSpawnPoint", null, 28, 1).AddComponent<ItemSpawnPoint>();
+        IceBoxLid lid = MakeInactive<IceBoxLid>("Lid");
+        lid.gameObject.AddComponent<MeshRenderer>();
+        Activate(Set(lid, ("_InteractiveObject", lid.gameObject.AddComponent<BaseInteractiveObject>())));
+        FishFryer fryer = MakeInactive<FishFryer>("Fryer");
+        fryer.transform.position = new Vector3(30, 0, 0);
+        FryBasket basket = Obj("Basket", fryer.transform).AddComponent<FryBasket>();
+        basket.gameObject.AddComponent<MeshRenderer>();
+        ObjectSurfaceTrigger surface = Obj("Surface", basket.transform).AddComponent<ObjectSurfaceTrigger>();
+        Box(surface.gameObject, true, 0.4f);
+        Set(basket, ("_SurfaceCollider", surface));
+        ToolSelector handle = ToolSelector(Obj("Handle", fryer.transform, x: 1), ToolManager.ToolType.FryBasket);
+        Set(fryer, ("_FryBasket", basket), ("_FryBasketToolSelectorCollider", Box(handle.gameObject, false)), ("_SelectionPreventionCollider", Box(fryer.gameObject, false)), ("_FishPrefab", fishPrefab));
+        Activate(fryer);
+        StagingTaco taco = Taco(20);
+        Frames(1);
+        GameInstance.Instance.HandleEnvironmentLoaded("Baja");
+        StartSession();
+        Frames(1);
+
+        // The ice box lid opens in Baja once the fryer is owned.
+        Select(lid);
+        Release(lid);
+        Assert.True(Get<AudioSource>(lid, "_DoorSFX").isPlaying);
+        FryableFish fish = iceBox.GetComponentInChildren<FryableFish>();
+        PutDown(fish, 30, 0.1f);
+        Assert.Equal(fish, basket.CurrentFish);
+        Assert.True(handle.GetComponent<Collider>().enabled);
+        TakeTool(handle);
+        tools.FryerAttachPoint.position += Vector3.down * 0.4f;
+        Frames(1);
+        Assert.Equal(FryBasket.State.Down, basket.CurrentState);
+        ClickController();
+        Seconds(3.6f);
+        Assert.True(fried.activeInHierarchy == false && fish.FriedFish.activeSelf && !fish.FriedFish.GetComponent<Collider>().enabled);
+        Seconds(3.5f);
+        Assert.True(GameObject.Find("Audio/FoodProcessing1").GetComponent<AudioSource>().isPlaying);
+        Lift(tools, handle, 0.4f);
+        Assert.Equal(FryBasket.State.Up, basket.CurrentState);
+        Assert.True(fish.FriedFish.GetComponent<Collider>().enabled);
+
+        PutDown(fish.FriedFish.GetComponent<StagingItem>(), 20, 0.1f);
+        Assert.Null(basket.CurrentFish);
+        Assert.Equal("Snapper", taco.CurrentTaco.Filling);
+
+        // The ice box has a fresh fish; left in the oil, it burns.
+        FryableFish second = iceBox.GetComponentInChildren<FryableFish>();
+        Assert.NotEqual(fish, second);
+        PutDown(second, 30, 0.1f);
+        Lift(tools, handle, -0.4f);
+        Seconds(15f);
+        Assert.False(second.BurntItem.IsBurnt);
+        Seconds(1f);
+        Assert.True(second.BurntItem.IsBurnt);
     }
 }
