@@ -65,7 +65,7 @@ public class MoleSpiceBowl : MonoBehaviour
     {
         if (_InBowlMoleSpice != null)
         {
-            Destroy(_InBowlMoleSpice);
+            Destroy(_InBowlMoleSpice.gameObject);
         }
     }
 

@@ -634,4 +634,94 @@ public class StationTests : GameTest
         Seconds(1f);
         Assert.True(second.BurntItem.IsBurnt);
     }
+
+    [Fact]
+    public void CookMoleFromChickenAndTwoSpicesAndStageIt()
+    {
+        Plated("Mole");
+        GameObject spoon = Obj("Spoon", null, 40, 2, active: false);
+        Body(spoon);
+        Box(spoon, true);
+        ToolManager tools = Tools(spoon: spoon);
+        ItemSpawnPoint iceBox = Obj("IceBoxSpawnPoint", null, 38, 1).AddComponent<ItemSpawnPoint>();
+        GameObject chickenPrefab = WholePrefab("Chicken", "Mole", out GameObject chickenObject, out GameObject finished);
+        Set(chickenObject.AddComponent<MoleChicken>(), ("_FinishedChicken", finished), ("_BurntItem", chickenObject.GetComponent<BurntItem>()));
+        Type infoType = typeof(MoleSpoon).GetNestedType("SpiceInfo", BindingFlags.NonPublic);
+        System.Collections.IList spoonSpices = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(infoType));
+        MoleSpiceBowl[] bowls = new[] { MoleSpice.SpiceType.ChilePowder, MoleSpice.SpiceType.Chocolate }.Select((type, i) =>
+        {
+            GameObject spice = Prefab(null, type.ToString());
+            Choosable(spice, grabTrigger: false);
+            object info = Activator.CreateInstance(infoType);
+            EngineHost.SetField(info, "_SpiceMesh", Obj("Mesh", spoon.transform));
+            EngineHost.SetField(info, "_MoleSpice", Set(spice.AddComponent<MoleSpice>(), ("_Spice", type)));
+            spoonSpices.Add(info);
+            MoleSpiceBowl bowl = MakeInactive<MoleSpiceBowl>("Bowl");
+            bowl.transform.position = new Vector3(42 + i, 0, 0);
+            Box(bowl.gameObject, false, 0.3f);
+            bowl.gameObject.AddComponent<MeshRenderer>();
+            Activate(Set(bowl, ("_SpiceType", type), ("_SpiceChoosablePrefab", spice.GetComponent<MoleSpice>())));
+            return bowl;
+        }).ToArray();
+        Set(spoon.AddComponent<MoleSpoon>(), ("_SpiceMeshes", spoonSpices), ("_SpiceSpawnPoint", Obj("Tip", spoon.transform, y: 0.4f).transform));
+        MoleCookPot pot = MakeInactive<MoleCookPot>("Pot");
+        pot.transform.position = new Vector3(40, 0, 0);
+        ObjectSurfaceTrigger surface = Obj("Surface", pot.transform).AddComponent<ObjectSurfaceTrigger>();
+        Box(surface.gameObject, true, 0.4f);
+        MolePotLid lid = MakeInactive<MolePotLid>("Lid");
+        Anim(lid.gameObject, "Mole_PotLid_Close", "Mole_Potlid_Rattle");
+        lid.gameObject.AddComponent<MeshRenderer>();
+        Activate(Set(lid, ("_OpenAnimation", lid.GetComponent<Animation>())));
+        GameObject sauce = Obj("Sauce", pot.transform);
+        sauce.AddComponent<MeshRenderer>();
+        GameObject splash = Obj("Splash", pot.transform);
+        splash.AddComponent<ParticleSystem>();
+        ToolSelector spoonSelector = ToolSelector(Obj("SpoonSelector", pot.transform, x: 1), ToolManager.ToolType.Spoon);
+        SpinTimer timer = Set(Obj("Timer", pot.transform).AddComponent<SpinTimer>());
+        Set(pot, ("_SurfaceCollider", surface), ("_ChickenPrefab", chickenPrefab), ("_ChickenSplashParticle", splash), ("_MolePotLid", lid), ("_LidSelector", Box(lid.gameObject, false)),
+            ("_MoleSpoon", spoonSelector), ("_SauceSurface", sauce), ("_SaucePositions", Enumerable.Range(0, 4).Select(i => Obj("Level" + i, pot.transform, y: i * 0.01f).transform).ToArray()), ("_Timer", timer));
+        Activate(pot);
+        StagingTaco taco = Taco(20);
+        AudioObjects();
+        Frames(1);
+        GameSession session = StartSession();
+        Frames(1);
+
+        MoleChicken chicken = iceBox.GetComponentInChildren<MoleChicken>();
+        PutDown(chicken, 40, 0.1f);
+        Assert.Equal(pot.transform, chicken.transform.parent.parent.parent);
+        // A spoonful of chile from its bowl, tipped over the pot; the chocolate by hand.
+        TakeTool(spoonSelector);
+        MoveTo(spoon.transform, 42, 0);
+        Frames(1);
+        MoveTo(spoon.transform, 40, 0.5f);
+        GvrControllerInput.SetOrientation(Quaternion.Euler(180, 0, 0));
+        Frames(1);
+        GvrControllerInput.SetOrientation(Quaternion.identity);
+        Frames(2);
+        ClickController();
+        Assert.False(pot.HasAllIngredientForCooking);
+        PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40, 0.1f);
+        Assert.True(pot.HasAllIngredientForCooking);
+        Assert.Equal(0.03f, sauce.transform.position.y, 3);
+
+        Assert.True(Get<Collider>(pot, "_LidSelector").enabled);
+        Click(lid.gameObject);
+        Assert.Equal(MolePotLid.Status.Closed, lid.CurrentStatus);
+        Seconds(5f);
+        Assert.Equal(SpinTimer.Status.Started, timer.CurrentStatus);
+        Assert.False(finished.activeInHierarchy);
+        Seconds(5.1f);
+        Assert.True(chicken.FinishedChicken.activeInHierarchy);
+        Assert.True(lid.GetComponent<Animation>().IsPlaying("Mole_Potlid_Rattle"));
+        Click(lid.gameObject);
+        PutDown(chicken.FinishedChicken.GetComponent<StagingItem>(), 20, 0.1f);
+        Assert.Equal("Mole", taco.CurrentTaco.Filling);
+        Assert.NotNull(iceBox.GetComponentInChildren<MoleChicken>());
+
+        // At the round's end each bowl's waiting spice goes.
+        GameInstance.Instance.HandleGameSessionEnded(session);
+        Frames(1);
+        Assert.Null(bowls[0].GetComponentInChildren<ChoosableItem>(true));
+    }
 }
