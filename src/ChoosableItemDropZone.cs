@@ -66,6 +66,8 @@ public class ChoosableItemDropZone : MonoBehaviour
 
             choppable.gameObject.SetActive(true);
             _ChoppingBlock.SetChoppableItem(choppable);
+            // The placed item is switched off inside the zone, which sends no exit.
+            IsValidObjectInDropZone = false;
         }
     }
 

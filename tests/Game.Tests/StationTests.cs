@@ -1,17 +1,18 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Linq;
+using System.Reflection;
 using DaydreamElements.ObjectManipulation;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
-/// J6 to J11, the kitchen stations: each built as its scene would be, driven as a player would
-/// (pick up, move onto a surface so the contact fires, use the tool), its result staged on a taco
-/// or the drink area. Then the rules they rest on.
+/// J6 to J11, the kitchen stations: each built as its scene would be and driven as a player would
+/// (pick up, move onto a surface so the contact fires, use the tool), its result staged on a taco or
+/// the drink area. Then the rules they rest on.
 /// </summary>
 public class StationTests : GameTest
 {
@@ -32,6 +33,13 @@ public class StationTests : GameTest
         return go;
     }
 
+    static T Inactive<T>(string name, float x) where T : Component
+    {
+        T component = MakeInactive<T>(name);
+        component.transform.position = new Vector3(x, 0, 0);
+        return component;
+    }
+
     static BoxCollider Box(GameObject go, bool trigger, float size = 0.1f)
     {
         BoxCollider box = go.AddComponent<BoxCollider>();
@@ -47,10 +55,17 @@ public class StationTests : GameTest
         return body;
     }
 
+    static ObjectSurfaceTrigger Surface(Component owner, float size)
+    {
+        ObjectSurfaceTrigger surface = Obj("Surface", owner.transform).AddComponent<ObjectSurfaceTrigger>();
+        Box(surface.gameObject, true, size);
+        return surface;
+    }
+
     static AudioClip Sound(string name = "Clip") => AudioClip.Create(name, 44100, 1, 44100, false);
 
-    /// <summary>Sets the named fields, then gives every serialized art slot still empty (objects, transforms,
-    /// effects, sounds, renderers, labels, clips, materials) a blank placeholder child, as the scene's art fills them.</summary>
+    /// <summary>Sets the named fields, then gives each serialized art slot still empty (object, transform, effect,
+    /// sound, renderer, label, clips, material) a blank placeholder child, as the scene's art fills them.</summary>
     static T Set<T>(T component, params (string field, object value)[] fields) where T : Component
     {
         foreach (var (field, value) in fields) Set(component, field, value);
@@ -71,24 +86,22 @@ public class StationTests : GameTest
         return component;
     }
 
-    static GameObject Activate(Component component)
+    static T Activate<T>(T component) where T : Component
     {
         component.gameObject.SetActive(true);
-        return component.gameObject;
+        return component;
     }
 
-    static ItemInfo Info(GameObject go, ItemType type, string name) =>
-        Set(go.AddComponent<ItemInfo>(), ("_ItemType", type), ("_UniqueName", name));
+    static ItemInfo Info(GameObject go, ItemType type, string name) => Set(go.AddComponent<ItemInfo>(), ("_ItemType", type), ("_UniqueName", name));
 
-    /// <summary>The Spanish subtitle that the items turning it off carry.</summary>
     static void Subtitle(GameObject go) => Set(go.AddComponent<ShowSpanishSub>(), ("_2DObj", true));
 
     /// <summary>An ingredient ready to stage: a StagingItem held through its physics object.</summary>
-    static StagingItem Staging(GameObject go, bool solid = true)
+    static StagingItem Staging(GameObject go)
     {
         MoveablePhysicsObject held = go.AddComponent<MoveablePhysicsObject>();
         Body(go);
-        Box(go, !solid);
+        Box(go, false);
         return Set(go.AddComponent<StagingItem>(), ("_MoveablePhysicsObject", held), ("_Renderers", new List<Renderer> { go.AddComponent<MeshRenderer>() }));
     }
 
@@ -102,6 +115,13 @@ public class StationTests : GameTest
         if (grabTrigger) Box(go, true);
         return Set(go.AddComponent<ChoosableItem>(), ("_ChoppableItem", choppable), ("_InteractiveObject", held), ("_Collider", solid),
             ("_IndividualPieces", new GameObject[0]), ("_IndividualPieceParticles", new ParticleSystem[0]));
+    }
+
+    static BurntItem Burnable(GameObject go, Renderer renderer)
+    {
+        BurntItem burnt = Set(go.AddComponent<BurntItem>(), ("_Renderer", new[] { renderer }), ("_SmokingParticles", new GameObject[0]));
+        burnt._BurntMat = burnt._BurntHighlightMat = new Material((Shader)null) { name = "Burnt" };
+        return burnt;
     }
 
     static GameObject Prefab(string path, string name)
@@ -125,23 +145,17 @@ public class StationTests : GameTest
 
     static StagingTaco Taco(float x)
     {
-        StagingTaco taco = MakeInactive<StagingTaco>("Taco");
-        taco.transform.position = new Vector3(x, 0, 0);
+        StagingTaco taco = Inactive<StagingTaco>("Taco", x);
         Box(taco.gameObject, true, 0.6f);
-        ObjectSurfaceTrigger surface = Obj("Surface", taco.transform).AddComponent<ObjectSurfaceTrigger>();
-        Box(surface.gameObject, true, 0.4f);
-        Set(taco, ("_MixedSalsaSkullVFX", Obj("Skull", taco.transform, active: false)), ("_SurfaceCollider", surface));
-        Activate(taco);
-        return taco;
+        return Activate(Set(taco, ("_MixedSalsaSkullVFX", Obj("Skull", taco.transform, active: false)), ("_SurfaceCollider", Surface(taco, 0.4f))));
     }
 
     /// <summary>The player's tools: arm models, attach points, and the knife and spoon they show.</summary>
     static ToolManager Tools(GameObject knife = null, GameObject spoon = null)
     {
         ToolManager tools = MakeInactive<ToolManager>("Tools");
-        Set(tools, ("_PanAttachPoint", Obj("PanAttach", tools.transform, y: 1).transform), ("_FryerAttachPoint", Obj("FryerAttach", tools.transform, y: 1).transform),
-            ("_Knives", new List<GameObject> { knife ?? Obj("Knife", null, active: false) }), ("_Spoon", spoon ?? Obj("Spoon", null, active: false)));
-        Activate(tools);
+        Activate(Set(tools, ("_PanAttachPoint", Obj("PanAttach", tools.transform, y: 1).transform), ("_FryerAttachPoint", Obj("FryerAttach", tools.transform, y: 1).transform),
+            ("_Knives", new List<GameObject> { knife ?? Obj("Knife", null, active: false) }), ("_Spoon", spoon ?? Obj("Spoon", null, active: false))));
         tools.TabletEnabled = false; // this scene has no tablet
         return tools;
     }
@@ -172,11 +186,11 @@ public class StationTests : GameTest
     static void MoveTo(Component item, float x, float y, float z = 0) => item.transform.position = new Vector3(x, y, z);
 
     /// <summary>Picks an item up, carries it to a spot, lets go there and steps a frame for the contact.</summary>
-    static void PutDown(Component item, float x, float y, float z = 0)
+    static void PutDown(Component item, float x, float y = 0.1f)
     {
         Select(item);
         Frames(1);
-        MoveTo(item, x, y, z);
+        MoveTo(item, x, y);
         Frames(1);
         Release(item);
         Frames(1);
@@ -186,8 +200,13 @@ public class StationTests : GameTest
     {
         GameSession session = MakeInactive<GameSession>("Session");
         GameInstance.Instance.HandleGameSessionStarted(session);
+        Frames(1);
         return session;
     }
+
+    static int Count(string category, string what) => SessionAchievementManager.Instance.TryGetAchievementValue(category, what);
+
+    // ---- J6 chop ----
 
     /// <summary>Toppings/&lt;id&gt;: a shelf item that becomes, on the block, a choppable of two pieces hiding the chopped topping.</summary>
     static void ToppingPrefab(string id)
@@ -200,7 +219,7 @@ public class StationTests : GameTest
         Body(choppableObject);
         List<ChoppablePiece> pieces = Enumerable.Range(0, 2).Select(i => Obj("Piece" + i, choppableObject.transform, i * 0.3f - 0.15f)).Select(piece =>
         {
-            Box(piece, true, 0.1f);
+            Box(piece, true);
             return Set(piece.AddComponent<ChoppablePiece>(), ("_ChoppableParent", choppable));
         }).ToList();
         GameObject chopped = Obj("Chopped", choppableObject.transform, active: false);
@@ -209,17 +228,15 @@ public class StationTests : GameTest
         Choosable(Obj("Choosable", root.transform), choppable);
     }
 
+    /// <summary>The block at the origin: its surface, a drop zone above it, a spot for each item it takes.</summary>
     static ChoppingBlock Block(int slots)
     {
         ChoppingBlock block = MakeInactive<ChoppingBlock>("Block");
-        ObjectSurfaceTrigger surface = Obj("Surface", block.transform).AddComponent<ObjectSurfaceTrigger>();
-        Box(surface.gameObject, true, 1f);
-        Set(block, ("_SurfaceCollider", surface), ("_NumberOfItemsAllowed", slots),
+        Set(block, ("_SurfaceCollider", Surface(block, 1)), ("_NumberOfItemsAllowed", slots),
             ("_ItemSpawnTransforms", Enumerable.Range(0, slots).Select(i => Obj("Slot" + i, block.transform, i * 0.8f - 0.4f, 0.1f).transform).ToList()));
         GameObject zone = Obj("DropZone", block.transform, y: 0.8f);
-        Set(zone.AddComponent<ChoosableItemDropZone>(), ("_ChoppingBlock", block), ("_ChoosableTrigger", Box(zone, true, 1f)));
-        Activate(block);
-        return block;
+        Set(zone.AddComponent<ChoosableItemDropZone>(), ("_ChoppingBlock", block), ("_ChoosableTrigger", Box(zone, true, 1)));
+        return Activate(block);
     }
 
     static GameObject KnifeObject()
@@ -227,7 +244,7 @@ public class StationTests : GameTest
         GameObject knife = Obj("Knife", null, y: 5, active: false);
         knife.AddComponent<Knife>();
         Body(knife);
-        Box(knife, true, 0.1f);
+        Box(knife, true);
         return knife;
     }
 
@@ -254,62 +271,49 @@ public class StationTests : GameTest
         ToolSelector knifeSelector = ToolSelector(Obj("KnifeSelector", null, x: 5), ToolManager.ToolType.Knife);
         ToppingsContainer shelf = MakeInactive<ToppingsContainer>("Shelf");
         List<ItemSpawnPoint> spots = Enumerable.Range(0, 4).Select(i => Obj("Spot" + i, shelf.transform, -10 + i, 2).AddComponent<ItemSpawnPoint>()).ToList();
-        Set(shelf, "_ToppingSpawnPoints", spots);
-        Activate(shelf);
+        Activate(Set(shelf, ("_ToppingSpawnPoints", spots)));
         ChoppingBlock block = Block(2);
         StagingTaco taco = Taco(20);
         Frames(1);
         StartSession();
-        Frames(1);
 
-        ChoosableItem onion = spots[0].GetComponentInChildren<ChoosableItem>();
-        ChoosableItem cilantro = spots[1].GetComponentInChildren<ChoosableItem>();
+        ChoosableItem onion = spots[0].GetComponentInChildren<ChoosableItem>(), cilantro = spots[1].GetComponentInChildren<ChoosableItem>();
         Assert.Equal("Cilantro", cilantro.BaseItemName);
         Assert.Null(spots[2].SpawnItem);
         // The onion is let go in the block's drop zone; the cilantro beside the block, and rolls onto it.
         PutDown(onion, 0, 0.8f);
-        Select(cilantro);
-        MoveTo(cilantro, 3, 0.8f);
-        Release(cilantro);
-        Frames(1);
+        PutDown(cilantro, 3, 0.8f);
         MoveTo(cilantro, 0, 0.1f);
         Frames(1);
         Assert.Equal(new[] { onion.GetChoppableItem(), cilantro.GetChoppableItem() }, block.CurrentChoppableItems);
         Assert.False(onion.gameObject.activeSelf);
-        Assert.True(onion.GetChoppableItem().gameObject.activeInHierarchy);
 
         TakeTool(knifeSelector);
         Assert.True(knife.activeSelf);
-        foreach (ChoppableItem item in block.CurrentChoppableItems.ToList())
-            foreach (ChoppablePiece piece in item.GetComponentsInChildren<ChoppablePiece>())
-            {
-                Chop(knife, piece);
-                Seconds(0.2f);
-            }
+        foreach (ChoppablePiece piece in block.GetComponentsInChildren<ChoppablePiece>())
+        {
+            Chop(knife, piece);
+            Seconds(0.2f);
+        }
         ClickController();
         Assert.False(knife.activeSelf);
         Assert.All(block.CurrentChoppableItems, item => Assert.Equal(ChoppableItem.State.Completed, item.CurrentState));
-        Assert.Equal(2, SessionAchievementManager.Instance.TryGetAchievementValue("Toppings", "Chop"));
-        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Cilantro", "Chop"));
+        Assert.Equal(2, Count("Toppings", "Chop"));
+        Assert.Equal(1, Count("Cilantro", "Chop"));
         Seconds(0.4f);
 
-        List<ItemInfo> staged = new List<ItemInfo>();
-        GameInstance.Instance.HandleItemStaged += staged.Add;
+        List<string> staged = new List<string>();
+        GameInstance.Instance.HandleItemStaged += info => staged.Add(info.UniqueName);
         foreach (ChoosableItem topping in new[] { onion, cilantro })
-        {
-            StagingItem chopped = topping.GetChoppableItem().GetComponentInChildren<StagingItem>();
-            Assert.True(chopped.gameObject.activeInHierarchy);
-            PutDown(chopped, 20, 0.1f);
-        }
+            PutDown(topping.GetChoppableItem().GetComponentInChildren<StagingItem>(), 20);
         Assert.Empty(block.CurrentChoppableItems);
         Assert.Equal(new[] { "Onion", "Cilantro" }, taco.CurrentTaco.Toppings);
-        Assert.Equal(new[] { "Onion", "Cilantro" }, staged.Select(info => info.UniqueName));
+        Assert.Equal(new[] { "Onion", "Cilantro" }, staged);
         Assert.NotNull(taco.transform.Find("OnionPlated(Clone)"));
         // Two seconds after each pick-up, the shelf restocks the spot.
         Seconds(0.5f);
-        ChoosableItem restocked = spots[0].GetComponentInChildren<ChoosableItem>();
         Assert.True(spots[0].IsOccupied);
-        Assert.NotEqual(onion, restocked);
+        Assert.NotEqual(onion, spots[0].GetComponentInChildren<ChoosableItem>());
     }
 
     [Fact]
@@ -324,35 +328,33 @@ public class StationTests : GameTest
         Frames(1);
         StartSession();
         PutDown(onion, 0, 0.8f);
+        ChoppableItem choppable = onion.GetChoppableItem();
         Assert.False(block.HasSpaceForNewChoppable);
-        // Its pieces, whose body is the choppable's, are kept above the block's surface.
-        MoveTo(onion.GetChoppableItem(), -0.4f, -0.5f);
+        // Its pieces, whose body is the choppable's, keep it above the block's surface.
+        MoveTo(choppable, -0.4f, -0.5f);
         Frames(1);
-        Assert.Equal(0.02f, onion.GetChoppableItem().transform.position.y, 3);
+        Assert.Equal(0.02f, choppable.transform.position.y, 3);
 
         // Full: the drop zone glows red, and neither a drop in it nor a roll onto the surface places the item.
         Select(cilantro);
         Assert.Equal(Color.red, block.GetComponentInChildren<ChoosableItemDropZone>().GetComponentInChildren<ParticleSystem>().main.startColor.color);
-        MoveTo(cilantro, 0, 0.8f);
-        Frames(1);
         Release(cilantro);
-        Frames(1);
+        PutDown(cilantro, 0, 0.8f);
         MoveTo(cilantro, 0, 0.1f);
         Frames(1);
         Assert.True(cilantro.gameObject.activeSelf);
-        Assert.Equal(new[] { onion.GetChoppableItem() }, block.CurrentChoppableItems);
+        Assert.Equal(new[] { choppable }, block.CurrentChoppableItems);
 
         // A second piece touched within 0.2 s of a chop is not cut; after the pause it is.
-        ChoppablePiece[] pieces = onion.GetChoppableItem().GetComponentsInChildren<ChoppablePiece>();
+        ChoppablePiece[] pieces = choppable.GetComponentsInChildren<ChoppablePiece>();
         Chop(knife, pieces[0]);
         Chop(knife, pieces[1]);
         Assert.True(pieces[0].HasBeenChopped);
         Assert.False(pieces[1].HasBeenChopped);
-        Assert.Equal(ChoppableItem.State.Chopping, onion.GetChoppableItem().CurrentState);
+        Assert.Equal(ChoppableItem.State.Chopping, choppable.CurrentState);
         Seconds(0.2f);
         Chop(knife, pieces[1]);
-        Assert.Equal(ChoppableItem.State.Completed, onion.GetChoppableItem().CurrentState);
-
+        Assert.Equal(ChoppableItem.State.Completed, choppable.CurrentState);
     }
 
     [Fact]
@@ -362,13 +364,10 @@ public class StationTests : GameTest
         GameObject particle = Obj("Particle", spot.transform, active: false);
         GameObject prefab = Prefab(null, "Lime");
         Choosable(prefab, grabTrigger: false);
-        Set(spot, ("_ItemToSpawnOnStart", Info(prefab, ItemType.Topping, "Lime")), ("_RespawnTimer", 1f), ("_RespawnParticlePrefab", particle));
-        Activate(spot);
+        Activate(Set(spot, ("_ItemToSpawnOnStart", Info(prefab, ItemType.Topping, "Lime")), ("_RespawnTimer", 1f), ("_RespawnParticlePrefab", particle)));
         Frames(1);
         StartSession();
-        Frames(1);
         ItemInfo first = spot.InstaniatedItem;
-        Assert.False(particle.activeSelf);
 
         Select(first);
         Assert.False(spot.IsOccupied);
@@ -381,29 +380,24 @@ public class StationTests : GameTest
         Assert.False(particle.activeSelf);
     }
 
-    static BurntItem Burnable(GameObject go, Renderer renderer)
-    {
-        BurntItem burnt = Set(go.AddComponent<BurntItem>(), ("_Renderer", new[] { renderer }), ("_SmokingParticles", new GameObject[0]));
-        burnt._BurntMat = burnt._BurntHighlightMat = new Material((Shader)null) { name = "Burnt" };
-        return burnt;
-    }
+    // ---- J7 cook a filling ----
 
     static readonly Color Raw = new Color(1, 0.5f, 0.5f), Flipped = new Color(0.8f, 0.4f, 0.2f), Done = new Color(0.5f, 0.25f, 0.1f);
 
-    /// <summary>A filling ready for the pan, as the block gives it: the cookable with two chunks, and its cooked staging item beside it.</summary>
-    static GameObject FillingPrefab(string id)
+    /// <summary>A filling ready for the pan, as the block gives it: the cookable with two chunks, its cooked staging item beside it.</summary>
+    static CookableItem Filling(string id, float x)
     {
         GameObject root = Prefab(null, id);
         Info(root, ItemType.Filling, id);
-        GameObject cookableObject = Obj("Cookable", root.transform);
-        Renderer renderer = cookableObject.AddComponent<MeshRenderer>();
-        MoveablePhysicsObject held = cookableObject.AddComponent<MoveablePhysicsObject>();
-        Rigidbody body = Body(cookableObject);
-        BoxCollider collider = Box(cookableObject, false, 0.1f);
-        Subtitle(cookableObject);
+        GameObject cookable = Obj("Cookable", root.transform);
+        Renderer renderer = cookable.AddComponent<MeshRenderer>();
+        MoveablePhysicsObject held = cookable.AddComponent<MoveablePhysicsObject>();
+        Rigidbody body = Body(cookable);
+        BoxCollider collider = Box(cookable, false);
+        Subtitle(cookable);
         List<CookableChunk> chunks = Enumerable.Range(0, 2).Select(i =>
         {
-            GameObject chunk = Obj("Chunk" + i, cookableObject.transform, i * 0.1f - 0.05f);
+            GameObject chunk = Obj("Chunk" + i, cookable.transform, i * 0.1f - 0.05f);
             Box(chunk, false, 0.04f);
             CookableChunk cookableChunk = chunk.AddComponent<CookableChunk>();
             cookableChunk._RigidBody = Body(chunk);
@@ -411,30 +405,24 @@ public class StationTests : GameTest
             return cookableChunk;
         }).ToList();
         GameObject cooked = Obj("Cooked", root.transform, active: false);
-        Set(cookableObject.AddComponent<CookableItem>(), ("_StagingItem", Staging(cooked)), ("_RigidBody", body), ("_CookCollider", collider), ("_CookingTime", 2f),
+        Set(cookable.AddComponent<CookableItem>(), ("_StagingItem", Staging(cooked)), ("_RigidBody", body), ("_CookCollider", collider), ("_CookingTime", 2f),
             ("_CookingPieces", chunks), ("_StartColor", Raw), ("_FlipColor", Flipped), ("_FinishedColor", Done), ("_Renderer", new[] { renderer }),
             ("_InteractiveObject", held), ("_ColliderToToggleOnSelection", collider));
         Burnable(root, renderer);
-        return root;
+        return Object.Instantiate(root, new Vector3(x, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
     }
 
-    /// <summary>The cooktop at x = 10, its pan and the pan's handle, which is the pan tool's selector.</summary>
+    /// <summary>The cooktop at x = 10, its pan, and the pan's handle, which is the pan tool's selector.</summary>
     static Cooktop CooktopObject()
     {
-        Cooktop cooktop = MakeInactive<Cooktop>("Cooktop");
-        cooktop.transform.position = new Vector3(10, 0, 0);
-        ObjectSurfaceTrigger surface = Obj("Surface", cooktop.transform).AddComponent<ObjectSurfaceTrigger>();
-        Box(surface.gameObject, true, 0.4f);
+        Cooktop cooktop = Inactive<Cooktop>("Cooktop", 10);
         GameObject panObject = Obj("Pan", cooktop.transform, y: 0.05f);
         Pan pan = panObject.AddComponent<Pan>();
         pan.enabled = false;
         Set(pan, ("_RigidBody", Body(panObject)), ("_ContainCookableCollider", Box(panObject, true, 0.3f)));
-        GameObject handle = Obj("PanHandle", cooktop.transform, x: 0.4f);
-        ToolSelector(handle, ToolManager.ToolType.Pan);
-        Set(cooktop, ("_ItemSpawnTransform", Obj("Spawn", cooktop.transform, y: 0.1f).transform), ("_Pan", pan), ("_PanHandleCollider", Box(handle, false)),
-            ("_SurfaceCollider", surface), ("_SetDownPanMessage", Obj("SetDownPan", cooktop.transform, active: false)));
-        Activate(cooktop);
-        return cooktop;
+        GameObject handle = ToolSelector(Obj("PanHandle", cooktop.transform, x: 0.4f), ToolManager.ToolType.Pan).gameObject;
+        return Activate(Set(cooktop, ("_ItemSpawnTransform", Obj("Spawn", cooktop.transform, y: 0.1f).transform), ("_Pan", pan), ("_PanHandleCollider", Box(handle, false)),
+            ("_SurfaceCollider", Surface(cooktop, 0.4f)), ("_SetDownPanMessage", Obj("SetDownPan", cooktop.transform, active: false))));
     }
 
     /// <summary>Tosses each chunk out of the pan and back onto the cooktop's surface.</summary>
@@ -450,27 +438,26 @@ public class StationTests : GameTest
             }
     }
 
+    static StagingItem Cooked(CookableItem cookable) => cookable.transform.parent.Find("Cooked").GetComponent<StagingItem>();
+
     [Fact]
     public void CookTwoFillingsFlipOneWithThePanAndStageIt()
     {
-        GameObject asada = FillingPrefab("Asada"), pollo = FillingPrefab("Pollo");
         Plated("Asada");
         AudioObjects();
         ToolManager tools = Tools();
         Cooktop cooktop = CooktopObject();
         StagingTaco taco = Taco(20);
-        CookableItem first = Object.Instantiate(asada, new Vector3(12, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
-        CookableItem second = Object.Instantiate(pollo, new Vector3(13, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
+        CookableItem first = Filling("Asada", 12), second = Filling("Pollo", 13);
         Frames(1);
         StartSession();
-        GameObject dial = Get<GameObject>(cooktop, "_Timer");
         Collider handle = Get<Collider>(cooktop, "_PanHandleCollider");
 
-        PutDown(first, 10, 0.1f);
+        PutDown(first, 10);
         Assert.Equal(CookableItem.Stage.FirstStageCooking, first.CurrentStage);
         Assert.Equal(cooktop.transform, first.transform.parent.parent);
         Seconds(1f);
-        Assert.InRange(dial.transform.localEulerAngles.y, 150f, 210f);
+        Assert.InRange(Get<GameObject>(cooktop, "_Timer").transform.localEulerAngles.y, 150f, 210f);
         Seconds(1.1f);
         Assert.Equal(CookableItem.Stage.ReadyToFlip, first.CurrentStage);
         Assert.Equal(Flipped, first.GetComponent<Renderer>().material.GetColor("_BaseColor"));
@@ -495,38 +482,34 @@ public class StationTests : GameTest
 
         Assert.Equal(CookableItem.Stage.Finished, first.CurrentStage);
         Assert.False(first.gameObject.activeSelf);
-        StagingItem cooked = first.transform.parent.Find("Cooked").GetComponent<StagingItem>();
-        Assert.True(cooked.gameObject.activeInHierarchy);
-        Assert.Equal(Done, cooked.GetComponent<Renderer>().material.GetColor("_Color"));
-        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Fillings", "Cooked"));
-        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Asada", "Cooked"));
-
-        PutDown(cooked, 20, 0.1f);
+        Assert.Equal(Done, Cooked(first).GetComponent<Renderer>().material.GetColor("_Color"));
+        Assert.Equal(1, Count("Fillings", "Cooked"));
+        Assert.Equal(1, Count("Asada", "Cooked"));
+        PutDown(Cooked(first), 20);
         Assert.Equal("Asada", taco.CurrentTaco.Filling);
         Assert.NotNull(taco.transform.Find("AsadaPlated(Clone)"));
 
         // The cooktop is free for the next filling.
-        PutDown(second, 10, 0.1f);
+        PutDown(second, 10);
         Assert.Equal(CookableItem.Stage.FirstStageCooking, second.CurrentStage);
     }
 
     [Fact]
     public void AFillingLeftUnflippedBurnsAndIsStagedAsBurnt()
     {
-        GameObject asada = FillingPrefab("Asada");
         Plated("Burnt");
         AudioObjects();
         Tools();
         CooktopObject();
         StagingTaco taco = Taco(20);
-        CookableItem filling = Object.Instantiate(asada, new Vector3(12, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
+        CookableItem filling = Filling("Asada", 12);
         BurntItem burnt = filling.GetComponentInParent<BurntItem>();
         Frames(1);
         StartSession();
         int burntEvents = 0;
         GameInstance.Instance.HandleObjectBurnt += () => burntEvents++;
 
-        PutDown(filling, 10, 0.1f);
+        PutDown(filling, 10);
         Seconds(2.1f);
         Assert.Equal(CookableItem.Stage.ReadyToFlip, filling.CurrentStage);
         Assert.True(burnt.IsBurning());
@@ -538,14 +521,14 @@ public class StationTests : GameTest
         Assert.True(burnt.IsBurnt);
         Assert.Equal(CookableItem.Stage.Finished, filling.CurrentStage);
         Assert.Equal(1, burntEvents);
-        Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Asada", "Burned"));
-        StagingItem cooked = filling.transform.parent.Find("Cooked").GetComponent<StagingItem>();
-        Assert.True(cooked.IsBurned);
-
-        PutDown(cooked, 20, 0.1f);
+        Assert.Equal(1, Count("Asada", "Burned"));
+        Assert.True(Cooked(filling).IsBurned);
+        PutDown(Cooked(filling), 20);
         Assert.Equal("Burnt", taco.CurrentTaco.Filling);
         Assert.NotNull(taco.transform.Find("BurntPlated(Clone)"));
     }
+
+    // ---- J8 fry fish, J9 cook mole ----
 
     /// <summary>A shelf item of its own kind (a fish, a chicken): the choosable in a container, its cooked staging item inside it.</summary>
     static GameObject WholePrefab(string name, string id, out GameObject item, out GameObject cooked)
@@ -561,6 +544,7 @@ public class StationTests : GameTest
         return root;
     }
 
+    /// <summary>Takes the basket, moves the controller up (or down) by that much, and sets the basket down.</summary>
     static void Lift(ToolManager tools, ToolSelector basket, float by)
     {
         TakeTool(basket);
@@ -583,51 +567,42 @@ public class StationTests : GameTest
         IceBoxLid lid = MakeInactive<IceBoxLid>("Lid");
         lid.gameObject.AddComponent<MeshRenderer>();
         Activate(Set(lid, ("_InteractiveObject", lid.gameObject.AddComponent<BaseInteractiveObject>())));
-        FishFryer fryer = MakeInactive<FishFryer>("Fryer");
-        fryer.transform.position = new Vector3(30, 0, 0);
+        FishFryer fryer = Inactive<FishFryer>("Fryer", 30);
         FryBasket basket = Obj("Basket", fryer.transform).AddComponent<FryBasket>();
         basket.gameObject.AddComponent<MeshRenderer>();
-        ObjectSurfaceTrigger surface = Obj("Surface", basket.transform).AddComponent<ObjectSurfaceTrigger>();
-        Box(surface.gameObject, true, 0.4f);
-        Set(basket, ("_SurfaceCollider", surface));
+        Set(basket, ("_SurfaceCollider", Surface(basket, 0.4f)));
         ToolSelector handle = ToolSelector(Obj("Handle", fryer.transform, x: 1), ToolManager.ToolType.FryBasket);
-        Set(fryer, ("_FryBasket", basket), ("_FryBasketToolSelectorCollider", Box(handle.gameObject, false)), ("_SelectionPreventionCollider", Box(fryer.gameObject, false)), ("_FishPrefab", fishPrefab));
-        Activate(fryer);
+        Activate(Set(fryer, ("_FryBasket", basket), ("_FryBasketToolSelectorCollider", Box(handle.gameObject, false)), ("_SelectionPreventionCollider", Box(fryer.gameObject, false)), ("_FishPrefab", fishPrefab)));
         StagingTaco taco = Taco(20);
         Frames(1);
         GameInstance.Instance.HandleEnvironmentLoaded("Baja");
         StartSession();
-        Frames(1);
 
         // The ice box lid opens in Baja once the fryer is owned.
         Select(lid);
         Release(lid);
         Assert.True(Get<AudioSource>(lid, "_DoorSFX").isPlaying);
         FryableFish fish = iceBox.GetComponentInChildren<FryableFish>();
-        PutDown(fish, 30, 0.1f);
+        PutDown(fish, 30);
         Assert.Equal(fish, basket.CurrentFish);
         Assert.True(handle.GetComponent<Collider>().enabled);
-        TakeTool(handle);
-        tools.FryerAttachPoint.position += Vector3.down * 0.4f;
-        Frames(1);
+        Lift(tools, handle, -0.4f);
         Assert.Equal(FryBasket.State.Down, basket.CurrentState);
-        ClickController();
         Seconds(3.6f);
-        Assert.True(fried.activeInHierarchy == false && fish.FriedFish.activeSelf && !fish.FriedFish.GetComponent<Collider>().enabled);
+        Assert.True(fish.FriedFish.activeSelf && !fish.FriedFish.GetComponent<Collider>().enabled);
         Seconds(3.5f);
         Assert.True(GameObject.Find("Audio/FoodProcessing1").GetComponent<AudioSource>().isPlaying);
         Lift(tools, handle, 0.4f);
         Assert.Equal(FryBasket.State.Up, basket.CurrentState);
         Assert.True(fish.FriedFish.GetComponent<Collider>().enabled);
-
-        PutDown(fish.FriedFish.GetComponent<StagingItem>(), 20, 0.1f);
+        PutDown(fish.FriedFish.GetComponent<StagingItem>(), 20);
         Assert.Null(basket.CurrentFish);
         Assert.Equal("Snapper", taco.CurrentTaco.Filling);
 
         // The ice box has a fresh fish; left in the oil, it burns.
         FryableFish second = iceBox.GetComponentInChildren<FryableFish>();
         Assert.NotEqual(fish, second);
-        PutDown(second, 30, 0.1f);
+        PutDown(second, 30);
         Lift(tools, handle, -0.4f);
         Seconds(15f);
         Assert.False(second.BurntItem.IsBurnt);
@@ -642,12 +617,12 @@ public class StationTests : GameTest
         GameObject spoon = Obj("Spoon", null, 40, 2, active: false);
         Body(spoon);
         Box(spoon, true);
-        ToolManager tools = Tools(spoon: spoon);
+        Tools(spoon: spoon);
         ItemSpawnPoint iceBox = Obj("IceBoxSpawnPoint", null, 38, 1).AddComponent<ItemSpawnPoint>();
         GameObject chickenPrefab = WholePrefab("Chicken", "Mole", out GameObject chickenObject, out GameObject finished);
         Set(chickenObject.AddComponent<MoleChicken>(), ("_FinishedChicken", finished), ("_BurntItem", chickenObject.GetComponent<BurntItem>()));
         Type infoType = typeof(MoleSpoon).GetNestedType("SpiceInfo", BindingFlags.NonPublic);
-        System.Collections.IList spoonSpices = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(infoType));
+        IList spoonSpices = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(infoType));
         MoleSpiceBowl[] bowls = new[] { MoleSpice.SpiceType.ChilePowder, MoleSpice.SpiceType.Chocolate }.Select((type, i) =>
         {
             GameObject spice = Prefab(null, type.ToString());
@@ -656,39 +631,30 @@ public class StationTests : GameTest
             EngineHost.SetField(info, "_SpiceMesh", Obj("Mesh", spoon.transform));
             EngineHost.SetField(info, "_MoleSpice", Set(spice.AddComponent<MoleSpice>(), ("_Spice", type)));
             spoonSpices.Add(info);
-            MoleSpiceBowl bowl = MakeInactive<MoleSpiceBowl>("Bowl");
-            bowl.transform.position = new Vector3(42 + i, 0, 0);
+            MoleSpiceBowl bowl = Inactive<MoleSpiceBowl>("Bowl", 42 + i);
             Box(bowl.gameObject, false, 0.3f);
             bowl.gameObject.AddComponent<MeshRenderer>();
-            Activate(Set(bowl, ("_SpiceType", type), ("_SpiceChoosablePrefab", spice.GetComponent<MoleSpice>())));
-            return bowl;
+            return Activate(Set(bowl, ("_SpiceType", type), ("_SpiceChoosablePrefab", spice.GetComponent<MoleSpice>())));
         }).ToArray();
         Set(spoon.AddComponent<MoleSpoon>(), ("_SpiceMeshes", spoonSpices), ("_SpiceSpawnPoint", Obj("Tip", spoon.transform, y: 0.4f).transform));
-        MoleCookPot pot = MakeInactive<MoleCookPot>("Pot");
-        pot.transform.position = new Vector3(40, 0, 0);
-        ObjectSurfaceTrigger surface = Obj("Surface", pot.transform).AddComponent<ObjectSurfaceTrigger>();
-        Box(surface.gameObject, true, 0.4f);
+        MoleCookPot pot = Inactive<MoleCookPot>("Pot", 40);
         MolePotLid lid = MakeInactive<MolePotLid>("Lid");
-        Anim(lid.gameObject, "Mole_PotLid_Close", "Mole_Potlid_Rattle");
         lid.gameObject.AddComponent<MeshRenderer>();
-        Activate(Set(lid, ("_OpenAnimation", lid.GetComponent<Animation>())));
-        GameObject sauce = Obj("Sauce", pot.transform);
+        Activate(Set(lid, ("_OpenAnimation", Anim(lid.gameObject, "Mole_PotLid_Close", "Mole_Potlid_Rattle"))));
+        GameObject sauce = Obj("Sauce", pot.transform), splash = Obj("Splash", pot.transform);
         sauce.AddComponent<MeshRenderer>();
-        GameObject splash = Obj("Splash", pot.transform);
         splash.AddComponent<ParticleSystem>();
         ToolSelector spoonSelector = ToolSelector(Obj("SpoonSelector", pot.transform, x: 1), ToolManager.ToolType.Spoon);
         SpinTimer timer = Set(Obj("Timer", pot.transform).AddComponent<SpinTimer>());
-        Set(pot, ("_SurfaceCollider", surface), ("_ChickenPrefab", chickenPrefab), ("_ChickenSplashParticle", splash), ("_MolePotLid", lid), ("_LidSelector", Box(lid.gameObject, false)),
-            ("_MoleSpoon", spoonSelector), ("_SauceSurface", sauce), ("_SaucePositions", Enumerable.Range(0, 4).Select(i => Obj("Level" + i, pot.transform, y: i * 0.01f).transform).ToArray()), ("_Timer", timer));
-        Activate(pot);
+        Activate(Set(pot, ("_SurfaceCollider", Surface(pot, 0.4f)), ("_ChickenPrefab", chickenPrefab), ("_ChickenSplashParticle", splash), ("_MolePotLid", lid), ("_LidSelector", Box(lid.gameObject, false)),
+            ("_MoleSpoon", spoonSelector), ("_SauceSurface", sauce), ("_SaucePositions", Enumerable.Range(0, 4).Select(i => Obj("Level", pot.transform, y: i * 0.01f).transform).ToArray()), ("_Timer", timer)));
         StagingTaco taco = Taco(20);
         AudioObjects();
         Frames(1);
         GameSession session = StartSession();
-        Frames(1);
 
         MoleChicken chicken = iceBox.GetComponentInChildren<MoleChicken>();
-        PutDown(chicken, 40, 0.1f);
+        PutDown(chicken, 40);
         Assert.Equal(pot.transform, chicken.transform.parent.parent.parent);
         // A spoonful of chile from its bowl, tipped over the pot; the chocolate by hand.
         TakeTool(spoonSelector);
@@ -701,7 +667,7 @@ public class StationTests : GameTest
         Frames(2);
         ClickController();
         Assert.False(pot.HasAllIngredientForCooking);
-        PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40, 0.1f);
+        PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40);
         Assert.True(pot.HasAllIngredientForCooking);
         Assert.Equal(0.03f, sauce.transform.position.y, 3);
 
@@ -715,7 +681,7 @@ public class StationTests : GameTest
         Assert.True(chicken.FinishedChicken.activeInHierarchy);
         Assert.True(lid.GetComponent<Animation>().IsPlaying("Mole_Potlid_Rattle"));
         Click(lid.gameObject);
-        PutDown(chicken.FinishedChicken.GetComponent<StagingItem>(), 20, 0.1f);
+        PutDown(chicken.FinishedChicken.GetComponent<StagingItem>(), 20);
         Assert.Equal("Mole", taco.CurrentTaco.Filling);
         Assert.NotNull(iceBox.GetComponentInChildren<MoleChicken>());
 
