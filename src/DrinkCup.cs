@@ -129,8 +129,7 @@ public class DrinkCup : MonoBehaviour
 
     private void OnFlavorSelected(string inName, Color inDrinkColor)
     {
-        _ItemInfo.UniqueName = inName;
-        _DrinkFillRenderer.material.SetColor("_BaseColor", inDrinkColor);
+        _DrinkFillRenderer.material.SetColor("_Color", inDrinkColor);
     }
 
     private void OnSelected()

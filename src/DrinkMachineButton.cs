@@ -104,8 +104,9 @@ public class DrinkMachineButton : MonoBehaviour, IPointerEnterHandler, IPointerE
 
     public void DrinkMachineSpeed(float fillSpeed)
     {
-        // The pour lasts long enough to fill one cup; for example 0.25 per second gives 4 seconds.
-        // A speed of 0 gives infinity.
-        time = 1/fillSpeed;
+        // The pour fills one cup to the middle of its full range (1 to 1.4), so frame timing cannot
+        // leave it just short; for example 0.25 per second gives 4.8 seconds. A speed of 0 gives
+        // infinity.
+        time = 1.2f/fillSpeed;
     }
 }

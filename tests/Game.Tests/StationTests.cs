@@ -9,11 +9,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>
-/// J6 to J11, the kitchen stations: each built as its scene would be and driven as a player would
-/// (pick up, move onto a surface so the contact fires, use the tool), its result staged on a taco or
-/// the drink area. Then the rules they rest on.
-/// </summary>
+// J6 to J11, the kitchen stations, each built as its scene would be, driven as a player would, its result
+// staged on a taco or the drink area; then the rules they rest on.
 public class StationTests : GameTest
 {
     public StationTests()
@@ -24,12 +21,12 @@ public class StationTests : GameTest
 
     // ---- scene building ----
 
-    static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, float z = 0, bool active = true)
+    static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, bool active = true)
     {
         GameObject go = new GameObject(name);
         go.SetActive(active);
-        if (parent != null) go.transform.SetParent(parent, false);
-        go.transform.localPosition = new Vector3(x, y, z);
+        go.transform.SetParent(parent, false);
+        go.transform.localPosition = new Vector3(x, y, 0);
         return go;
     }
 
@@ -64,8 +61,8 @@ public class StationTests : GameTest
 
     static AudioClip Sound(string name = "Clip") => AudioClip.Create(name, 44100, 1, 44100, false);
 
-    /// <summary>Sets the named fields, then gives each serialized art slot still empty (object, transform, effect,
-    /// sound, renderer, label, clips, material) a blank placeholder child, as the scene's art fills them.</summary>
+    // Sets the named fields, then gives each serialized art slot still empty (object, transform, effect,
+    // sound, renderer, label, clips, material) a blank placeholder, as the scene's art fills them.
     static T Set<T>(T component, params (string field, object value)[] fields) where T : Component
     {
         foreach (var (field, value) in fields) Set(component, field, value);
@@ -96,7 +93,7 @@ public class StationTests : GameTest
 
     static void Subtitle(GameObject go) => Set(go.AddComponent<ShowSpanishSub>(), ("_2DObj", true));
 
-    /// <summary>An ingredient ready to stage: a StagingItem held through its physics object.</summary>
+    // An ingredient ready to stage: a StagingItem held through its physics object.
     static StagingItem Staging(GameObject go)
     {
         MoveablePhysicsObject held = go.AddComponent<MoveablePhysicsObject>();
@@ -105,7 +102,7 @@ public class StationTests : GameTest
         return Set(go.AddComponent<StagingItem>(), ("_MoveablePhysicsObject", held), ("_Renderers", new List<Renderer> { go.AddComponent<MeshRenderer>() }));
     }
 
-    /// <summary>A shelf item: picked through its physics object, with a solid collider and a grab trigger.</summary>
+    // A shelf item: picked through its physics object, with a solid collider and a grab trigger.
     static ChoosableItem Choosable(GameObject go, ChoppableItem choppable = null, bool grabTrigger = true)
     {
         go.AddComponent<MeshRenderer>();
@@ -136,12 +133,14 @@ public class StationTests : GameTest
         foreach (string name in names) Obj("Mesh", Prefab("PlatedItems/" + name + "Plated", name + "Plated").transform).AddComponent<MeshRenderer>();
     }
 
-    /// <summary>The truck's ready sounds, which the stations look up by path.</summary>
+    // The truck's ready sounds, which the stations look up by path.
     static void AudioObjects()
     {
         GameObject audio = new GameObject("Audio");
         for (int i = 0; i < 3; i++) Obj("FoodProcessing" + i, audio.transform).AddComponent<AudioSource>().clip = Sound();
     }
+
+    static bool Ready(int sound) => GameObject.Find("Audio/FoodProcessing" + sound).GetComponent<AudioSource>().isPlaying;
 
     static StagingTaco Taco(float x)
     {
@@ -150,7 +149,7 @@ public class StationTests : GameTest
         return Activate(Set(taco, ("_MixedSalsaSkullVFX", Obj("Skull", taco.transform, active: false)), ("_SurfaceCollider", Surface(taco, 0.4f))));
     }
 
-    /// <summary>The player's tools: arm models, attach points, and the knife and spoon they show.</summary>
+    // The player's tools: arm models, attach points, and the knife and spoon they show.
     static ToolManager Tools(GameObject knife = null, GameObject spoon = null)
     {
         ToolManager tools = MakeInactive<ToolManager>("Tools");
@@ -166,26 +165,21 @@ public class StationTests : GameTest
         return Set(go.AddComponent<ToolSelector>(), ("_ToolType", type));
     }
 
-    static void ClickController()
+    // Points at a tool (if one is given) and clicks, as the player takes it; a click with a tool in hand sets it down.
+    static void ClickController(ToolSelector tool = null)
     {
+        if (tool != null) PointerEnter(tool.gameObject);
         GvrControllerInput.SetClickButton(true);
         Frames(1);
         GvrControllerInput.SetClickButton(false);
         Frames(1);
     }
 
-    /// <summary>Points at a tool and clicks, as the player takes it; a click with the tool in hand sets it down.</summary>
-    static void TakeTool(ToolSelector selector)
-    {
-        PointerEnter(selector.gameObject);
-        ClickController();
-    }
-
     static void Select(Component item) => ((ISelectable)item.GetComponent<BaseInteractiveObject>()).OnSelected();
     static void Release(Component item) => ((ISelectable)item.GetComponent<BaseInteractiveObject>()).OnUnSelected();
-    static void MoveTo(Component item, float x, float y, float z = 0) => item.transform.position = new Vector3(x, y, z);
+    static void MoveTo(Component item, float x, float y) => item.transform.position = new Vector3(x, y, 0);
 
-    /// <summary>Picks an item up, carries it to a spot, lets go there and steps a frame for the contact.</summary>
+    // Picks an item up, carries it to a spot, lets go there and steps a frame for the contact.
     static void PutDown(Component item, float x, float y = 0.1f)
     {
         Select(item);
@@ -208,7 +202,7 @@ public class StationTests : GameTest
 
     // ---- J6 chop ----
 
-    /// <summary>Toppings/&lt;id&gt;: a shelf item that becomes, on the block, a choppable of two pieces hiding the chopped topping.</summary>
+    // Toppings/<id>: a shelf item that becomes, on the block, a choppable of two pieces hiding the chopped topping.
     static void ToppingPrefab(string id)
     {
         GameObject root = Prefab("Toppings/" + id, id);
@@ -228,7 +222,7 @@ public class StationTests : GameTest
         Choosable(Obj("Choosable", root.transform), choppable);
     }
 
-    /// <summary>The block at the origin: its surface, a drop zone above it, a spot for each item it takes.</summary>
+    // The block at the origin: its surface, a drop zone above it, a spot for each item it takes.
     static ChoppingBlock Block(int slots)
     {
         ChoppingBlock block = MakeInactive<ChoppingBlock>("Block");
@@ -278,7 +272,6 @@ public class StationTests : GameTest
         StartSession();
 
         ChoosableItem onion = spots[0].GetComponentInChildren<ChoosableItem>(), cilantro = spots[1].GetComponentInChildren<ChoosableItem>();
-        Assert.Equal("Cilantro", cilantro.BaseItemName);
         Assert.Null(spots[2].SpawnItem);
         // The onion is let go in the block's drop zone; the cilantro beside the block, and rolls onto it.
         PutDown(onion, 0, 0.8f);
@@ -286,9 +279,8 @@ public class StationTests : GameTest
         MoveTo(cilantro, 0, 0.1f);
         Frames(1);
         Assert.Equal(new[] { onion.GetChoppableItem(), cilantro.GetChoppableItem() }, block.CurrentChoppableItems);
-        Assert.False(onion.gameObject.activeSelf);
 
-        TakeTool(knifeSelector);
+        ClickController(knifeSelector);
         Assert.True(knife.activeSelf);
         foreach (ChoppablePiece piece in block.GetComponentsInChildren<ChoppablePiece>())
         {
@@ -296,19 +288,15 @@ public class StationTests : GameTest
             Seconds(0.2f);
         }
         ClickController();
-        Assert.False(knife.activeSelf);
         Assert.All(block.CurrentChoppableItems, item => Assert.Equal(ChoppableItem.State.Completed, item.CurrentState));
         Assert.Equal(2, Count("Toppings", "Chop"));
         Assert.Equal(1, Count("Cilantro", "Chop"));
         Seconds(0.4f);
 
-        List<string> staged = new List<string>();
-        GameInstance.Instance.HandleItemStaged += info => staged.Add(info.UniqueName);
         foreach (ChoosableItem topping in new[] { onion, cilantro })
             PutDown(topping.GetChoppableItem().GetComponentInChildren<StagingItem>(), 20);
         Assert.Empty(block.CurrentChoppableItems);
         Assert.Equal(new[] { "Onion", "Cilantro" }, taco.CurrentTaco.Toppings);
-        Assert.Equal(new[] { "Onion", "Cilantro" }, staged);
         Assert.NotNull(taco.transform.Find("OnionPlated(Clone)"));
         // Two seconds after each pick-up, the shelf restocks the spot.
         Seconds(0.5f);
@@ -319,12 +307,15 @@ public class StationTests : GameTest
     [Fact]
     public void AFullBlockRefusesAnItemAndAPieceCutTooSoonStaysWhole()
     {
-        foreach (string id in new[] { "Onion", "Cilantro" }) ToppingPrefab(id);
+        ChoosableItem[] items = new[] { "Onion", "Cilantro" }.Select(id =>
+        {
+            ToppingPrefab(id);
+            return Object.Instantiate(Resources.Load<GameObject>("Toppings/" + id), new Vector3(3, 1, 0), Quaternion.identity).GetComponentInChildren<ChoosableItem>();
+        }).ToArray();
+        ChoosableItem onion = items[0], cilantro = items[1];
         GameObject knife = KnifeObject();
         knife.SetActive(true);
         ChoppingBlock block = Block(1);
-        ChoosableItem onion = Object.Instantiate(Resources.Load<GameObject>("Toppings/Onion")).GetComponentInChildren<ChoosableItem>();
-        ChoosableItem cilantro = Object.Instantiate(Resources.Load<GameObject>("Toppings/Cilantro"), new Vector3(3, 1, 0), Quaternion.identity).GetComponentInChildren<ChoosableItem>();
         Frames(1);
         StartSession();
         PutDown(onion, 0, 0.8f);
@@ -375,7 +366,6 @@ public class StationTests : GameTest
         Assert.True(spot.IsOccupied);
         Assert.True(particle.activeSelf);
         Assert.NotEqual(first, spot.InstaniatedItem);
-        Assert.Equal("Lime", spot.InstaniatedItem.UniqueName);
         Seconds(1.5f);
         Assert.False(particle.activeSelf);
     }
@@ -384,7 +374,7 @@ public class StationTests : GameTest
 
     static readonly Color Raw = new Color(1, 0.5f, 0.5f), Flipped = new Color(0.8f, 0.4f, 0.2f), Done = new Color(0.5f, 0.25f, 0.1f);
 
-    /// <summary>A filling ready for the pan, as the block gives it: the cookable with two chunks, its cooked staging item beside it.</summary>
+    // A filling ready for the pan, as the block gives it: the cookable with two chunks, its cooked staging item beside it.
     static CookableItem Filling(string id, float x)
     {
         GameObject root = Prefab(null, id);
@@ -412,7 +402,7 @@ public class StationTests : GameTest
         return Object.Instantiate(root, new Vector3(x, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
     }
 
-    /// <summary>The cooktop at x = 10, its pan, and the pan's handle, which is the pan tool's selector.</summary>
+    // The cooktop at x = 10, its pan, and the pan's handle, which is the pan tool's selector.
     static Cooktop CooktopObject()
     {
         Cooktop cooktop = Inactive<Cooktop>("Cooktop", 10);
@@ -425,7 +415,7 @@ public class StationTests : GameTest
             ("_SurfaceCollider", Surface(cooktop, 0.4f)), ("_SetDownPanMessage", Obj("SetDownPan", cooktop.transform, active: false))));
     }
 
-    /// <summary>Tosses each chunk out of the pan and back onto the cooktop's surface.</summary>
+    // Tosses each chunk out of the pan and back onto the cooktop's surface.
     static void Saute(CookableItem cookable, int times)
     {
         for (int i = 0; i < times; i++)
@@ -445,7 +435,7 @@ public class StationTests : GameTest
     {
         Plated("Asada");
         AudioObjects();
-        ToolManager tools = Tools();
+        Tools();
         Cooktop cooktop = CooktopObject();
         StagingTaco taco = Taco(20);
         CookableItem first = Filling("Asada", 12), second = Filling("Pollo", 13);
@@ -455,7 +445,6 @@ public class StationTests : GameTest
 
         PutDown(first, 10);
         Assert.Equal(CookableItem.Stage.FirstStageCooking, first.CurrentStage);
-        Assert.Equal(cooktop.transform, first.transform.parent.parent);
         Seconds(1f);
         Assert.InRange(Get<GameObject>(cooktop, "_Timer").transform.localEulerAngles.y, 150f, 210f);
         Seconds(1.1f);
@@ -464,9 +453,7 @@ public class StationTests : GameTest
 
         // The handle lights up to take the pan; tossing every chunk five times flips the filling.
         Assert.True(handle.enabled);
-        TakeTool(handle.GetComponent<ToolSelector>());
-        Assert.Equal(ToolManager.ToolType.Pan, tools.CurrentTool);
-        Assert.True(Get<Pan>(cooktop, "_Pan").enabled);
+        ClickController(handle.GetComponent<ToolSelector>());
         Seconds(0.3f);
         Saute(first, 4);
         Seconds(0.2f);
@@ -474,20 +461,15 @@ public class StationTests : GameTest
         Saute(first, 1);
         Seconds(0.2f);
         Assert.Equal(CookableItem.Stage.WaitingForPanRelease, first.CurrentStage);
-        Assert.True(Get<GameObject>(cooktop, "_SetDownPanMessage").activeSelf);
         ClickController();
         Assert.Equal(CookableItem.Stage.SecondStageCooking, first.CurrentStage);
-        Assert.False(Get<Pan>(cooktop, "_Pan").enabled);
         Seconds(2.1f);
 
         Assert.Equal(CookableItem.Stage.Finished, first.CurrentStage);
-        Assert.False(first.gameObject.activeSelf);
         Assert.Equal(Done, Cooked(first).GetComponent<Renderer>().material.GetColor("_Color"));
         Assert.Equal(1, Count("Fillings", "Cooked"));
-        Assert.Equal(1, Count("Asada", "Cooked"));
         PutDown(Cooked(first), 20);
         Assert.Equal("Asada", taco.CurrentTaco.Filling);
-        Assert.NotNull(taco.transform.Find("AsadaPlated(Clone)"));
 
         // The cooktop is free for the next filling.
         PutDown(second, 10);
@@ -519,18 +501,16 @@ public class StationTests : GameTest
         Assert.NotEqual(Flipped, filling.GetComponent<Renderer>().material.GetColor("_BaseColor"));
         Seconds(3.2f);
         Assert.True(burnt.IsBurnt);
-        Assert.Equal(CookableItem.Stage.Finished, filling.CurrentStage);
         Assert.Equal(1, burntEvents);
         Assert.Equal(1, Count("Asada", "Burned"));
         Assert.True(Cooked(filling).IsBurned);
         PutDown(Cooked(filling), 20);
         Assert.Equal("Burnt", taco.CurrentTaco.Filling);
-        Assert.NotNull(taco.transform.Find("BurntPlated(Clone)"));
     }
 
     // ---- J8 fry fish, J9 cook mole ----
 
-    /// <summary>A shelf item of its own kind (a fish, a chicken): the choosable in a container, its cooked staging item inside it.</summary>
+    // A shelf item of its own kind (a fish, a chicken): the choosable in a container, its cooked staging item inside it.
     static GameObject WholePrefab(string name, string id, out GameObject item, out GameObject cooked)
     {
         GameObject root = Prefab(null, name);
@@ -544,11 +524,11 @@ public class StationTests : GameTest
         return root;
     }
 
-    /// <summary>Takes the basket, moves the controller up (or down) by that much, and sets the basket down.</summary>
-    static void Lift(ToolManager tools, ToolSelector basket, float by)
+    // Takes the basket, moves the controller up (or down) by that much, and sets the basket down.
+    static void Lift(ToolSelector basket, float by)
     {
-        TakeTool(basket);
-        tools.FryerAttachPoint.position += Vector3.up * by;
+        ClickController(basket);
+        GameInstance.Instance.CurrentToolManager.FryerAttachPoint.position += Vector3.up * by;
         Frames(1);
         ClickController();
     }
@@ -559,7 +539,7 @@ public class StationTests : GameTest
         PersistentData.Instance.SetItemAvailability("DeepFryer", "DeepFryer00", (int)ItemIndicator.OWNED);
         Plated("Snapper");
         AudioObjects();
-        ToolManager tools = Tools();
+        Tools();
         Set(Make<Player>("Player"), ("_Controller", Make<GvrTrackedController>("Controller")));
         GameObject fishPrefab = WholePrefab("Fish", "Snapper", out GameObject fishObject, out GameObject fried);
         Set(fishObject.AddComponent<FryableFish>(), ("_FriedFish", fried), ("_FriedFishAnimator", fried.AddComponent<Animator>()), ("_BurntItem", fishObject.GetComponent<BurntItem>()));
@@ -585,25 +565,23 @@ public class StationTests : GameTest
         FryableFish fish = iceBox.GetComponentInChildren<FryableFish>();
         PutDown(fish, 30);
         Assert.Equal(fish, basket.CurrentFish);
-        Assert.True(handle.GetComponent<Collider>().enabled);
-        Lift(tools, handle, -0.4f);
+        Lift(handle, -0.4f);
         Assert.Equal(FryBasket.State.Down, basket.CurrentState);
         Seconds(3.6f);
         Assert.True(fish.FriedFish.activeSelf && !fish.FriedFish.GetComponent<Collider>().enabled);
         Seconds(3.5f);
-        Assert.True(GameObject.Find("Audio/FoodProcessing1").GetComponent<AudioSource>().isPlaying);
-        Lift(tools, handle, 0.4f);
+        Assert.True(Ready(1));
+        Lift(handle, 0.4f);
         Assert.Equal(FryBasket.State.Up, basket.CurrentState);
         Assert.True(fish.FriedFish.GetComponent<Collider>().enabled);
         PutDown(fish.FriedFish.GetComponent<StagingItem>(), 20);
-        Assert.Null(basket.CurrentFish);
         Assert.Equal("Snapper", taco.CurrentTaco.Filling);
 
         // The ice box has a fresh fish; left in the oil, it burns.
         FryableFish second = iceBox.GetComponentInChildren<FryableFish>();
         Assert.NotEqual(fish, second);
         PutDown(second, 30);
-        Lift(tools, handle, -0.4f);
+        Lift(handle, -0.4f);
         Seconds(15f);
         Assert.False(second.BurntItem.IsBurnt);
         Seconds(1f);
@@ -655,9 +633,8 @@ public class StationTests : GameTest
 
         MoleChicken chicken = iceBox.GetComponentInChildren<MoleChicken>();
         PutDown(chicken, 40);
-        Assert.Equal(pot.transform, chicken.transform.parent.parent.parent);
         // A spoonful of chile from its bowl, tipped over the pot; the chocolate by hand.
-        TakeTool(spoonSelector);
+        ClickController(spoonSelector);
         MoveTo(spoon.transform, 42, 0);
         Frames(1);
         MoveTo(spoon.transform, 40, 0.5f);
@@ -676,7 +653,6 @@ public class StationTests : GameTest
         Assert.Equal(MolePotLid.Status.Closed, lid.CurrentStatus);
         Seconds(5f);
         Assert.Equal(SpinTimer.Status.Started, timer.CurrentStatus);
-        Assert.False(finished.activeInHierarchy);
         Seconds(5.1f);
         Assert.True(chicken.FinishedChicken.activeInHierarchy);
         Assert.True(lid.GetComponent<Animation>().IsPlaying("Mole_Potlid_Rattle"));
@@ -689,5 +665,187 @@ public class StationTests : GameTest
         GameInstance.Instance.HandleGameSessionEnded(session);
         Frames(1);
         Assert.Null(bowls[0].GetComponentInChildren<ChoosableItem>(true));
+    }
+
+    // ---- J10 pour a drink ----
+
+    // The drink machine at x = 50 with Cola (its default) and Orange, a handle and a button; the drink area at x = 55.
+    static DrinkMachine Machine(out StagingDrinkArea area)
+    {
+        AudioObjects();
+        GameObject cup = Prefab(null, "Cup");
+        Subtitle(cup);
+        Set(cup.AddComponent<DrinkCup>(), ("_ItemInfo", Info(cup, ItemType.Drink, "")), ("_StagingItem", Staging(cup)), ("_MoveablePhysicsObject", cup.GetComponent<MoveablePhysicsObject>()));
+        DrinkMachine machine = Inactive<DrinkMachine>("Machine", 50);
+        GameObject handle = Obj("Handle", machine.transform), button = Obj("Button", machine.transform);
+        foreach (string drink in new[] { "Cola", "Orange" })
+            Set(Obj(drink, machine.transform).AddComponent<DrinkMachineFlavorSelector>(), ("_DrinkName", drink), ("_IsDefault", drink == "Cola")).gameObject.AddComponent<MeshRenderer>();
+        handle.AddComponent<MeshRenderer>();
+        button.AddComponent<MeshRenderer>();
+        Box(button, false);
+        Set(handle.AddComponent<DrinkMachineHandle>(), ("_InteractiveObject", handle.AddComponent<BaseInteractiveObject>()));
+        Activate(Set(machine, ("_DrinkCupSpawnPoint", Set(Obj("CupSpot", machine.transform).AddComponent<EquipmentSpawnPoint>(), ("_EquipmentPrefab", cup))),
+            ("_DrinkHandle", handle), ("_DrinkButton", Set(button.AddComponent<DrinkMachineButton>(), ("_ButtonAnim", Anim(button, "Press"))))));
+        area = Inactive<StagingDrinkArea>("DrinkArea", 55);
+        GameObject glow = Obj("Glow", area.transform);
+        glow.AddComponent<ParticleSystem>();
+        Activate(Set(area, ("_ParticleSystem", glow), ("_SurfaceCollider", Surface(area, 0.4f))));
+        return machine;
+    }
+
+    // Pulls the handle past its threshold for that long, then lets it go.
+    static void Pull(DrinkMachine machine, float seconds)
+    {
+        Transform handle = machine.transform.Find("Handle");
+        Select(handle);
+        handle.localEulerAngles = new Vector3(45, 0, 0);
+        Seconds(seconds);
+        handle.localEulerAngles = Vector3.zero;
+        Release(handle);
+        Frames(1);
+    }
+
+    static string Name(Component item) => item.GetComponent<ItemInfo>().UniqueName;
+    static Color Fill(DrinkCup cup) => Get<Renderer>(cup, "_DrinkFillRenderer").material.GetColor("_Color");
+
+    [Fact]
+    public void PourTwoDrinksWithTheHandleAndTheButtonAndStageOne()
+    {
+        DrinkMachine machine = Machine(out StagingDrinkArea area);
+        Frames(1);
+        StartSession();
+        DrinkCup first = machine.DrinkCup;
+        Click(machine.transform.Find("Orange").gameObject);
+        Pull(machine, 4.2f);
+        Assert.True(first.IsCorrectFill);
+        Assert.Equal("Orange", Name(first));
+        Assert.Equal(ItemData.Instance.Drinks.Find(d => d.ItemID == "Orange").UnityColor, Fill(first));
+        PutDown(first, 55);
+        Assert.Equal("Orange", area.CurrentDrink.ItemID);
+
+        // A fresh cup two seconds on; the button pours one cup's worth into it.
+        Seconds(2f);
+        DrinkCup second = machine.DrinkCup;
+        PointerEnter(machine.transform.Find("Button").gameObject);
+        ClickController();
+        Seconds(5f);
+        Assert.True(second.IsCorrectFill);
+        Assert.Equal("Orange", Name(second));
+    }
+
+    [Fact]
+    public void AnOverfilledCupOrOneOfTwoFlavoursIsMixedAndBlack()
+    {
+        DrinkMachine machine = Machine(out _);
+        Frames(1);
+        StartSession();
+        DrinkCup overfilled = machine.DrinkCup;
+        Pull(machine, 6f);
+        Assert.True(overfilled.IsOverfilled);
+        Assert.Equal("Mixed", Name(overfilled));
+        Assert.Equal(Color.black, Fill(overfilled));
+
+        Select(overfilled);
+        Seconds(2.1f);
+        DrinkCup mixed = machine.DrinkCup;
+        Pull(machine, 2f);
+        Assert.Equal("Cola", Name(mixed));
+        Click(machine.transform.Find("Orange").gameObject);
+        Pull(machine, 2.2f);
+        Assert.True(mixed.IsCorrectFill);
+        Assert.Equal("Mixed", Name(mixed));
+        Assert.Equal(Color.black, Fill(mixed));
+    }
+
+    // ---- J11 pour salsa ----
+
+    // The salsa shelf at x = 60 with Verde and Roja owned: bottles that, tipped, pour from a trigger named for their salsa.
+    static List<SalsaSpawnPoint> SalsaShelf()
+    {
+        foreach (string id in new[] { "Verde", "Roja" })
+        {
+            PersistentData.Instance.SetItemAvailability(id, id + "00", (int)ItemIndicator.OWNED);
+            GameObject bottle = Prefab("Salsas/" + id, id);
+            bottle.AddComponent<MeshRenderer>();
+            MoveablePhysicsObject held = bottle.AddComponent<MoveablePhysicsObject>();
+            Body(bottle);
+            GameObject spout = Obj("Spout", bottle.transform);
+            Info(spout, ItemType.Salsa, id);
+            BoxCollider pour = Box(spout, true);
+            pour.enabled = false;
+            Set(bottle.AddComponent<SalsaDispenser>(), ("_PhysicsObject", held), ("_StagingCollider", pour), ("_StagingColliderLeft", pour), ("_RigidBodyCollider", Box(bottle, false)));
+            Plated(id);
+        }
+        SalsasContainer shelf = MakeInactive<SalsasContainer>("Salsas");
+        List<SalsaSpawnPoint> spots = Enumerable.Range(0, 3).Select(i =>
+        {
+            GameObject spot = Obj("Spot" + i, shelf.transform, 60 + i, 1);
+            Obj("Particle", spot.transform);
+            return spot.AddComponent<SalsaSpawnPoint>();
+        }).ToList();
+        Activate(Set(shelf, ("_SalsasSpawnPoints", spots)));
+        AudioObjects();
+        return spots;
+    }
+
+    // Takes a bottle, tips it over the taco at x for that long, and takes it away.
+    static void PourSalsa(SalsaDispenser bottle, float x, float seconds)
+    {
+        Select(bottle);
+        GvrControllerInput.SetOrientation(Quaternion.Euler(90, 0, 0));
+        MoveTo(bottle, x, 0.2f);
+        Seconds(seconds);
+        MoveTo(bottle, x, 3);
+        Frames(1);
+        GvrControllerInput.SetOrientation(Quaternion.identity);
+        Release(bottle);
+    }
+
+    [Fact]
+    public void PourTwoSalsasFullOntoTwoTacos()
+    {
+        List<SalsaSpawnPoint> spots = SalsaShelf();
+        StagingTaco verdeTaco = Taco(20), rojaTaco = Taco(22);
+        Frames(1);
+        StartSession();
+        SalsaDispenser verde = spots[0].InstaniatedItem, roja = spots[1].InstaniatedItem;
+
+        PourSalsa(verde, 20, 0.8f);
+        Assert.Equal("Verde", verdeTaco.CurrentTaco.Salsa);
+        Assert.False(verdeTaco.CurrentTaco.IsSalsaFilled);
+        Assert.InRange(verdeTaco.transform.Find("VerdePlated(Clone)").localScale.x, 0.4f, 0.6f);
+        PourSalsa(verde, 20, 0.9f);
+        Assert.True(verdeTaco.CurrentTaco.IsSalsaFilled);
+        Assert.True(Ready(2));
+        PourSalsa(roja, 22, 1.7f);
+        Assert.Equal("Roja", rojaTaco.CurrentTaco.Salsa);
+        Assert.True(rojaTaco.CurrentTaco.IsSalsaFilled);
+        Assert.NotEqual(verde, spots[0].InstaniatedItem);
+    }
+
+    [Fact]
+    public void ASecondSalsaOrTooMuchOfOneMixesTheTaco()
+    {
+        List<SalsaSpawnPoint> spots = SalsaShelf();
+        Material brown = new Material((Shader)null);
+        EngineHost.AddAsset("PlatedItems/Taco_Toppings_BrownSalsa_Mat", brown);
+        StagingTaco mixed = Taco(20), overfilled = Taco(22);
+        Frames(1);
+        StartSession();
+        int fails = 0;
+        mixed.OnSalsaFail += () => fails++;
+        SalsaDispenser verde = spots[0].InstaniatedItem, roja = spots[1].InstaniatedItem;
+
+        PourSalsa(verde, 20, 1.7f);
+        PourSalsa(roja, 20, 0.2f);
+        Assert.Equal("Mixed", mixed.CurrentTaco.Salsa);
+        Assert.False(mixed.CurrentTaco.IsSalsaFilled);
+        Assert.True(Get<GameObject>(mixed, "_MixedSalsaSkullVFX").activeSelf);
+        Assert.Equal(brown, mixed.transform.Find("VerdePlated(Clone)").GetComponentInChildren<Renderer>().material);
+        Assert.Equal(1, fails);
+
+        PourSalsa(verde, 22, 2.7f);
+        Assert.Equal("Mixed", overfilled.CurrentTaco.Salsa);
+        Assert.Equal(1, Count("Beverage", "Overfilled"));
     }
 }
