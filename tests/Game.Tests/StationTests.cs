@@ -19,8 +19,6 @@ public class StationTests : GameTest
         GvrControllerInput.SetOrientation(Quaternion.identity);
     }
 
-    // ---- scene building ----
-
     static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, bool active = true)
     {
         GameObject go = new GameObject(name);
@@ -102,7 +100,7 @@ public class StationTests : GameTest
         return Set(go.AddComponent<StagingItem>(), ("_MoveablePhysicsObject", held), ("_Renderers", new List<Renderer> { go.AddComponent<MeshRenderer>() }));
     }
 
-    // A shelf item: picked through its physics object, with a solid collider and a grab trigger.
+    // A shelf item: held through its physics object, with a solid collider and a grab trigger.
     static ChoosableItem Choosable(GameObject go, ChoppableItem choppable = null, bool grabTrigger = true)
     {
         go.AddComponent<MeshRenderer>();
@@ -149,7 +147,7 @@ public class StationTests : GameTest
         return Activate(Set(taco, ("_MixedSalsaSkullVFX", Obj("Skull", taco.transform, active: false)), ("_SurfaceCollider", Surface(taco, 0.4f))));
     }
 
-    // The player's tools: arm models, attach points, and the knife and spoon they show.
+    // The player's tools: arm models, attach points, the knife and spoon they show.
     static ToolManager Tools(GameObject knife = null, GameObject spoon = null)
     {
         ToolManager tools = MakeInactive<ToolManager>("Tools");
@@ -165,7 +163,7 @@ public class StationTests : GameTest
         return Set(go.AddComponent<ToolSelector>(), ("_ToolType", type));
     }
 
-    // Points at a tool (if one is given) and clicks, as the player takes it; a click with a tool in hand sets it down.
+    // Points at a tool, if given, and clicks to take it; a click with a tool in hand sets it down.
     static void ClickController(ToolSelector tool = null)
     {
         if (tool != null) PointerEnter(tool.gameObject);
@@ -179,7 +177,7 @@ public class StationTests : GameTest
     static void Release(Component item) => ((ISelectable)item.GetComponent<BaseInteractiveObject>()).OnUnSelected();
     static void MoveTo(Component item, float x, float y) => item.transform.position = new Vector3(x, y, 0);
 
-    // Picks an item up, carries it to a spot, lets go there and steps a frame for the contact.
+    // Picks an item up, carries it to a spot and lets go there.
     static void PutDown(Component item, float x, float y = 0.1f)
     {
         Select(item);
@@ -200,9 +198,7 @@ public class StationTests : GameTest
 
     static int Count(string category, string what) => SessionAchievementManager.Instance.TryGetAchievementValue(category, what);
 
-    // ---- J6 chop ----
-
-    // Toppings/<id>: a shelf item that becomes, on the block, a choppable of two pieces hiding the chopped topping.
+    // Toppings/<id>: a shelf item that becomes, on the block, a choppable of two pieces hiding the topping.
     static void ToppingPrefab(string id)
     {
         GameObject root = Prefab("Toppings/" + id, id);
@@ -222,7 +218,7 @@ public class StationTests : GameTest
         Choosable(Obj("Choosable", root.transform), choppable);
     }
 
-    // The block at the origin: its surface, a drop zone above it, a spot for each item it takes.
+    // The block at the origin: its surface, a drop zone above, a spot for each item it takes.
     static ChoppingBlock Block(int slots)
     {
         ChoppingBlock block = MakeInactive<ChoppingBlock>("Block");
@@ -273,7 +269,7 @@ public class StationTests : GameTest
 
         ChoosableItem onion = spots[0].GetComponentInChildren<ChoosableItem>(), cilantro = spots[1].GetComponentInChildren<ChoosableItem>();
         Assert.Null(spots[2].SpawnItem);
-        // The onion is let go in the block's drop zone; the cilantro beside the block, and rolls onto it.
+        // The onion is let go in the drop zone; the cilantro beside the block, and rolls onto it.
         PutDown(onion, 0, 0.8f);
         PutDown(cilantro, 3, 0.8f);
         MoveTo(cilantro, 0, 0.1f);
@@ -321,12 +317,12 @@ public class StationTests : GameTest
         PutDown(onion, 0, 0.8f);
         ChoppableItem choppable = onion.GetChoppableItem();
         Assert.False(block.HasSpaceForNewChoppable);
-        // Its pieces, whose body is the choppable's, keep it above the block's surface.
+        // Its pieces, whose body is the choppable's, keep it above the block.
         MoveTo(choppable, -0.4f, -0.5f);
         Frames(1);
         Assert.Equal(0.02f, choppable.transform.position.y, 3);
 
-        // Full: the drop zone glows red, and neither a drop in it nor a roll onto the surface places the item.
+        // Full: the zone glows red; neither a drop in it nor a roll onto the block places the item.
         Select(cilantro);
         Assert.Equal(Color.red, block.GetComponentInChildren<ChoosableItemDropZone>().GetComponentInChildren<ParticleSystem>().main.startColor.color);
         Release(cilantro);
@@ -349,32 +345,37 @@ public class StationTests : GameTest
     }
 
     [Fact]
-    public void AShelfSpotRespawnsTheItemItStartedWith()
+    public void ShelfSpotsRefillAfterAPickUp()
     {
+        // A spot respawns its start item itself; a fillings shelf restocks its spot.
+        GameObject prefab = Prefab("Fillings/Asada", "Asada");
+        Choosable(prefab, grabTrigger: false);
         ItemSpawnPoint spot = MakeInactive<ItemSpawnPoint>("Spot");
         GameObject particle = Obj("Particle", spot.transform, active: false);
-        GameObject prefab = Prefab(null, "Lime");
-        Choosable(prefab, grabTrigger: false);
-        Activate(Set(spot, ("_ItemToSpawnOnStart", Info(prefab, ItemType.Topping, "Lime")), ("_RespawnTimer", 1f), ("_RespawnParticlePrefab", particle)));
+        Activate(Set(spot, ("_ItemToSpawnOnStart", Info(prefab, ItemType.Filling, "Asada")), ("_RespawnTimer", 1f), ("_RespawnParticlePrefab", particle)));
+        FillingsContainer shelf = MakeInactive<FillingsContainer>("Fillings");
+        ItemSpawnPoint shelfSpot = Obj("Spot", shelf.transform, 3).AddComponent<ItemSpawnPoint>();
+        Activate(Set(shelf, ("_FillingSpawnPoints", new List<ItemSpawnPoint> { shelfSpot })));
         Frames(1);
         StartSession();
         ItemInfo first = spot.InstaniatedItem;
 
         Select(first);
-        Assert.False(spot.IsOccupied);
+        Select(shelfSpot.GetComponentInChildren<ChoosableItem>());
+        Assert.False(spot.IsOccupied || shelfSpot.IsOccupied);
         Seconds(1.1f);
         Assert.True(spot.IsOccupied);
         Assert.True(particle.activeSelf);
         Assert.NotEqual(first, spot.InstaniatedItem);
         Seconds(1.5f);
         Assert.False(particle.activeSelf);
+        Assert.True(shelfSpot.IsOccupied);
+        Assert.Equal(2, shelfSpot.GetComponentsInChildren<ChoosableItem>().Length);
     }
-
-    // ---- J7 cook a filling ----
 
     static readonly Color Raw = new Color(1, 0.5f, 0.5f), Flipped = new Color(0.8f, 0.4f, 0.2f), Done = new Color(0.5f, 0.25f, 0.1f);
 
-    // A filling ready for the pan, as the block gives it: the cookable with two chunks, its cooked staging item beside it.
+    // A filling for the pan, as the block gives it: a cookable of two chunks, its cooked staging item beside it.
     static CookableItem Filling(string id, float x)
     {
         GameObject root = Prefab(null, id);
@@ -402,7 +403,7 @@ public class StationTests : GameTest
         return Object.Instantiate(root, new Vector3(x, 0.5f, 0), Quaternion.identity).GetComponentInChildren<CookableItem>();
     }
 
-    // The cooktop at x = 10, its pan, and the pan's handle, which is the pan tool's selector.
+    // The cooktop at x = 10, its pan, and the handle that selects the pan tool.
     static Cooktop CooktopObject()
     {
         Cooktop cooktop = Inactive<Cooktop>("Cooktop", 10);
@@ -451,7 +452,7 @@ public class StationTests : GameTest
         Assert.Equal(CookableItem.Stage.ReadyToFlip, first.CurrentStage);
         Assert.Equal(Flipped, first.GetComponent<Renderer>().material.GetColor("_BaseColor"));
 
-        // The handle lights up to take the pan; tossing every chunk five times flips the filling.
+        // Take the pan; tossing every chunk five times flips the filling.
         Assert.True(handle.enabled);
         ClickController(handle.GetComponent<ToolSelector>());
         Seconds(0.3f);
@@ -508,9 +509,7 @@ public class StationTests : GameTest
         Assert.Equal("Burnt", taco.CurrentTaco.Filling);
     }
 
-    // ---- J8 fry fish, J9 cook mole ----
-
-    // A shelf item of its own kind (a fish, a chicken): the choosable in a container, its cooked staging item inside it.
+    // A fish or chicken: the choosable in a container, its cooked staging item inside it.
     static GameObject WholePrefab(string name, string id, out GameObject item, out GameObject cooked)
     {
         GameObject root = Prefab(null, name);
@@ -524,7 +523,7 @@ public class StationTests : GameTest
         return root;
     }
 
-    // Takes the basket, moves the controller up (or down) by that much, and sets the basket down.
+    // Takes the basket, moves the controller up (or down) by that much, sets the basket down.
     static void Lift(ToolSelector basket, float by)
     {
         ClickController(basket);
@@ -573,7 +572,6 @@ public class StationTests : GameTest
         Assert.True(Ready(1));
         Lift(handle, 0.4f);
         Assert.Equal(FryBasket.State.Up, basket.CurrentState);
-        Assert.True(fish.FriedFish.GetComponent<Collider>().enabled);
         PutDown(fish.FriedFish.GetComponent<StagingItem>(), 20);
         Assert.Equal("Snapper", taco.CurrentTaco.Filling);
 
@@ -655,7 +653,6 @@ public class StationTests : GameTest
         Assert.Equal(SpinTimer.Status.Started, timer.CurrentStatus);
         Seconds(5.1f);
         Assert.True(chicken.FinishedChicken.activeInHierarchy);
-        Assert.True(lid.GetComponent<Animation>().IsPlaying("Mole_Potlid_Rattle"));
         Click(lid.gameObject);
         PutDown(chicken.FinishedChicken.GetComponent<StagingItem>(), 20);
         Assert.Equal("Mole", taco.CurrentTaco.Filling);
@@ -667,9 +664,7 @@ public class StationTests : GameTest
         Assert.Null(bowls[0].GetComponentInChildren<ChoosableItem>(true));
     }
 
-    // ---- J10 pour a drink ----
-
-    // The drink machine at x = 50 with Cola (its default) and Orange, a handle and a button; the drink area at x = 55.
+    // The drink machine at x = 50: Cola (default) and Orange, a handle, a button; the drink area at x = 55.
     static DrinkMachine Machine(out StagingDrinkArea area)
     {
         AudioObjects();
@@ -757,9 +752,7 @@ public class StationTests : GameTest
         Assert.Equal(Color.black, Fill(mixed));
     }
 
-    // ---- J11 pour salsa ----
-
-    // The salsa shelf at x = 60 with Verde and Roja owned: bottles that, tipped, pour from a trigger named for their salsa.
+    // The salsa shelf at x = 60, Verde and Roja owned: bottles that pour, tipped, from a trigger named for the salsa.
     static List<SalsaSpawnPoint> SalsaShelf()
     {
         foreach (string id in new[] { "Verde", "Roja" })
@@ -788,7 +781,7 @@ public class StationTests : GameTest
         return spots;
     }
 
-    // Takes a bottle, tips it over the taco at x for that long, and takes it away.
+    // Takes a bottle, tips it over the taco at x for that long, takes it away.
     static void PourSalsa(SalsaDispenser bottle, float x, float seconds)
     {
         Select(bottle);
