@@ -9,8 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J6 to J11, the kitchen stations, each built as its scene would be, driven as a player would, its result
-// staged on a taco or the drink area; then the rules they rest on.
+// J6 to J11, the kitchen stations, each driven as a player would to a staged result; then their rules.
 public class StationTests : GameTest
 {
     public StationTests()
@@ -823,11 +822,12 @@ public class StationTests : GameTest
         Material brown = new Material((Shader)null);
         EngineHost.AddAsset("PlatedItems/Taco_Toppings_BrownSalsa_Mat", brown);
         StagingTaco mixed = Taco(20), overfilled = Taco(22);
+        SalsaHolder holder = Activate(Set(MakeInactive<SalsaHolder>("Holder"), ("_SalsaPrefab", Resources.Load<SalsaDispenser>("Salsas/Roja"))));
         Frames(1);
         StartSession();
         int fails = 0;
         mixed.OnSalsaFail += () => fails++;
-        SalsaDispenser verde = spots[0].InstaniatedItem, roja = spots[1].InstaniatedItem;
+        SalsaDispenser verde = spots[0].InstaniatedItem, roja = holder.GetComponentInChildren<SalsaDispenser>();
 
         PourSalsa(verde, 20, 1.7f);
         PourSalsa(roja, 20, 0.2f);
