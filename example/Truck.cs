@@ -206,6 +206,7 @@ public class Truck
         c.AddTransition("Ordering", "Idle", "FinishOrdering");
         foreach (string fidget in new[] { "HatFidget", "BowtieFidget", "GlassesFidget", "AlternativeIdle" })
             c.AddTransition("Idle", "Fidget", fidget);
+        c.AddTransition("Fidget", "Walk", "IsWalking");
         c.AddExitTransition("Fidget", "Idle");
         c.AddTransition("Idle", "TrayIdle", "HasTray");
         c.AddTransition("TrayIdle", "Eating", "StartEating");

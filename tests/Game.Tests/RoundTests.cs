@@ -185,7 +185,9 @@ public class RoundTests : GameTest
     [Fact]
     public void ImpatientCustomerBehindTheFrontLeavesTheLine()
     {
+        // Seven rounds in, with the salsa the third round's tutorial gives.
         PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 7);
+        PersistentData.Instance.SetItemAvailability("Verde", "Verde00", 3);
         StartRound(4, "Baja", "Armadillo");
         Character left = null;
         GameInstance.Instance.HandleCharacterLeftLine += c => left = c;
