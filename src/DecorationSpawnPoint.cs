@@ -6,7 +6,6 @@ using UnityEngine;
 /// </summary>
 public class DecorationSpawnPoint : MonoBehaviour
 {
-    private string _DecorationID = string.Empty;
     private GameObject _SpawnedDecoration;
 
     /// <summary>
@@ -15,21 +14,12 @@ public class DecorationSpawnPoint : MonoBehaviour
     /// </summary>
     public void SetDecorationID(string inDecorationID)
     {
-        _DecorationID = inDecorationID;
-
         if (_SpawnedDecoration != null)
         {
             Destroy(_SpawnedDecoration);
-            _SpawnedDecoration = null;
         }
 
-        GameObject decorationPrefab = Resources.Load("Decorations/" + _DecorationID) as GameObject;
-        if (decorationPrefab == null)
-        {
-            Debug.LogError("Unable to load Decoration: " + _DecorationID);
-            return;
-        }
-
+        GameObject decorationPrefab = Resources.Load("Decorations/" + inDecorationID) as GameObject;
         _SpawnedDecoration = Instantiate(decorationPrefab, transform.position, transform.rotation);
         _SpawnedDecoration.transform.parent = transform;
     }

@@ -47,12 +47,6 @@ public class EquipmentSpawnPoint : MonoBehaviour
             prefab = Resources.Load(_EquipmentResourcePath) as GameObject;
         }
 
-        if (prefab == null)
-        {
-            Debug.LogError("No equipment to spawn at " + gameObject.name);
-            return;
-        }
-
         GameObject instantiated = Instantiate(prefab, transform.position, transform.rotation);
         // Placed under this spawn point, so GetComponentInParent finds the point from the equipment.
         instantiated.transform.parent = transform;

@@ -20,7 +20,6 @@ public class UITabletAchievementListing : MonoBehaviour
     private GameObject _NewLabel;
 
     private bool _ActivateOnStart = true;
-    private string _AchievementID;
 
     void Start()
     {
@@ -29,29 +28,14 @@ public class UITabletAchievementListing : MonoBehaviour
 
     /// <summary>
     /// Shows the achievement by its ID: status 0 not earned, 1 earned and new, 2 earned and seen.
-    /// An ID missing from the saved status counts as not earned.
     /// </summary>
     public void SetStatus(string inAchievementID)
     {
-        _AchievementID = inAchievementID;
+        int status = PersistentData.Instance.ReturnAchievementStatus()[inAchievementID];
 
-        int status = 0;
-        PersistentData.Instance.ReturnAchievementStatus().TryGetValue(_AchievementID, out status);
-
-        if (_NameLabel != null)
-        {
-            _NameLabel.text = LocalizationManager.Instance.Get(_AchievementID);
-        }
-
-        if (_EarnedIcon != null)
-        {
-            _EarnedIcon.SetActive(status > 0);
-        }
-
-        if (_NewLabel != null)
-        {
-            _NewLabel.SetActive(status == 1);
-        }
+        _NameLabel.text = LocalizationManager.Instance.Get(inAchievementID);
+        _EarnedIcon.SetActive(status > 0);
+        _NewLabel.SetActive(status == 1);
     }
 
     /// <summary>
@@ -64,9 +48,6 @@ public class UITabletAchievementListing : MonoBehaviour
 
     public void ActivateFill(bool inActivate)
     {
-        if (_Fill != null)
-        {
-            _Fill.SetActive(inActivate);
-        }
+        _Fill.SetActive(inActivate);
     }
 }

@@ -184,7 +184,6 @@ namespace UnityEngine
         [field: SerializeField] public AudioClip clip { get; set; }
         [field: SerializeField] public bool loop { get; set; }
         [field: SerializeField] public float volume { get; set; } = 1f;
-        [field: SerializeField] public float pitch { get; set; } = 1f;
         [field: SerializeField] public bool playOnAwake { get; set; }
         public float time { get; set; }
         public bool isPlaying { get; private set; }
@@ -239,7 +238,6 @@ namespace UnityEngine
             isPlaying = false;
             if (withChildren) foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false);
         }
-        public void Clear() { }
         void IFrameTicker.Tick(float deltaTime)
         {
             if (!isPlaying) return;
@@ -250,7 +248,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Material : Object
@@ -278,7 +275,6 @@ namespace UnityEngine
             get => _Materials ??= _SharedMaterials.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
             set { _Materials = value; _SharedMaterials = value; }
         }
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
     public class MeshRenderer : Renderer { }

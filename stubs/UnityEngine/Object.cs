@@ -90,10 +90,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool register)
         {
             this.name = name;
@@ -154,7 +150,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => _Components.FirstOrDefault(c => !c._Destroyed && type.IsInstanceOfType(c));
-        public Component GetComponent(string type) => _Components.FirstOrDefault(c => !c._Destroyed && c.GetType().Name == type);
         public T[] GetComponents<T>() => _Components.Where(c => !c._Destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component GetComponentInChildren(Type type, bool includeInactive = false)

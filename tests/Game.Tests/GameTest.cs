@@ -58,7 +58,6 @@ public abstract class GameTest : IDisposable
         ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
         ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
         ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
     }
 
     protected static void PointerEnter(GameObject target) =>
