@@ -39,7 +39,7 @@ public static class Program
         Say("Round started in " + GameInstance.Instance.CurrentEnvironment + "; customers this round: " + truck.Session.MaxCustomersInSession);
 
         int served = 0;
-        while (!_Ended && Time.time < 900)
+        while (!_Ended && !EngineHost.QuitRequested && Time.time < 900)
         {
             Step(1);
             if (_NewOrders.Count == 0) continue;
