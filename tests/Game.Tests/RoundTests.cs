@@ -158,6 +158,8 @@ public class RoundTests : GameTest
     public void LastCustomerServedEndsTheRoundSavesItAndClosesTheTruck()
     {
         PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 4);
+        // By then the second round's verde salsa is owned, and a later order may add it.
+        PersistentData.Instance.SetItemAvailability("Verde", "Verde00", 3);
         Truck truck = StartRound(1);
         Serve(truck, NextOrder(truck), _Orders[0]);
         RunUntil(() => !GameInstance.Instance.GameSessionInPlay, 40);
