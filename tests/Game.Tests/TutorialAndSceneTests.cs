@@ -315,6 +315,14 @@ public class TutorialAndSceneTests : GameTest
     });
 
     [Fact]
+    public void UnlistedDeviceLanguageFallsBackToEnglish() => InCulture("pt-BR", () =>
+    {
+        Text description = Localized("OnionDesc");
+        Frames();
+        Assert.Equal("Chopped white onion.", description.text);
+    });
+
+    [Fact]
     public void PointedItemShowsItsSpanishNameAndChineseTextGetsTheChineseFont() => InCulture("zh-TW", () =>
     {
         FontManager fonts = MakeInactive<FontManager>("FontManager");
@@ -331,6 +339,7 @@ public class TutorialAndSceneTests : GameTest
         subtitle.gameObject.SetActive(true);
         Frames();
         Assert.Same(fonts.ChineseFont, label.font);
+        Assert.Equal("切碎的白洋蔥。", label.text);
         Assert.Equal("Cebolla", subtitleText.text);
         Assert.False(subtitleText.enabled);
         PointerEnter(subtitle.gameObject);
