@@ -15,9 +15,10 @@ public static class Hand
     public static void Stage(Plate plate, string filling, List<string> toppings, string salsa, int index = 0)
     {
         Transform taco = plate.CurrentTacos[index].transform;
-        Drop(Truck.Ingredient(ItemType.Filling, filling, taco.position + new Vector3(0, 0, -1)), taco);
+        // Each ingredient waits on the shelf above the taco.
+        Drop(Truck.Ingredient(ItemType.Filling, filling, taco.position + new Vector3(0, 0.5f, 0)), taco);
         foreach (string topping in toppings)
-            Drop(Truck.Ingredient(ItemType.Topping, topping, taco.position + new Vector3(0, 0, -1)), taco);
+            Drop(Truck.Ingredient(ItemType.Topping, topping, taco.position + new Vector3(0, 0.5f, 0)), taco);
         if (!string.IsNullOrEmpty(salsa))
         {
             // The bottle tilted over the taco until the salsa is full.
@@ -28,18 +29,31 @@ public static class Hand
         }
     }
 
-    /// <summary>Picks the item up with the controller, carries it over the taco and lets go.</summary>
+    /// <summary>
+    /// Carries the item as the player does: aims the controller at it, clicks, turns the ray down
+    /// onto the taco a little each frame, lets go, and points the controller up at the sky again.
+    /// </summary>
     public static void Drop(MoveablePhysicsObject item, Transform onto)
     {
         Step(2);
-        ISelectable held = item;
-        held.OnSelected();
+        Vector3 from = item.transform.position, to = onto.position + new Vector3(0, 0.05f, 0);
+        Aim(from);
         Step(1);
-        item.transform.position = onto.position + new Vector3(0, 0.05f, 0);
+        GvrControllerInput.SetClickButton(true);
         Step(1);
-        held.OnUnSelected();
+        for (int i = 1; i <= 10; i++)
+        {
+            Aim(Vector3.Lerp(from, to, i / 10f));
+            Step(1);
+        }
+        GvrControllerInput.SetClickButton(false);
+        Step(1);
+        GvrControllerInput.SetOrientation(Quaternion.LookRotation(new Vector3(0, 1, 1)));
         Step(3);
     }
+
+    static void Aim(Vector3 at) =>
+        GvrControllerInput.SetOrientation(Quaternion.LookRotation(at - GameInstance.Instance.CurrentPlayer.RayGiver.GetRay().origin));
 
     /// <summary>Points at the object and clicks it, as the controller's ray and button would.</summary>
     public static void Press(GameObject target)

@@ -127,6 +127,10 @@ public class Truck
             "_BoxLidVFX", Particles(Off("LidVFX", lid)), "_SpecialtyBoxLids", new[] { new Mesh(), new Mesh(), new Mesh() },
             "_PlayStationAnimation", Anim(Obj("StationLift", stations), 1f, "Station_Raise"));
 
+        // The player stands a held item's reach (the library's 1 m) in front of the plate's middle taco.
+        GameObject player = Obj("Player", root, 0, 1.07f, -1);
+        Add<Player>(player, "_Controller", Add<GvrTrackedController>(Obj("Controller", player)), "_RaycastMask", (LayerMask)LayerMask.GetMask("Cookable"));
+
         truck.Tablet = Tablet.Build(root);
 
         // The rank update looks the tutorial loader up by name; the start sphere switches it on.
@@ -261,6 +265,7 @@ public class Truck
             Add<BurntItem>(item, "_Renderer", new Renderer[] { meat }, "_SmokingParticles", new GameObject[0]);
         }
         GameObject pick = Obj("Staging", item);
+        pick.layer = LayerMask.NameToLayer("Cookable");
         Box(pick, 0.1f);
         Body(pick);
         MoveablePhysicsObject handle = Add<MoveablePhysicsObject>(pick);

@@ -30,7 +30,7 @@ namespace DaydreamElements.ObjectManipulation
         void ISelectable.WhileHighlighted() { }
         void ISelectable.OnUnHighlighted() { ExecuteEvents.Execute(gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler); }
         void ISelectable.OnSelected() { Select(); }
-        void ISelectable.WhileSelected() { }
+        void ISelectable.WhileSelected() { WhileSelected(); }
         void ISelectable.OnUnSelected() { Deselect(); }
 
         protected virtual void Select()
@@ -46,9 +46,11 @@ namespace DaydreamElements.ObjectManipulation
             State = ObjectState.Released;
             OnReleased?.Invoke();
         }
+
+        protected virtual void WhileSelected() { }
     }
 
-    /// <summary>A held object; it tells the game when it is picked up and put down.</summary>
+    /// <summary>A held object: it follows the controller's ray, and tells the game when it is picked up and put down.</summary>
     public class MoveablePhysicsObject : BaseInteractiveObject
     {
         public float targetControlZDistance = 1f;
@@ -58,6 +60,13 @@ namespace DaydreamElements.ObjectManipulation
         public Quaternion GetDeltaRotation() => Quaternion.Inverse(_OrientationAtSelect) * GvrControllerInput.Orientation;
 
         public void ForceDeselect() => Deselect();
+
+        /// <summary>Held, the object stays on the player's ray at targetControlZDistance from its start.</summary>
+        protected override void WhileSelected()
+        {
+            if (State == ObjectState.Selected)
+                transform.position = GameInstance.Instance.CurrentPlayer.RayGiver.GetRay().GetPoint(targetControlZDistance);
+        }
 
         protected override void Select()
         {

@@ -14,8 +14,8 @@ public static class GvrControllerInput
     public static bool IsTouching { get; private set; }
     public static Vector2 TouchPos { get; private set; }
     public static Quaternion Orientation { get; private set; } = Quaternion.identity;
-    public static bool Recentered => false;
-    static int _ClickDownFrame = -1, _ClickUpFrame = -1, _AppDownFrame = -1;
+    public static bool Recentered => _RecenterFrame == Time.frameCount;
+    static int _ClickDownFrame = -1, _ClickUpFrame = -1, _AppDownFrame = -1, _RecenterFrame = -1;
 
     /// <summary>The host's hook: the click button pressed and held, or released, from the next frame.</summary>
     public static void SetClickButton(bool held)
@@ -28,6 +28,9 @@ public static class GvrControllerInput
 
     /// <summary>The host's hook: the app button pressed in the next frame.</summary>
     public static void PressAppButton() { _AppDownFrame = Time.frameCount + 1; OnControllerInputUpdated?.Invoke(); }
+
+    /// <summary>The host's hook: the user recentres the controller, seen in the next frame.</summary>
+    public static void Recenter() { _RecenterFrame = Time.frameCount + 1; OnControllerInputUpdated?.Invoke(); }
 
     /// <summary>The host's hook: a finger on the touchpad at a position (0..1 each way), or lifted (null).</summary>
     public static void SetTouch(Vector2? position)
@@ -62,10 +65,21 @@ public interface IRayGiver
     Ray GetRay();
 }
 
-/// <summary>The tracked controller: its ray starts at its transform and points along its forward.</summary>
+/// <summary>The tracked controller: it turns with the device's orientation, and its ray starts at its
+/// transform and points along its forward.</summary>
 public class GvrTrackedController : MonoBehaviour, IRayGiver
 {
     public Ray GetRay() => new Ray(transform.position, transform.forward);
+
+    void OnEnable()
+    {
+        GvrControllerInput.OnControllerInputUpdated += UpdatePose;
+        UpdatePose();
+    }
+
+    void OnDisable() { GvrControllerInput.OnControllerInputUpdated -= UpdatePose; }
+
+    void UpdatePose() { transform.localRotation = GvrControllerInput.Orientation; }
 }
 
 /// <summary>The controller's arm model: the values the game tunes.</summary>

@@ -184,6 +184,13 @@ public class PlayerTests : GameTest
         Assert.False(knifeSelector.gameObject.activeSelf);
         Lift();
 
+        // Recentred while holding it, the rig turns toward the head's right.
+        EngineHost.SetHeadRotation(Quaternion.Euler(0, 90, 0));
+        Frames(5);
+        GvrControllerInput.Recenter();
+        Frames();
+        Assert.True(Vector3.Distance(new Vector3(0, 0, -1), _Tools.transform.right) < 0.01f);
+
         // The next click sets it down: the arm goes and the knife is back on the counter.
         Press();
         Assert.Equal(ToolManager.ToolType.Selector, _Tools.CurrentTool);
@@ -286,6 +293,13 @@ public class PlayerTests : GameTest
         Assert.True(pickUp.isPlaying);
         Frames(5);
 
+        // Turned, the controller's ray carries the item; a release after the turn puts it down.
+        for (int angle = 5; angle <= 45; angle += 5)
+        {
+            GvrControllerInput.SetOrientation(Quaternion.Euler(0, angle, 0));
+            Frames();
+        }
+        Assert.True(Vector3.Distance(new Vector3(1, 0, 1).normalized * moveable.targetControlZDistance, onion.transform.position) < 0.01f);
         Lift();
         Assert.Equal(BaseInteractiveObject.ObjectState.Released, moveable.State);
         Assert.False(GameInstance.Instance.HasObjectSelected);
@@ -403,7 +417,7 @@ public class PlayerTests : GameTest
     // ---- the rules J17 rests on ----
 
     static void PointAt(Player inPlayer, Vector3 inTarget) =>
-        inPlayer.GetComponentInChildren<GvrTrackedController>().transform.LookAt(inTarget);
+        GvrControllerInput.SetOrientation(Quaternion.LookRotation(inTarget - inPlayer.GetComponentInChildren<GvrTrackedController>().transform.position));
 
     [Fact]
     public void PointingRules_LayerSwapHeldClickSessionAndKeys()
