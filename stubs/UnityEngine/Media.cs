@@ -30,7 +30,6 @@ namespace UnityEngine
         public float length => _Clip.length;
         public string name => _Name;
         public AnimationClip clip => _Clip;
-        public float normalizedTime { get => time / length; set => time = value * length; }
         public AnimationState() { }
     }
 
@@ -38,7 +37,6 @@ namespace UnityEngine
     {
         [SerializeField] List<AnimationState> _States = new List<AnimationState>();
         [field: SerializeField] public AnimationClip clip { get; set; }
-        [field: SerializeField] public bool playAutomatically { get; set; } = true;
 
         public void AddClip(AnimationClip inClip, string newName)
         {
@@ -63,9 +61,7 @@ namespace UnityEngine
             return true;
         }
 
-        public void Stop() { foreach (AnimationState s in _States) { s.enabled = false; s.time = 0; } }
         public void Rewind() { foreach (AnimationState s in _States) s.time = 0; }
-        public void Rewind(string stateName) { if (this[stateName] != null) this[stateName].time = 0; }
 
         void IFrameTicker.Tick(float deltaTime)
         {
@@ -83,16 +79,13 @@ namespace UnityEngine
     {
         internal string _Name;
         internal float _Length, _Time;
-        public bool IsName(string name) => _Name == name;
         public float length => _Length;
-        public float normalizedTime => _Length > 0 ? _Time / _Length : 1;
     }
 
     public struct AnimatorClipInfo
     {
         internal AnimationClip _Clip;
         public AnimationClip clip => _Clip;
-        public float weight => 1;
     }
 
     public abstract class StateMachineBehaviour
@@ -132,13 +125,10 @@ namespace UnityEngine
         float _StateTime;
 
         public void SetTrigger(string name) => _Triggers.Add(name);
-        public void ResetTrigger(string name) => _Triggers.Remove(name);
         public void SetBool(string name, bool value) => _Bools[name] = value;
-        public bool GetBool(string name) => _Bools.TryGetValue(name, out bool v) && v;
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             _Current?.Clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { _Clip = _Current.Clip } };
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info();
 
         AnimatorStateInfo Info() => new AnimatorStateInfo { _Name = _Current?.Name, _Length = _Current?.Clip?.length ?? 0, _Time = _StateTime };
 
@@ -184,14 +174,11 @@ namespace UnityEngine
         [field: SerializeField] public AudioClip clip { get; set; }
         [field: SerializeField] public bool loop { get; set; }
         [field: SerializeField] public float volume { get; set; } = 1f;
-        [field: SerializeField] public bool playOnAwake { get; set; }
         public float time { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { time = 0; isPlaying = clip != null; }
         public void Stop() { time = 0; isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = clip != null; }
-        public void PlayOneShot(AudioClip oneShot) { }
         void IFrameTicker.Tick(float deltaTime)
         {
             if (!isPlaying) return;
@@ -226,7 +213,6 @@ namespace UnityEngine
         float _Time;
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
         public void Play(bool withChildren = true)
         {
             _Time = 0;
@@ -259,7 +245,6 @@ namespace UnityEngine
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string propertyName, Color value) => _Colors[propertyName] = value;
         public Color GetColor(string propertyName) => _Colors.TryGetValue(propertyName, out Color c) ? c : Color.white;
-        public bool HasProperty(string propertyName) => _Colors.ContainsKey(propertyName);
     }
 
     public class Renderer : Component
@@ -267,8 +252,6 @@ namespace UnityEngine
         [SerializeField] Material[] _SharedMaterials = { new Material((Shader)null) { name = "Default-Material" } };
         Material[] _Materials;
         [field: SerializeField] public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => _SharedMaterials.FirstOrDefault(); set { _SharedMaterials = new[] { value }; _Materials = null; } }
-        public Material[] sharedMaterials { get => _SharedMaterials; set { _SharedMaterials = value; _Materials = null; } }
         public Material material { get => materials.FirstOrDefault(); set => materials = new[] { value }; }
         public Material[] materials
         {

@@ -14,9 +14,7 @@ namespace UnityEngine
         internal int _Id = _NextId++;
         internal bool _Destroyed;
         public string name { get; set; } = "";
-        public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => _Id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && _Destroyed;
         public override int GetHashCode() => _Id;
@@ -33,7 +31,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, position, rotation);
 
@@ -42,11 +39,6 @@ namespace UnityEngine
         {
             if (obj == null) return;
             Engine.ScheduleDestroy(obj, t);
-        }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj == null) return;
-            Engine.DestroyNow(obj);
         }
         public static void DontDestroyOnLoad(Object target)
         {
@@ -76,7 +68,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
@@ -132,7 +123,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string inTag) => tag == inTag;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -175,16 +165,8 @@ namespace UnityEngine
                 }
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> found = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
-            return found.ToArray();
-        }
         bool _IsAssetTree => transform.root.gameObject._IsAsset;
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -213,8 +195,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => Engine.NewestFirst().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.NewestFirst().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     public class Component : Object
@@ -224,17 +204,11 @@ namespace UnityEngine
         public Transform transform => _GameObject?.transform;
         public string tag { get => _GameObject.tag; set => _GameObject.tag = value; }
         public new string name { get => _GameObject != null ? _GameObject.name : base.name; set { if (_GameObject != null) _GameObject.name = value; else base.name = value; } }
-        public bool CompareTag(string inTag) => _GameObject.CompareTag(inTag);
         public T GetComponent<T>() => _GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => _GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _GameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _GameObject.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => _GameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => _GameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => _GameObject.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -278,14 +252,7 @@ namespace UnityEngine
         }
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, null, methodName);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine._Stopped = true; }
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
-        public void Invoke(string methodName, float time) => Engine.StartCoroutine(this, InvokeLater(methodName, time));
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.Message(this, methodName, null);
-        }
         public static void print(object message) => Debug.Log(message);
     }
 }

@@ -75,8 +75,6 @@ namespace UnityEngine
         [field: SerializeField] public bool isKinematic { get; set; }
         [field: SerializeField] public bool useGravity { get; set; } = true;
         [field: SerializeField] public bool detectCollisions { get; set; } = true;
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 p) { transform.position = p; }
@@ -99,13 +97,11 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
         public static int NameToLayer(string layerName) => System.Array.IndexOf(_Names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < _Names.Length ? _Names[layer] : "";
         public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4;
 
         static List<Collider> LiveColliders() =>
             Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g._Components.OfType<Collider>()).Where(c => c.enabled && !c._Destroyed).ToList();
@@ -167,8 +163,6 @@ namespace UnityEngine
             }
             return hit;
         }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
 
         static bool RayHitsBounds(Ray ray, Bounds b, out float distance)
         {

@@ -81,9 +81,7 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 
     public static class StackTraceUtility
@@ -145,7 +143,6 @@ namespace UnityEngine
         internal static void Clear() => _Assets.Clear();
 
         public static Object Load(string path) => Load<Object>(path);
-        public static Object Load(string path, Type type) => Find(path, type);
         public static T Load<T>(string path) where T : Object => (T)Find(path, typeof(T));
 
         static Object Find(string path, Type type)

@@ -20,21 +20,12 @@ namespace UnityEngine
         public int childCount => _Children.Count;
         public Transform GetChild(int index) => _Children[index];
         public IEnumerator GetEnumerator() => _Children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => _Parent == null ? 0 : _Parent._Children.IndexOf(this);
-        public void SetAsLastSibling() { if (_Parent != null) { _Parent._Children.Remove(this); _Parent._Children.Add(this); } }
-        public void SetAsFirstSibling() { if (_Parent != null) { _Parent._Children.Remove(this); _Parent._Children.Insert(0, this); } }
 
         internal IEnumerable<Transform> Subtree()
         {
             yield return this;
             foreach (Transform c in _Children.ToList())
                 foreach (Transform t in c.Subtree()) yield return t;
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t._Parent) if (t == other) return true;
-            return false;
         }
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -81,8 +72,6 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 pos, Quaternion rot) { position = pos; rotation = rot; }
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
@@ -91,15 +80,7 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = localRotation * q;
             else rotation = q * rotation;
         }
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 d = worldPosition - position;
@@ -116,6 +97,5 @@ namespace UnityEngine
             }
             return t;
         }
-        public void DetachChildren() { foreach (Transform c in _Children.ToList()) c.SetParent(null); }
     }
 }

@@ -16,13 +16,11 @@ namespace UnityEngine.UI
     {
         [field: SerializeField] public string text { get; set; } = "";
         [field: SerializeField] public Font font { get; set; }
-        [field: SerializeField] public int fontSize { get; set; } = 14;
     }
 
     public class Image : MaskableGraphic
     {
         [field: SerializeField] public Sprite sprite { get; set; }
-        [field: SerializeField] public float fillAmount { get; set; } = 1f;
     }
 }
 
@@ -47,8 +45,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public Vector2 position { get; set; }
     }
 
@@ -79,7 +75,6 @@ namespace UnityEngine.SceneManagement
     {
         internal Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
@@ -87,7 +82,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<(AsyncOperation op, Scene scene, bool load)> _Pending = new List<(AsyncOperation, Scene, bool)>();
         static readonly List<Scene> _Loaded = new List<Scene>();
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -109,10 +103,8 @@ namespace UnityEngine.SceneManagement
             _Pending.Clear();
             _Loaded.Clear();
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
 
-        public static Scene GetSceneByName(string name) => _Loaded.FirstOrDefault(s => s.name == name);
 
         // The operations started during a frame are done after the next frame.
         internal static void EndFrame()
@@ -133,7 +125,6 @@ namespace UnityEngine.SceneManagement
                 {
                     _Loaded.Remove(p.scene);
                     Engine.DestroyScene(p.scene);
-                    sceneUnloaded?.Invoke(p.scene);
                 }
                 p.op.isDone = true;
                 p.op.progress = 1;
@@ -162,7 +153,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> _Listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => _Listeners.Add(call);
-        public void RemoveListener(UnityAction call) => _Listeners.Remove(call);
         public void Invoke() { foreach (UnityAction a in _Listeners.ToList()) a(); }
     }
 }
