@@ -772,15 +772,16 @@ public class TabletTests : GameTest
         BuildTablet();
         Go(ShopTab);
         // Until the soda-machine tutorial is done only the first item can be opened.
-        Assert.True(On(Icon("Knife")));
-        Assert.False(On(Icon("Plate")));
+        Assert.True(On(Icon("SodaMachine")));
+        Assert.False(On(Icon("Knife")));
 
         // An owned tier whose next tier is still locked leaves nothing to buy.
+        Tutorials("GoBuySodaMachine");
+        Go(EquipTab);
         Go(Icon("Knife"));
         Assert.Equal(L("Knife00"), Header.text);
         Assert.False(PriceGroup.activeSelf);
 
-        Tutorials("GoBuySodaMachine");
         Go(ListingBack);
         Go(MusicTab);
         Assert.All(Icons, i => Assert.True(On(i)));
