@@ -93,7 +93,7 @@ public class GoBuySodaMachine : MonoBehaviour {
 			// more than once until the purchase removes it.
 			GameInstance.Instance.HandleItemPurchaseSuccessful += HandlePurchaseSuccessful;
 		}
-		else if(inState == UITabletManager.State.ShopEquipment)
+		else if(inState == UITabletManager.State.Home)
 		{
 			_ClickShopInstruct.SetActive(true);
 			_ContinueFromWrapupInstruct.SetActive(false);

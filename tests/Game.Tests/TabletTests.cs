@@ -610,6 +610,47 @@ public class TabletTests : GameTest
         Assert.Contains(icon, Icons);
     }
 
+    // ---- J25: the soda-machine tutorial steers the player through the shop ----
+
+    [Fact]
+    public void SodaPromptRecordsThePurchaseAndHandsOnToTheDrinkTutorial()
+    {
+        GoBuySodaMachine prompt = TutorialAndSceneTests.TutorialPrefab<GoBuySodaMachine>("GoBuySodaMachine");
+        EngineHost.AddAsset("Tutorial/FourthRun", EngineHost.NewPrefab("FourthRun"));
+        P.Cash = 40;
+        ToolManager tools = MakeInactive<ToolManager>("ToolManager");
+        GameInstance.Instance.CurrentToolManager = tools;
+        Make<MapCanvas>("MapCanvas");
+        BuildTablet();
+        GoBuySodaMachine run = UnityEngine.Object.Instantiate(prompt);
+        Frames();
+        Assert.True(Get<GameObject>(run, "_PickUpTabletInstruct").activeSelf);
+
+        GameInstance.Instance.HandleToolPickedUp(ToolManager.ToolType.UITablet);
+        Assert.False(tools.TabletEnabled);
+        Go(ShopTab);
+        Assert.True(Get<GameObject>(run, "_ClickSodaMachineInstruct").activeSelf);
+        // Back on the home page it points at the shop again.
+        Go(ShopBack);
+        Assert.True(Get<GameObject>(run, "_ClickShopInstruct").activeSelf);
+        Assert.False(Get<GameObject>(run, "_ClickSodaMachineInstruct").activeSelf);
+
+        // The soda machine is the equipment page's first icon, the one open before this step is done.
+        Go(ShopTab);
+        Go(Icon("SodaMachine"));
+        Assert.True(Get<GameObject>(run, "_SodaMachineListingInstruct").activeSelf);
+        Press(Buy);
+        Assert.True(Get<GameObject>(run, "_OnBoughtInstruct").activeSelf);
+        Assert.True(tools.TabletEnabled);
+        Assert.True(P.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out int bought));
+        Assert.Equal(1, bought);
+
+        GameInstance.Instance.HandleToolSetDown(ToolManager.ToolType.UITablet);
+        Frames();
+        Assert.False(run);
+        Assert.NotNull(GameObject.Find("FourthRun(Clone)"));
+    }
+
     // ---- J23: blog ranking ----
 
     [Fact]

@@ -12,7 +12,7 @@ using Xunit;
 public class TutorialAndSceneTests : GameTest
 {
     /// <summary>Gives each empty serialized GameObject field a blank inactive child, as a prefab's instruction objects.</summary>
-    static T Wire<T>(T component) where T : Component
+    internal static T Wire<T>(T component) where T : Component
     {
         foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             if (f.FieldType == typeof(GameObject) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(component) == null)
@@ -26,7 +26,7 @@ public class TutorialAndSceneTests : GameTest
     }
 
     /// <summary>A tutorial prefab under Tutorial/name, its instruction objects wired.</summary>
-    static T TutorialPrefab<T>(string name) where T : Component
+    internal static T TutorialPrefab<T>(string name) where T : Component
     {
         GameObject prefab = EngineHost.NewPrefab(name);
         EngineHost.AddAsset("Tutorial/" + name, prefab);
@@ -253,38 +253,6 @@ public class TutorialAndSceneTests : GameTest
         loader.TutorialToLoadOverride = "ThirdRun";
         loader.CheckForTutorialToLoad();
         Assert.Equal("ThirdRun", loader.CurrentTutorial());
-    }
-
-    [Fact]
-    public void SodaPromptRecordsThePurchaseAndHandsOnToTheDrinkTutorial()
-    {
-        GoBuySodaMachine prompt = TutorialPrefab<GoBuySodaMachine>("GoBuySodaMachine");
-        EngineHost.AddAsset("Tutorial/FourthRun", EngineHost.NewPrefab("FourthRun"));
-        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 3);
-        PersistentData.Instance.Cash = 40;
-        ToolManager tools = MakeInactive<ToolManager>("ToolManager");
-        GameInstance.Instance.CurrentToolManager = tools;
-        TutorialScriptLoader loader = Loader();
-        Frames(2);
-        GoBuySodaMachine run = Object.FindObjectOfType<GoBuySodaMachine>();
-        Assert.True(Get<GameObject>(run, "_PickUpTabletInstruct").activeSelf);
-
-        GameInstance.Instance.HandleToolPickedUp(ToolManager.ToolType.UITablet);
-        Assert.False(tools.TabletEnabled);
-        UITabletManager tablet = GameInstance.Instance.CurrentUITabletManager;
-        tablet.OnPageSwitch(UITabletManager.State.ShopEquipment);
-        Assert.True(Get<GameObject>(run, "_ClickSodaMachineInstruct").activeSelf);
-        tablet.OnPageSwitch(UITabletManager.State.Listing);
-        GameInstance.Instance.HandleItemPurchaseSuccessful("SodaMachine", "SodaMachine00");
-        Assert.True(Get<GameObject>(run, "_OnBoughtInstruct").activeSelf);
-        Assert.True(tools.TabletEnabled);
-        Assert.True(PersistentData.Instance.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out int bought));
-        Assert.Equal(1, bought);
-
-        GameInstance.Instance.HandleToolSetDown(ToolManager.ToolType.UITablet);
-        Frames();
-        Assert.Null(Object.FindObjectOfType<GoBuySodaMachine>());
-        Assert.NotNull(GameObject.Find("FourthRun(Clone)"));
     }
 
     static void InCulture(string culture, System.Action action)
