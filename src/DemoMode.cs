@@ -14,7 +14,7 @@ public class DemoMode : MonoBehaviour
         int val;
         PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out val);
         print("PLAYED THIS MANY ROUNDS: " + val);
-        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 10);
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 10 - val);
 
     }
 

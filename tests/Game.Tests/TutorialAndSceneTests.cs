@@ -409,6 +409,7 @@ public class TutorialAndSceneTests : GameTest
     [Fact]
     public void DemoModeSetsTheRoundsItemsAndTutorials()
     {
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 3);
         MakeInactive<DemoMode>("DemoMode").gameObject.SetActive(true);
         Assert.True(PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out int rounds));
         Assert.Equal(10, rounds);
