@@ -5,7 +5,7 @@ public class UITabletBlogSetRank : MonoBehaviour
 	[SerializeField] UnityEngine.UI.Text _RankLabel;
 	
 	// Use this for initialization
-	void Start () 
+	void OnEnable () 
 	{
 		if(_RankLabel == null)
 		{

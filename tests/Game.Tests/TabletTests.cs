@@ -672,6 +672,15 @@ public class TabletTests : GameTest
         Press(RankingsBtn);
         Assert.True(Rows[0].gameObject.activeSelf);
         Assert.False(Reviews.activeSelf);
+
+        // After a round the truck moves up; the page shown again gives the new rank in the list and the label.
+        P.Rank = 5;
+        BlogPage.GetComponent<UITabletBlogRanking>().HandleGameSessionEnded(null);
+        M.ResetTablet();
+        Seconds(1.2f);
+        Go(BlogTab);
+        Assert.Equal("5. Taco Sloth", Rows[4].text);
+        Assert.Equal("#5", RankLabel.text);
     }
 
     // ---- J24: radio ----
