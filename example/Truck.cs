@@ -50,7 +50,7 @@ public class Truck
         GameObject map = Obj("Map", mapCanvas);
         GameObject start = Obj("StartButton", map, 0, 1, 0);
         truck.StartButton = Add<UIMapStartButton>(start, "_TruckShutterObject", shutter, "_Collider", Box(start, 0.2f, true),
-            "_MapObj", map, "_LevelLoader", truck.Loader, "_HighlightColor", Color.yellow, "_NeutralColor", Color.white,
+            "_MapObj", mapCanvas, "_LevelLoader", truck.Loader, "_HighlightColor", Color.yellow, "_NeutralColor", Color.white,
             "_SelectedColor", Color.green, "_ButtonBackground", Add<Image>(Obj("Background", start)),
             "_ClickSFX", Audio(Obj("Click", start)), "_HoverSFX", Audio(Obj("Hover", start)),
             "_Skyboxes", new[] { Mat("BajaSky"), Mat("OaxacaSky"), Mat("MexicoCitySky") }, "_SetSkybox", Add<Skybox>(Obj("Sky", root)));

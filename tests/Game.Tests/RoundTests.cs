@@ -182,6 +182,8 @@ public class RoundTests : GameTest
         Assert.Equal("", GameInstance.Instance.CurrentEnvironment);
         Assert.Null(Object.FindObjectOfType<CustomerNavigationData>());
         Assert.Null(Object.FindObjectOfType<Character>());
+        // The map is back, so a second round can be started.
+        Assert.True(truck.StartButton.gameObject.activeInHierarchy);
     }
 
     [Fact]
