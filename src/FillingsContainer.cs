@@ -37,7 +37,7 @@ public class FillingsContainer : MonoBehaviour
             {
                 // Prefabs are loaded through Resources from a "Fillings" folder, so each prefab's
                 // name must equal its ItemID.
-                string filePath = "Fillings/" + ItemData.Instance.Fillings[i].ItemID;
+                string filePath = Path.Combine("Fillings", ItemData.Instance.Fillings[i].ItemID);
                 Object loadedFilling = Resources.Load(filePath);
                 if (loadedFilling == null)
                 {

@@ -34,7 +34,7 @@ public class SalsasContainer : MonoBehaviour
         {
             if (_SalsasSpawnPoints[i].SpawnItem == null && PersistentData.Instance.ReturnItemAvailability(ItemData.Instance.Salsas[i].ItemID, ItemData.Instance.Salsas[i].ItemID + "00") == 3)
             {
-                string finalPath = "Salsas/" + ItemData.Instance.Salsas[i].ItemID;
+                string finalPath = Path.Combine("Salsas", ItemData.Instance.Salsas[i].ItemID);
                 GameObject loadedSalsa = Resources.Load(finalPath) as GameObject;
                 if (loadedSalsa == null)
                 {
