@@ -50,7 +50,9 @@ public class CharacterWaypoint : MonoBehaviour
 
             // Remove the current character
             if (_CurrentCharacter == character)
+            {
                 _CurrentCharacter = null;
+            }
         }
     }
 }

@@ -186,8 +186,8 @@ public class ToolManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Picks the knife model from the index of the last Knife upgrade marked Equipped; with none
-    /// equipped it falls back to index 0. _Knives must hold an entry for every upgrade index.
+    /// Picks the knife model from the index of the last Knife upgrade marked OWNED; with none
+    /// owned it falls back to index 0. _Knives must hold an entry for every upgrade index.
     /// </summary>
     public void SwitchToKnife() {
         _NonSelectorParent.SetActive(true);

@@ -615,7 +615,7 @@ public class UITabletManager : MonoBehaviour
                 foreach (Accessories accIng in ItemData.Instance.Accessories)
                 {
                     // An accessory is listed if either its first upgrade or the item itself is not
-                    // marked Never; Upgrades may be null.
+                    // marked LOCKED; Upgrades may be null.
                     if ((accIng.Upgrades != null && accIng.Upgrades[0].InitialAvailability != (int)ItemIndicator.LOCKED) 
                         || accIng.InitialAvailability != (int)ItemIndicator.LOCKED)
                     {
