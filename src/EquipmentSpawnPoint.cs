@@ -3,16 +3,11 @@ using UnityEngine;
 /// <summary>
 /// Holds one piece of equipment (a plate, a drink cup, a specialty station) and spawns it as its
 /// child whenever it is enabled without one, so owners can read SpawnedEquipment from their Start.
-/// The equipment is the prefab set here or, when none is set, the one at the Resources path.
 /// </summary>
 public class EquipmentSpawnPoint : MonoBehaviour
 {
     [SerializeField]
     private GameObject _EquipmentPrefab = null;
-
-    [Header("Used when no prefab is set, e.g. Equipment/Plate")]
-    [SerializeField]
-    private string _EquipmentResourcePath = string.Empty;
 
     /// <summary>
     /// The last piece spawned here. Owners may take it away (unparent it); it stays tracked until
@@ -41,13 +36,7 @@ public class EquipmentSpawnPoint : MonoBehaviour
     /// </summary>
     public void SpawnItem()
     {
-        GameObject prefab = _EquipmentPrefab;
-        if (prefab == null && !string.IsNullOrEmpty(_EquipmentResourcePath))
-        {
-            prefab = Resources.Load(_EquipmentResourcePath) as GameObject;
-        }
-
-        GameObject instantiated = Instantiate(prefab, transform.position, transform.rotation);
+        GameObject instantiated = Instantiate(_EquipmentPrefab, transform.position, transform.rotation);
         // Placed under this spawn point, so GetComponentInParent finds the point from the equipment.
         instantiated.transform.parent = transform;
 

@@ -172,10 +172,6 @@ public class GameInstance
 
     private void OnEnvironmentUnloaded(string inEnvironmentName)
     {
-        // Only the environment being played is cleared; a late unload of an older one keeps it.
-        if (inEnvironmentName == CurrentEnvironment)
-        {
-            CurrentEnvironment = string.Empty;
-        }
+        CurrentEnvironment = string.Empty;
     }
 }
