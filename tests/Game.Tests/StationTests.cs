@@ -459,7 +459,7 @@ public class StationTests : GameTest
         Seconds(0.2f);
         Assert.Equal(CookableItem.Stage.ReadyToFlip, first.CurrentStage);
         Saute(first, 1);
-        Seconds(0.2f);
+        Hand.RunUntil(() => first.CurrentStage == CookableItem.Stage.WaitingForPanRelease, 1f);
         Assert.Equal(CookableItem.Stage.WaitingForPanRelease, first.CurrentStage);
         ClickController();
         Assert.Equal(CookableItem.Stage.SecondStageCooking, first.CurrentStage);
