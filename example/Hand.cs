@@ -16,9 +16,10 @@ public static class Hand
     {
         Transform taco = plate.CurrentTacos[index].transform;
         // Each ingredient waits on the shelf above the taco.
-        Drop(Truck.Ingredient(ItemType.Filling, filling, taco.position + new Vector3(0, 0.5f, 0)), taco);
+        Vector3 shelf = taco.position + new Vector3(0, 0.5f, 0);
+        Drop(Truck.Ingredient(ItemType.Filling, filling, shelf), taco);
         foreach (string topping in toppings)
-            Drop(Truck.Ingredient(ItemType.Topping, topping, taco.position + new Vector3(0, 0.5f, 0)), taco);
+            Drop(Truck.Ingredient(ItemType.Topping, topping, shelf), taco);
         if (!string.IsNullOrEmpty(salsa))
         {
             // The bottle tilted over the taco until the salsa is full.
@@ -52,7 +53,8 @@ public static class Hand
         Step(3);
     }
 
-    static void Aim(Vector3 at) =>
+    /// <summary>Turns the controller so the player's ray points at the spot.</summary>
+    public static void Aim(Vector3 at) =>
         GvrControllerInput.SetOrientation(Quaternion.LookRotation(at - GameInstance.Instance.CurrentPlayer.RayGiver.GetRay().origin));
 
     /// <summary>Points at the object and clicks it, as the controller's ray and button would.</summary>

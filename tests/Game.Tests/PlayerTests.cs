@@ -416,9 +416,6 @@ public class PlayerTests : GameTest
 
     // ---- the rules J17 rests on ----
 
-    static void PointAt(Player inPlayer, Vector3 inTarget) =>
-        GvrControllerInput.SetOrientation(Quaternion.LookRotation(inTarget - inPlayer.GetComponentInChildren<GvrTrackedController>().transform.position));
-
     [Fact]
     public void PointingRules_LayerSwapHeldClickSessionAndKeys()
     {
@@ -433,7 +430,7 @@ public class PlayerTests : GameTest
         Frames();
 
         // Off the mask's layers the ray sees nothing.
-        PointAt(player, wall.transform.position);
+        Hand.Aim(wall.transform.position);
         Frames();
         Assert.False(wall.IsHighlighted);
         Press();
@@ -441,16 +438,16 @@ public class PlayerTests : GameTest
         Lift();
 
         // The highlight follows the ray from one item to the next.
-        PointAt(player, onion.transform.position);
+        Hand.Aim(onion.transform.position);
         Frames();
         Assert.True(onion.IsHighlighted);
-        PointAt(player, tomato.transform.position);
+        Hand.Aim(tomato.transform.position);
         Frames();
         Assert.False(onion.IsHighlighted);
         Assert.True(tomato.IsHighlighted);
 
         // An item kept for the session neither lights up nor is picked up before it starts.
-        PointAt(player, fish.transform.position);
+        Hand.Aim(fish.transform.position);
         Frames();
         Assert.False(fish.IsHighlighted);
         Press();
@@ -458,19 +455,19 @@ public class PlayerTests : GameTest
         Lift();
 
         // Held, the item stays the ray's item while the ray passes another, and the release reaches it.
-        PointAt(player, onion.transform.position);
+        Hand.Aim(onion.transform.position);
         Frames();
         Press();
-        PointAt(player, tomato.transform.position);
+        Hand.Aim(tomato.transform.position);
         Frames(2);
         Assert.False(tomato.IsHighlighted);
-        PointAt(player, onion.transform.position);
+        Hand.Aim(onion.transform.position);
         Lift();
         Assert.Equal(BaseInteractiveObject.ObjectState.Released, onionHold.State);
 
         // Space picks up too; the session's end lets go of what is held.
         GameInstance.Instance.HandleGameSessionStarted(null);
-        PointAt(player, fish.transform.position);
+        Hand.Aim(fish.transform.position);
         Frames();
         EngineHost.PressKey(KeyCode.Space);
         Frames();

@@ -12,7 +12,7 @@ using Xunit;
 public class TutorialAndSceneTests : GameTest
 {
     /// <summary>Gives each empty serialized GameObject field a blank inactive child, as a prefab's instruction objects.</summary>
-    internal static T Wire<T>(T component) where T : Component
+    static T Wire<T>(T component) where T : Component
     {
         foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             if (f.FieldType == typeof(GameObject) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(component) == null)
