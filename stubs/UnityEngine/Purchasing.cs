@@ -22,9 +22,8 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
         public string id { get; }
-        public ProductType type { get; }
     }
 
     public class ProductMetadata
@@ -77,13 +76,13 @@ namespace UnityEngine.Purchasing
 
     public class ConfigurationBuilder
     {
-        internal readonly List<ProductDefinition> _Products = new List<ProductDefinition>();
+        internal readonly List<string> _ProductIds = new List<string>();
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            _Products.Add(new ProductDefinition(id, type));
+            _ProductIds.Add(id);
             return this;
         }
     }
@@ -93,8 +92,8 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Store store = new Store(listener);
-            foreach (ProductDefinition definition in builder._Products)
-                store.products._Products[definition.id] = new Product(definition);
+            foreach (string id in builder._ProductIds)
+                store.products._Products[id] = new Product(new ProductDefinition(id));
             Store.Answer(() => listener.OnInitialized(store, store));
         }
     }
