@@ -10,11 +10,16 @@ public class Order
     public string Drink;
 
     /// <summary>
-    /// Compares this expected order with a served one; the served order must have at least as many
-    /// tacos as this one expects.
+    /// Compares this expected order with a served one; the served order must have as many tacos
+    /// as this one expects.
     /// </summary>
     public bool IsEqual(Order inOrder)
     {
+        if (inOrder.Tacos.Count != Tacos.Count)
+        {
+            return false;
+        }
+
         for (int i = 0; i < inOrder.Tacos.Count; i++)
         {
             Taco tacoOne = Tacos[i];

@@ -220,6 +220,12 @@ public class RoundTests : GameTest
         Assert.True(ordered.IsEqual(Served("Asada", "Verde", "Cola", "Onion")));
         Assert.False(ordered.IsEqual(Served("Asada", "Verde", "Orange", "Onion")));
         Assert.True(new Order { Tacos = { new Taco { Filling = "Asada", Salsa = "" } } }.IsEqual(Served("Asada", null, null)));
+
+        // A taco more or less than ordered is a wrong order.
+        Order two = Served("Asada", "Verde", "Cola", "Onion");
+        two.Tacos.Add(two.Tacos[0]);
+        Assert.False(ordered.IsEqual(two));
+        Assert.False(two.IsEqual(Served("Asada", "Verde", "Cola", "Onion")));
     }
 
     [Fact]
