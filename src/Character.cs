@@ -700,8 +700,11 @@ public class Character : MonoBehaviour {
     }
 
     private void HandleOrderReactionAnimationEntered(Animator inAnimator) {
-        // The tray is let go 0.2 seconds after the reaction animation starts.
-        StartCoroutine(ReleaseTrayAfterDelay(0.2f));
+        // This event is shared by all characters, so only this character's reaction lets go of its
+        // tray, 0.2 seconds after that animation starts.
+        if (inAnimator == _Animator) {
+            StartCoroutine(ReleaseTrayAfterDelay(0.2f));
+        }
     }
 
     private IEnumerator ReleaseTrayAfterDelay(float inDelay) {

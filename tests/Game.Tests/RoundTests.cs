@@ -124,7 +124,11 @@ public class RoundTests : GameTest
         Assert.True(_Reactions[0].happy);
         Assert.True(_Reactions[0].money > 0);
         Assert.Equal(_Reactions[0].money, (int)truck.Session.MoneyEarned);
-        Seconds(2.5f);
+        // Another customer's reaction does not make this one let go of its tray.
+        GameInstance.Instance.HandleOrderReactionAnimationEntered(new GameObject("OtherCustomer").AddComponent<Animator>());
+        Seconds(0.3f);
+        Assert.NotNull(Object.FindObjectOfType<ServingTray>().transform.parent);
+        Seconds(2.2f);
         Assert.Equal(_Reactions[0].money.ToString("C"), GameObject.Find("Truck/TipJar/Amount").GetComponent<UnityEngine.UI.Text>().text);
 
         Serve(truck, NextOrder(truck, 2), _Orders[1], right: false);
