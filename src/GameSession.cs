@@ -227,10 +227,9 @@ public class GameSession : MonoBehaviour
                     GameInstance.Instance.HandleTipsTutorial();
                 }
 
-                // The tip is 15% of money earned before this order is added: with 40 already
-                // earned the tip is 6; on the first order it is 0.
-                _TipsEarned += (int)(_MoneyEarned * 0.15f);
-                tipAmount += (int)(_MoneyEarned * 0.15f);
+                // The tip is 15% of this order's money: an order worth 40 tips 6.
+                _TipsEarned += (int)(inMoneyEarned * 0.15f);
+                tipAmount += (int)(inMoneyEarned * 0.15f);
             }
 
             // The tip jar gets the old and new totals before _MoneyEarned is updated, so it can

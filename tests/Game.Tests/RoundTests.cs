@@ -136,6 +136,11 @@ public class RoundTests : GameTest
         Assert.False(_Reactions[1].happy);
         Assert.Equal(_Reactions[0].money, (int)truck.Session.MoneyEarned);
         Assert.Equal(1, SessionAchievementManager.Instance.TryGetAchievementValue("Stats", "Unhappy"));
+
+        // A customer served in time tips 15% of its own order.
+        float tips = truck.Session.TipsEarned;
+        GameInstance.Instance.HandleOrderReaction(true, 20, Character.OrderTimingSatisfaction.Tip);
+        Assert.Equal(tips + 3, truck.Session.TipsEarned);
     }
 
     [Fact]
