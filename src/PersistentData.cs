@@ -27,12 +27,13 @@ public class PersistentData
   private DataBlob _Data = new DataBlob();
 
   /// <summary>
-  /// Slot index defaults to 0, so construction loads User0.ow. A missing file gives a blank blob
-  /// without writing, but UpdateSavedData below writes it out, so the slot exists on disk after
-  /// construction.
+  /// Slot index defaults to 0, so construction loads User0.ow unless another slot is given. A
+  /// missing file gives a blank blob without writing, but UpdateSavedData below writes it out, so
+  /// the slot exists on disk after construction.
   /// </summary>
-  public PersistentData()
+  public PersistentData(int inIndex = 0)
   {
+    _LoadedFileIndex = inIndex;
     LoadFile(false);
     UpdateSavedData();
   }
@@ -88,9 +89,9 @@ public class PersistentData
   public void ResetSaveData()
   {
     ClearFile();
-    // The new instance starts at slot 0 and writes that slot during construction. This object
+    // The new instance keeps the chosen slot and writes it during construction. This object
     // keeps blank data and is no longer the one Instance returns.
-    _Instance = new PersistentData();
+    _Instance = new PersistentData(_LoadedFileIndex);
   }
 
   public void ClearFile()

@@ -45,6 +45,14 @@ public class SaveAndCatalogueTests : GameTest
         Assert.Equal(0, PersistentData.Instance.Cash);
         Assert.Equal(0, Restart().Cash);
         Assert.True(PersistentData.Instance.FileExists(1));
+
+        // A reset on the second slot blanks that slot, and the first keeps its data.
+        PersistentData.Instance.Cash = 10;
+        PersistentData.Instance.SetSaveFile(1);
+        PersistentData.Instance.ResetSaveData();
+        Assert.Equal(0, PersistentData.Instance.Cash);
+        PersistentData.Instance.SetSaveFile(0);
+        Assert.Equal(10, PersistentData.Instance.Cash);
     }
 
     [Fact]
