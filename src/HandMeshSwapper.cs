@@ -43,4 +43,9 @@ public class HandMeshSwapper : MonoBehaviour
     {
         AdjustHandedness();
     }
+
+    void OnDestroy()
+    {
+        GvrControllerInput.OnControllerInputUpdated -= OnControllerInputUpdated;
+    }
 }

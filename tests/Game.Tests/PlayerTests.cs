@@ -527,6 +527,12 @@ public class PlayerTests : GameTest
             Assert.True(Spatula.transform.position == new Vector3(-1, 0, 0));
         }
         finally { GvrSettings.Handedness = GvrSettings.UserPrefsHandedness.Right; }
+
+        // Once the hands are destroyed, controller updates no longer reach them.
+        GameObject.Destroy(hands.gameObject);
+        Frames();
+        GvrControllerInput.SetTouch(null);
+        Assert.False(Get<GameObject>(hands, "_SlothHand").activeSelf);
     }
 
     // ---- J30 ----
