@@ -132,8 +132,8 @@ public class ChoosableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
 
     void HandleGameSessionEnded(GameSession inGameSession)
     {
-        _InteractiveObject.enabled = false;
-        enabled = false;
+        _InteractiveObject.enabled = _CanBeSelectedOutOfGameSession;
+        enabled = _CanBeSelectedOutOfGameSession;
     }
 
     /// <summary>

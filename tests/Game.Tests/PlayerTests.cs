@@ -478,6 +478,13 @@ public class PlayerTests : GameTest
         Assert.False(GameInstance.Instance.HasObjectSelected);
         EngineHost.ReleaseKey(KeyCode.Space);
         Frames();
+
+        // An item free outside sessions can still be picked up after the session's end.
+        Hand.Aim(onion.transform.position);
+        Frames();
+        Press();
+        Assert.Equal(BaseInteractiveObject.ObjectState.Selected, onionHold.State);
+        Lift();
     }
 
     [Fact]
