@@ -570,6 +570,7 @@ public class ItemData {
             outList.AddRange(GetToppingsAsBaseList());
             outList.AddRange(GetSalsasAsBaseList());
             outList.AddRange(GetDrinksAsBaseList());
+            outList.AddRange(GetEquipmentAsBaseList());
             outList.AddRange(GetMusicAsBaseList());
             outList.AddRange(GetAccessoriesAsBaseList());
             outList.AddRange(GetDecorationsAsBaseList());
