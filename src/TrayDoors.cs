@@ -24,6 +24,7 @@ public class TrayDoors : MonoBehaviour {
         // close the doors.
         yield return new WaitForSeconds(_DoorOpenAnimation.clip.length + _DoorCloseDelay);
         _DoorOpenAnimation[_DoorOpenAnimation.clip.name].speed = -1.0f;
+        _DoorOpenAnimation[_DoorOpenAnimation.clip.name].time = _DoorOpenAnimation.clip.length;
         _DoorOpenAnimation.Play();
 
     }
