@@ -57,8 +57,9 @@ public class TrashButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
         // Trashes the order only after the press animation finishes, then counts it toward the
         // trash achievement.
         if (_IsSelected && !_PressedAnimation.isPlaying) {
-            // Keeps the hand visible if the pointer is still over the button.
+            // Keeps the hand and the highlight if the pointer is still over the button.
             if(!_IsHighlighted) {
+                _Renderer.material = _DefaultMaterial;
                 _SlothHand.SetActive(false);
                 _LeftSlothHand.SetActive(false);
             }
