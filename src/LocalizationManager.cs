@@ -95,7 +95,7 @@ public class LocalizationManager {
         // TryGetValue sets returnValue to null on a miss, which the null check below catches.
         _Strings.TryGetValue(inKey, out returnValue);
 
-        if (returnValue == null || _LanguageNum >= returnValue.Count || returnValue[_LanguageNum] == null)
+        if (returnValue == null || _LanguageNum >= returnValue.Count || string.IsNullOrEmpty(returnValue[_LanguageNum]))
         {
 			Debug.LogError("String with key \"" + inKey + "\" is missing from " + _LoadedFileName);
             return inKey;
