@@ -8,10 +8,10 @@ public class CarAnimal : MonoBehaviour {
     private void Start () {
         int mat = Random.Range(0, _AnimalMats.Length);
 
-        // Renderer.materials hands back a copy, so the changed array has to be assigned back or
-        // the swap has no effect.
-        Material[] mats = GetComponent<Renderer>().materials;
+        // Renderer.sharedMaterials hands back a copy of the array, so the changed array has to be
+        // assigned back or the swap has no effect. The shared ones make no material copies.
+        Material[] mats = GetComponent<Renderer>().sharedMaterials;
         mats[_MatSlot] = _AnimalMats[mat];
-        GetComponent<Renderer>().materials = mats;
+        GetComponent<Renderer>().sharedMaterials = mats;
     }
 }

@@ -258,6 +258,7 @@ namespace UnityEngine
             get => _Materials ??= _SharedMaterials.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
             set { _Materials = value; _SharedMaterials = value; }
         }
+        public Material[] sharedMaterials { get => _SharedMaterials.ToArray(); set { _SharedMaterials = value; _Materials = null; } }
     }
 
     public class MeshRenderer : Renderer { }
