@@ -224,7 +224,7 @@ public class FryBasket : MonoBehaviour
                 }
                 else if(verticalPos < (_VerticalTrackingPoint - _ControllerMovementForAction))
                 {
-                    _PreviousState = CurrentState;
+                    _PreviousState = State.Down;
                     CurrentState = State.Down;
                     _FishSelectionBlocker.SetActive(true);
                     transform.position = _BasketDownPosition.transform.position;
@@ -245,7 +245,7 @@ public class FryBasket : MonoBehaviour
                 }
                 else if (verticalPos > (_VerticalTrackingPoint + _ControllerMovementForAction))
                 {
-                    _PreviousState = CurrentState;
+                    _PreviousState = State.Up;
                     CurrentState = State.Up;
                     _FishSelectionBlocker.SetActive(false);
                     if (_CurrentFish != null)

@@ -531,6 +531,12 @@ public class StationTests : GameTest
         ClickController();
     }
 
+    class Entered : StateMachineBehaviour
+    {
+        public int Count;
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) => Count++;
+    }
+
     [Fact]
     public void FryTwoFishStageTheFirstAndBurnTheSecond()
     {
@@ -583,6 +589,22 @@ public class StationTests : GameTest
         Assert.False(second.BurntItem.IsBurnt);
         Seconds(1f);
         Assert.True(second.BurntItem.IsBurnt);
+
+        // Lifted and held a moment, the basket rises once: the fish's lift plays once.
+        Entered lifted = new Entered();
+        RuntimeAnimatorController lift = new RuntimeAnimatorController();
+        lift.AddState("Frying", null);
+        lift.AddState("Lifted", Clip("Lifted", 0.1f), lifted);
+        lift.AddTransition("Frying", "Lifted", "BasketLifted");
+        lift.AddExitTransition("Lifted", "Frying");
+        second.FriedFish.GetComponent<Animator>().runtimeAnimatorController = lift;
+        ClickController(handle);
+        GameInstance.Instance.CurrentToolManager.FryerAttachPoint.position += Vector3.up * 0.4f;
+        Frames(2);
+        ClickController();
+        Seconds(0.5f);
+        Assert.Equal(FryBasket.State.Up, basket.CurrentState);
+        Assert.Equal(1, lifted.Count);
     }
 
     [Fact]
