@@ -91,6 +91,12 @@ public class Cooktop : MonoBehaviour
         _ObjectsInPan = new List<GameObject>();
         _CookingParticleFX.Stop();
         _SizzleSFX.Stop();
+        // The ticking, the grill light and the pad colour go back as the item is cleared; the
+        // pad's fade is stopped first so it cannot heat the pad again.
+        _TimerBellSFX.Stop();
+        _GrillLightRenderer.material = _DefaultMaterial;
+        StopAllCoroutines();
+        _GrillPadRenderer.material.SetColor("_BaseColor", _OrigHeatpadColor);
     }
 
     private void OnSurfaceEntered(GameObject inObject)

@@ -441,6 +441,7 @@ public class StationTests : GameTest
         CookableItem first = Filling("Asada", 12), second = Filling("Pollo", 13);
         Frames(1);
         StartSession();
+        Color cold = Get<Renderer>(cooktop, "_GrillPadRenderer").material.GetColor("_BaseColor");
         Collider handle = Get<Collider>(cooktop, "_PanHandleCollider");
 
         PutDown(first, 10);
@@ -474,6 +475,14 @@ public class StationTests : GameTest
         // The cooktop is free for the next filling.
         PutDown(second, 10);
         Assert.Equal(CookableItem.Stage.FirstStageCooking, second.CurrentStage);
+
+        // The session ends while it cooks: the ticking stops, the light and the pad go back.
+        Seconds(0.5f);
+        GameInstance.Instance.HandleGameSessionEnded(null);
+        Seconds(2.5f);
+        Assert.False(Get<AudioSource>(cooktop, "_TimerBellSFX").isPlaying);
+        Assert.Same(Get<Material>(cooktop, "_DefaultMaterial"), Get<Renderer>(cooktop, "_GrillLightRenderer").material);
+        Assert.Equal(cold, Get<Renderer>(cooktop, "_GrillPadRenderer").material.GetColor("_BaseColor"));
     }
 
     [Fact]
