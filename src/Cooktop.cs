@@ -236,15 +236,19 @@ public class Cooktop : MonoBehaviour
         rigidBody.isKinematic = true;
         _CurrentCookableItem.GetComponent<Collider>().enabled = false;
 
-        while (timeOnPan <= .2f)
+        while (timeOnPan <= .2f && _CurrentCookableItem != null)
         {
             timeOnPan += Time.deltaTime;
             _CurrentCookableItem.gameObject.transform.position = _ItemSpawnTransform.position;
             yield return null;
         }
 
-        // The handover to the item happens only after this hold is over.
-        _CurrentCookableItem.HandlePanPickedUp();
+        // The handover to the item happens only after this hold is over, and only if the cooktop
+        // still holds the item.
+        if (_CurrentCookableItem != null)
+        {
+            _CurrentCookableItem.HandlePanPickedUp();
+        }
     }
 
     private void HandlePanSelected()
