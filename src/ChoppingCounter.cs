@@ -31,10 +31,11 @@ public class ChoppingCounter : MonoBehaviour, ITruckCounter
     [SerializeField] private Transform _ChoppingBoardEnd = null;
     [SerializeField] private float _TimeOfSpecialMove = 1.5f;
     /// <summary>
-    /// Both slide coroutines share this timer and reset it to zero only when they finish, so a
-    /// switch started mid-slide continues from the elapsed time.
+    /// Both slide coroutines share this timer; a switch started mid-slide stops the running slide
+    /// and resets it to zero, so only one slide runs at a time.
     /// </summary>
     private float _MoveTime = 0.0f;
+    private Coroutine _MoveRoutine = null;
 
     private Dictionary<string, Transform> _ItemSpawnLocationLookup = new Dictionary<string, Transform>();
 
@@ -56,14 +57,20 @@ public class ChoppingCounter : MonoBehaviour, ITruckCounter
 
     private void HandleGameplayZoneChanged(GameplayZone inPreviousZone, GameplayZone inNewZone)
     {
+        if(_MoveRoutine != null && (inPreviousZone == GameplayZone.Chopping || inNewZone == GameplayZone.Chopping))
+        {
+            StopCoroutine(_MoveRoutine);
+            _MoveTime = 0.0f;
+        }
+
         // A change away from Chopping takes priority; only the outgoing slide runs.
         if(inPreviousZone == GameplayZone.Chopping)
         {
-            StartCoroutine(HandleSwitchFromChopping());
+            _MoveRoutine = StartCoroutine(HandleSwitchFromChopping());
         }
         else if(inNewZone == GameplayZone.Chopping)
         {
-            StartCoroutine(HandleSwitchToChopping());
+            _MoveRoutine = StartCoroutine(HandleSwitchToChopping());
         }
     }
 
@@ -77,12 +84,12 @@ public class ChoppingCounter : MonoBehaviour, ITruckCounter
         while (_MoveTime < _TimeOfSpecialMove)
         {
             // With a 1.5 s move at 0.75 s, t is 0.5, putting each prop halfway between its start
-            // and end.
+            // and end. The time is advanced first, so the last frame puts them at the end.
+            _MoveTime += Time.deltaTime;
             float foundLerp = Mathf.Min(1.0f, _MoveTime / _TimeOfSpecialMove);
             _FillingContainer.transform.position = Vector3.Lerp(_FillingContainerStart.position, _FillingContainerEnd.position, foundLerp);
             _ToppingsContainer.transform.position = Vector3.Lerp(_ToppingsContainerStart.position, _ToppingsContainerEnd.position, foundLerp);
             _ChoppingBoardParent.transform.position = Vector3.Lerp(_ChoppingBoardStart.position, _ChoppingBoardEnd.position, foundLerp);
-            _MoveTime += Time.deltaTime;
             yield return null;
         }
         _MoveTime = 0.0f;
@@ -92,11 +99,11 @@ public class ChoppingCounter : MonoBehaviour, ITruckCounter
     {
         while (_MoveTime < _TimeOfSpecialMove)
         {
+            _MoveTime += Time.deltaTime;
             float foundLerp = Mathf.Min(1.0f, _MoveTime / _TimeOfSpecialMove);
             _FillingContainer.transform.position = Vector3.Lerp(_FillingContainerEnd.position, _FillingContainerStart.position, foundLerp);
             _ToppingsContainer.transform.position = Vector3.Lerp(_ToppingsContainerEnd.position, _ToppingsContainerStart.position, foundLerp);
             _ChoppingBoardParent.transform.position = Vector3.Lerp(_ChoppingBoardEnd.position, _ChoppingBoardStart.position, foundLerp);
-            _MoveTime += Time.deltaTime;
             yield return null;
         }
 

@@ -28,6 +28,7 @@ public class CookingCounter : MonoBehaviour, ITruckCounter
     [SerializeField]
     private float _TimeOfCookingMove = 1f;
     float _MoveTime = 0f;
+    Coroutine _MoveRoutine = null;
 
     void Start()
     {
@@ -39,15 +40,23 @@ public class CookingCounter : MonoBehaviour, ITruckCounter
 
     void HandleGameplayZoneChanged(GameplayZone inPreviousZone, GameplayZone inNewZone)
     {
+        // A slide still running is stopped before the next one starts, so only one slide moves
+        // the spatula and the new one runs from zero.
+        if (_MoveRoutine != null && (inPreviousZone == GameplayZone.Cooking || inNewZone == GameplayZone.Cooking))
+        {
+            StopCoroutine(_MoveRoutine);
+            _MoveTime = 0f;
+        }
+
         // Leaving is checked first, so a change from Cooking to Cooking slides the spatula out,
         // not in.
         if (inPreviousZone == GameplayZone.Cooking)
         {
-            StartCoroutine(HandleSwitchFromCookingCounter());
+            _MoveRoutine = StartCoroutine(HandleSwitchFromCookingCounter());
         }
         else if (inNewZone == GameplayZone.Cooking)
         {
-            StartCoroutine(HandleSwitchToCookingCounter());
+            _MoveRoutine = StartCoroutine(HandleSwitchToCookingCounter());
         }
     }
 
@@ -55,21 +64,19 @@ public class CookingCounter : MonoBehaviour, ITruckCounter
     {
         _SpatulaSelector.SetActive(true);
 
-        // _MoveTime is shared by both slides; if one starts while the other runs, both advance the
-        // same timer and end early.
+        // _MoveTime is shared by both slides; only one runs at a time. It is advanced before the
+        // lerp, so the last frame lands on the end position.
         while (_MoveTime < _TimeOfCookingMove)
         {
+            _MoveTime += Time.deltaTime;
             float lerpParam = Mathf.Min(1f, _MoveTime / _TimeOfCookingMove);
 
             _SpatulaSelector.transform.position = Vector3.Lerp(_SpatulaStartPosition.position, _SpatulaEndPosition.position, lerpParam);
 
 
-            _MoveTime += Time.deltaTime;
             yield return null;
         }
 
-        // Reset only after the loop, so the last frame lands short of the end position by up to
-        // one frame's step.
         _MoveTime = 0f;
     }
 
@@ -77,11 +84,11 @@ public class CookingCounter : MonoBehaviour, ITruckCounter
     {
         while (_MoveTime < _TimeOfCookingMove)
         {
+            _MoveTime += Time.deltaTime;
             float lerpParam = Mathf.Min(1f, _MoveTime / _TimeOfCookingMove);
 
             _SpatulaSelector.transform.position = Vector3.Lerp(_SpatulaEndPosition.position, _SpatulaStartPosition.position, lerpParam);
 
-            _MoveTime += Time.deltaTime;
             yield return null;
         }
 

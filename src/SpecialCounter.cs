@@ -22,10 +22,11 @@ public class SpecialCounter : MonoBehaviour, ITruckCounter {
     private GameObject _SpecialGameObject;
     
     /// <summary>
-    /// Shared by both coroutines and reset to zero only when a move finishes, so overlapping moves
-    /// share one clock.
+    /// Shared by both coroutines; a move started while the other runs stops it and resets this to
+    /// zero, so only one move runs at a time.
     /// </summary>
     private float _MoveTime;
+    private Coroutine _MoveRoutine;
     [SerializeField]
     private float _TimeOfSpecialMove = 1.5f;
 
@@ -36,14 +37,20 @@ public class SpecialCounter : MonoBehaviour, ITruckCounter {
 
     void HandleGameplayZoneChanged(GameplayZone inPreviousZone, GameplayZone inNewZone)
     {
+        if(_MoveRoutine != null && (inPreviousZone == GameplayZone.Special || inNewZone == GameplayZone.Special))
+        {
+            StopCoroutine(_MoveRoutine);
+            _MoveTime = 0.0f;
+        }
+
         // Leaving Special takes priority; a change from Special to Special lowers the display.
         if(inPreviousZone == GameplayZone.Special)
         {
-            StartCoroutine(LowerSpecialObject());
+            _MoveRoutine = StartCoroutine(LowerSpecialObject());
         }
         else if(inNewZone == GameplayZone.Special)
         {
-            StartCoroutine(RaiseSpecialObject());
+            _MoveRoutine = StartCoroutine(RaiseSpecialObject());
         }
     }
 
@@ -51,11 +58,11 @@ public class SpecialCounter : MonoBehaviour, ITruckCounter {
     {
         while (_MoveTime < _TimeOfSpecialMove)
         {
-            // With the default 1.5 s, 0.75 s elapsed gives t = 0.5, halfway. The loop ends before
-            // t reaches 1, so the display can stop short of the end point.
+            // With the default 1.5 s, 0.75 s elapsed gives t = 0.5, halfway. The time is advanced
+            // first, so the last frame reaches t = 1 and the end point.
+            _MoveTime += Time.deltaTime;
             float t = Mathf.Min(1.0f, _MoveTime / _TimeOfSpecialMove);
             _SpecialGameObject.transform.position = Vector3.Lerp(_EndSpecialTransform.position, _StartSpecialTransform.position, t);
-            _MoveTime += Time.deltaTime;
             yield return null;
         }
         _SpecialGameObject.SetActive(false);
@@ -66,9 +73,9 @@ public class SpecialCounter : MonoBehaviour, ITruckCounter {
         _SpecialGameObject.SetActive(true);
         while (_MoveTime < _TimeOfSpecialMove)
         {
+            _MoveTime += Time.deltaTime;
             float t = Mathf.Min(1.0f, _MoveTime / _TimeOfSpecialMove);
             _SpecialGameObject.transform.position = Vector3.Lerp(_StartSpecialTransform.position, _EndSpecialTransform.position, t);
-            _MoveTime += Time.deltaTime;
             yield return null;
         }
         _MoveTime = 0.0f;

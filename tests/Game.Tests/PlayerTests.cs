@@ -412,6 +412,16 @@ public class PlayerTests : GameTest
         Assert.True(Vector3.Distance(new Vector3(2, 0, 0), ChoppingProps.transform.position) < 0.15f);
         Assert.False(Spatula.activeSelf);
         Assert.False(Specials.activeSelf);
+
+        // Left mid-slide and entered again, the cooking counter ends with its spatula shown and in.
+        Set(_Cooking, "_TimeOfCookingMove", 3f);
+        Key(KeyCode.L);
+        Seconds(3.1f);
+        Key(KeyCode.I);
+        Key(KeyCode.L);
+        Seconds(3.1f);
+        Assert.True(Spatula.activeSelf);
+        Assert.True(Vector3.Distance(new Vector3(3, 0, 0), Spatula.transform.position) < 0.15f);
     }
 
     // ---- the rules J17 rests on ----
