@@ -55,6 +55,12 @@ public class ChoppingCounter : MonoBehaviour, ITruckCounter
         GameInstance.Instance.HandleGameplayZoneChanged += HandleGameplayZoneChanged;
     }
 
+    private void OnDestroy()
+    {
+        GvrControllerInput.OnControllerInputUpdated -= OnControllerInputUpdated;
+        GameInstance.Instance.HandleGameplayZoneChanged -= HandleGameplayZoneChanged;
+    }
+
     private void HandleGameplayZoneChanged(GameplayZone inPreviousZone, GameplayZone inNewZone)
     {
         if(_MoveRoutine != null && (inPreviousZone == GameplayZone.Chopping || inNewZone == GameplayZone.Chopping))

@@ -38,6 +38,12 @@ public class CookingCounter : MonoBehaviour, ITruckCounter
         GameInstance.Instance.HandleGameplayZoneChanged += HandleGameplayZoneChanged;
     }
 
+    void OnDestroy()
+    {
+        GvrControllerInput.OnControllerInputUpdated -= OnControllerInputUpdated;
+        GameInstance.Instance.HandleGameplayZoneChanged -= HandleGameplayZoneChanged;
+    }
+
     void HandleGameplayZoneChanged(GameplayZone inPreviousZone, GameplayZone inNewZone)
     {
         // A slide still running is stopped before the next one starts, so only one slide moves

@@ -35,6 +35,11 @@ public class SpecialCounter : MonoBehaviour, ITruckCounter {
         GameInstance.Instance.HandleGameplayZoneChanged += HandleGameplayZoneChanged;
     }
 
+    void OnDestroy()
+    {
+        GameInstance.Instance.HandleGameplayZoneChanged -= HandleGameplayZoneChanged;
+    }
+
     void HandleGameplayZoneChanged(GameplayZone inPreviousZone, GameplayZone inNewZone)
     {
         if(_MoveRoutine != null && (inPreviousZone == GameplayZone.Special || inNewZone == GameplayZone.Special))
