@@ -39,8 +39,8 @@ public class CookableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     [SerializeField]
     private List<CookableChunk> _CookingPieces = new List<CookableChunk>();
     /// <summary>
-    /// Filled in Start in the same order as _CookingPieces, so index i here matches piece i there
-    /// until a piece is removed.
+    /// Filled in Start in the same order as _CookingPieces, so index i here matches piece i there;
+    /// a piece that falls out is removed from both.
     /// </summary>
     List<Vector3> _OriginalPiecePositions = new List<Vector3>();
 
@@ -319,8 +319,13 @@ public class CookableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     void OnFellOutOfPan(CookableChunk inChunk)
     {
-        // Removing shifts later indices, so _OriginalPiecePositions no longer lines up with
-        // _CookingPieces after this.
+        // The piece's original position goes with it, so _OriginalPiecePositions keeps lining up
+        // with _CookingPieces.
+        int index = _CookingPieces.IndexOf(inChunk);
+        if (index >= 0)
+        {
+            _OriginalPiecePositions.RemoveAt(index);
+        }
         _CookingPieces.Remove(inChunk);        
     }
 
@@ -350,6 +355,7 @@ public class CookableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         // Also unsubscribes when the item never subscribed; removing an absent handler is
         // harmless.
         GameInstance.Instance.HandleToolPickedUp -= HandleToolPickedUp;
+        GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
     }
 
     void HandleToolPickedUp(ToolManager.ToolType inToolType)
@@ -395,12 +401,13 @@ public class CookableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
             for (int i = 0; i < _CookingPieces.Count; ++i)
             {
                 _CookingPieces[i].RigidBody.isKinematic = true;
-                // Snaps pieces back to their Start positions; relies on indices still matching, so
-                // pieces lost before this put the rest in wrong slots.
+                // Snaps pieces back to their Start positions; the indices still match, as a lost
+                // piece takes its position with it.
                 _CookingPieces[i].transform.localPosition = _OriginalPiecePositions[i];
             }
 
             GameInstance.Instance.HandleToolPickedUp -= HandleToolPickedUp;
+            GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
         }
     }
 
@@ -491,6 +498,7 @@ public class CookableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
                     RemoveAllFromPan();
 
                     gameObject.SetActive(false);
+                    GameInstance.Instance.HandleToolPickedUp -= HandleToolPickedUp;
 
                     _StagingItem.GetComponent<BaseInteractiveObject>().OnSelected += StagingItemSelected;
                 }
