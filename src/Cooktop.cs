@@ -62,6 +62,12 @@ public class Cooktop : MonoBehaviour
 
     private void OnDestroy()
     {
+        GameInstance.Instance.HandleCookableItemSelected -= HandleCookableItemSelected;
+        GameInstance.Instance.HandleCookableItemReleased -= HandleCookableItemReleased;
+        GameInstance.Instance.HandleStagingItemSelected -= HandleStagingItemSelected;
+        GameInstance.Instance.HandleGameSessionEnded -= HandleGameSessionEnded;
+        GameInstance.Instance.HandleCookingComplete -= HandleCookingComplete;
+        GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
         _PanHandleCollider.GetComponent<ToolSelector>().OnSelected -= HandlePanSelected;
     }
 

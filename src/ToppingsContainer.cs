@@ -19,6 +19,10 @@ public class ToppingsContainer : MonoBehaviour {
         GameInstance.Instance.HandleItemPurchaseSuccessful += HandleItemPurchaseSuccessful;
 	}
 
+    void OnDestroy() {
+        GameInstance.Instance.HandleItemPurchaseSuccessful -= HandleItemPurchaseSuccessful;
+    }
+
     /// <summary>
     /// Assumes one spawn point per entry in ItemData.Toppings, in the same order; fewer points
     /// would index past the end of the list.
