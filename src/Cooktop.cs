@@ -62,6 +62,12 @@ public class Cooktop : MonoBehaviour
 
     private void OnDestroy()
     {
+        GameInstance.Instance.HandleCookableItemSelected -= HandleCookableItemSelected;
+        GameInstance.Instance.HandleCookableItemReleased -= HandleCookableItemReleased;
+        GameInstance.Instance.HandleStagingItemSelected -= HandleStagingItemSelected;
+        GameInstance.Instance.HandleGameSessionEnded -= HandleGameSessionEnded;
+        GameInstance.Instance.HandleCookingComplete -= HandleCookingComplete;
+        GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
         _PanHandleCollider.GetComponent<ToolSelector>().OnSelected -= HandlePanSelected;
     }
 
@@ -91,6 +97,12 @@ public class Cooktop : MonoBehaviour
         _ObjectsInPan = new List<GameObject>();
         _CookingParticleFX.Stop();
         _SizzleSFX.Stop();
+        // The ticking, the grill light and the pad colour go back as the item is cleared; the
+        // pad's fade is stopped first so it cannot heat the pad again.
+        _TimerBellSFX.Stop();
+        _GrillLightRenderer.material = _DefaultMaterial;
+        StopAllCoroutines();
+        _GrillPadRenderer.material.SetColor("_BaseColor", _OrigHeatpadColor);
     }
 
     private void OnSurfaceEntered(GameObject inObject)
@@ -230,15 +242,19 @@ public class Cooktop : MonoBehaviour
         rigidBody.isKinematic = true;
         _CurrentCookableItem.GetComponent<Collider>().enabled = false;
 
-        while (timeOnPan <= .2f)
+        while (timeOnPan <= .2f && _CurrentCookableItem != null)
         {
             timeOnPan += Time.deltaTime;
             _CurrentCookableItem.gameObject.transform.position = _ItemSpawnTransform.position;
             yield return null;
         }
 
-        // The handover to the item happens only after this hold is over.
-        _CurrentCookableItem.HandlePanPickedUp();
+        // The handover to the item happens only after this hold is over, and only if the cooktop
+        // still holds the item.
+        if (_CurrentCookableItem != null)
+        {
+            _CurrentCookableItem.HandlePanPickedUp();
+        }
     }
 
     private void HandlePanSelected()

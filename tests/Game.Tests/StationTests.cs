@@ -441,6 +441,7 @@ public class StationTests : GameTest
         CookableItem first = Filling("Asada", 12), second = Filling("Pollo", 13);
         Frames(1);
         StartSession();
+        Color cold = Get<Renderer>(cooktop, "_GrillPadRenderer").material.GetColor("_BaseColor");
         Collider handle = Get<Collider>(cooktop, "_PanHandleCollider");
 
         PutDown(first, 10);
@@ -474,6 +475,14 @@ public class StationTests : GameTest
         // The cooktop is free for the next filling.
         PutDown(second, 10);
         Assert.Equal(CookableItem.Stage.FirstStageCooking, second.CurrentStage);
+
+        // The session ends while it cooks: the ticking stops, the light and the pad go back.
+        Seconds(0.5f);
+        GameInstance.Instance.HandleGameSessionEnded(null);
+        Seconds(2.5f);
+        Assert.False(Get<AudioSource>(cooktop, "_TimerBellSFX").isPlaying);
+        Assert.Same(Get<Material>(cooktop, "_DefaultMaterial"), Get<Renderer>(cooktop, "_GrillLightRenderer").material);
+        Assert.Equal(cold, Get<Renderer>(cooktop, "_GrillPadRenderer").material.GetColor("_BaseColor"));
     }
 
     [Fact]
@@ -531,6 +540,12 @@ public class StationTests : GameTest
         ClickController();
     }
 
+    class Entered : StateMachineBehaviour
+    {
+        public int Count;
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) => Count++;
+    }
+
     [Fact]
     public void FryTwoFishStageTheFirstAndBurnTheSecond()
     {
@@ -583,6 +598,22 @@ public class StationTests : GameTest
         Assert.False(second.BurntItem.IsBurnt);
         Seconds(1f);
         Assert.True(second.BurntItem.IsBurnt);
+
+        // Lifted and held a moment, the basket rises once: the fish's lift plays once.
+        Entered lifted = new Entered();
+        RuntimeAnimatorController lift = new RuntimeAnimatorController();
+        lift.AddState("Frying", null);
+        lift.AddState("Lifted", Clip("Lifted", 0.1f), lifted);
+        lift.AddTransition("Frying", "Lifted", "BasketLifted");
+        lift.AddExitTransition("Lifted", "Frying");
+        second.FriedFish.GetComponent<Animator>().runtimeAnimatorController = lift;
+        ClickController(handle);
+        GameInstance.Instance.CurrentToolManager.FryerAttachPoint.position += Vector3.up * 0.4f;
+        Frames(2);
+        ClickController();
+        Seconds(0.5f);
+        Assert.Equal(FryBasket.State.Up, basket.CurrentState);
+        Assert.Equal(1, lifted.Count);
     }
 
     [Fact]
