@@ -57,4 +57,15 @@ public class BurntItemInstruction : MonoBehaviour {
         Destroy(this);
     }
 
+    void OnDestroy()
+    {
+        GameInstance.Instance.HandleItemStaged -= HandleItemStaged;
+        GameInstance.Instance.HandlePhysicsObjectSelected -= HandlePhysicsObjectSelected;
+        GameInstance.Instance.HandleOrderTrashed -= HandlePullCordSelected;
+        if (_PullCord != null)
+        {
+            _PullCord.OnSelected -= HandlePullCordSelected;
+        }
+    }
+
 }

@@ -86,7 +86,7 @@ public class BuySodaMachineTutorial : MonoBehaviour {
             GameSession session = GameObject.FindObjectOfType<GameSession>();
             session._MaxCustomersServed = 7;
         }
-		else // fly back to pulling out tablet non-script
+		else if (inToolType == ToolManager.ToolType.UITablet) // fly back to pulling out tablet non-script
 		{
 			_ClickShopInstruct.SetActive(false);                        // disable click shopping instruction
 			_ClickSodaMachineInstruct.SetActive(false);                 // disable click sodamachine instruction
@@ -129,8 +129,11 @@ public class BuySodaMachineTutorial : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		// Runs on any destroy so the start handler cannot fire on a destroyed object.
+		// Runs on any destroy so the start, tool and page handlers cannot fire on a destroyed object.
 		GameInstance.Instance.HandleGameSessionStarted -= HandleGameSessionStarted;
+		GameInstance.Instance.HandleToolPickedUp -= HandleToolPickedUp;
+		GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
+		GameInstance.Instance.CurrentUITabletManager.OnPageSwitch -= OnPageSwitch;
 	}
 
 }

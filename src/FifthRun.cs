@@ -84,13 +84,14 @@ public class FifthRun : MonoBehaviour
 	void HandleToolSetDown(ToolManager.ToolType inToolType)
 	{
 		// Any tablet set down, even before the recipe steps, moves on to the start-game state, so
-		// this branch may run more than once and add the start handler again.
+		// this branch may run more than once; the start handler is removed first so it is added once.
 		if(inToolType == ToolManager.ToolType.UITablet)
 		{
 			_PickupTabletExplanation.SetActive(false);
             _SetDownTabletInstruction.SetActive(false);
             _RecipieExplanation.SetActive(false);
             _RecipieAccessInstruction.SetActive(true);
+            GameInstance.Instance.HandleGameSessionStarted -= HandleGameSessionStarted;
             GameInstance.Instance.HandleGameSessionStarted += HandleGameSessionStarted;
             GameInstance.Instance.UICanvas.SetActive(true);
             _StartGameVFX.SetActive(true);
@@ -151,8 +152,8 @@ public class FifthRun : MonoBehaviour
 
     void OnDestroy()
     {
-        // OnPageSwitch is not removed here and can stay subscribed if the object is destroyed
-        // before RecipeListing.
+        // OnPageSwitch is removed here too, in case the object is destroyed before RecipeListing.
+        GameInstance.Instance.CurrentUITabletManager.OnPageSwitch -= OnPageSwitch;
         GameInstance.Instance.HandleToolPickedUp -= HandleToolPickedUp;
         GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
         GameInstance.Instance.HandleGameSessionStarted -= HandleGameSessionStarted;

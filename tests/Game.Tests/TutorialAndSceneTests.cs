@@ -191,7 +191,8 @@ public class TutorialAndSceneTests : GameTest
     [Fact]
     public void BurntFoodShowsItsOneOffTutorialOnceUntilSomethingIsPickedUp()
     {
-        Get<GameObject>(TutorialPrefab<BurntItemInstruction>("BurntItemInstruction"), "_Instruction").SetActive(true);
+        BurntItemInstruction prefab = TutorialPrefab<BurntItemInstruction>("BurntItemInstruction");
+        Get<GameObject>(prefab, "_Instruction").SetActive(true);
         EngineHost.AddAsset("Tutorial/FirstRun", EngineHost.NewPrefab("FirstRun"));
         Loader();
         Frames();
@@ -217,6 +218,14 @@ public class TutorialAndSceneTests : GameTest
         Filling();
         Seconds(6.5f);
         Assert.Empty(Object.FindObjectsOfType<BurntItemInstruction>());
+
+        // A tutorial gone with its scene before it was done does not finish on a later pickup.
+        BurntItemInstruction unloaded = Object.Instantiate(prefab);
+        Frames();
+        Object.Destroy(unloaded.gameObject);
+        Frames();
+        ((ISelectable)Make<MoveablePhysicsObject>("Tongs")).OnSelected();
+        Assert.Equal(0, SessionAchievementManager.Instance.TryGetAchievementValue("Tutorial", "BurntItem"));
     }
 
     [Fact]
@@ -253,6 +262,55 @@ public class TutorialAndSceneTests : GameTest
         loader.TutorialToLoadOverride = "ThirdRun";
         loader.CheckForTutorialToLoad();
         Assert.Equal("ThirdRun", loader.CurrentTutorial());
+    }
+
+    [Fact]
+    public void TabletTutorialsStopFollowingTheTabletOnceGone()
+    {
+        FifthRun fifthPrefab = TutorialPrefab<FifthRun>("FifthRun");
+        UITabletManager tablet = GameInstance.Instance.CurrentUITabletManager = MakeInactive<UITabletManager>("UITablet");
+        Make<MapCanvas>("MapCanvas");
+        ToolManager tools = MakeInactive<ToolManager>("ToolManager");
+        tools.TabletEnabled = true;
+        GameInstance.Instance.CurrentToolManager = tools;
+        GameSession session = Make<GameSession>("GameSession");
+        TutorialScriptLoader loader = MakeInactive<TutorialScriptLoader>("TutorialScriptLoader");
+        loader._ToolTipFull = new GameObject("ToolTipFull");
+        loader._ToolTipNoTablet = new GameObject("ToolTipNoTablet");
+        loader.enabled = false;
+        loader.gameObject.SetActive(true);
+        Frames();
+
+        // The fifth run gone with its scene before the recipe listing no longer locks the tablet on the shop page.
+        FifthRun fifth = Object.Instantiate(fifthPrefab);
+        Frames();
+        GameInstance.Instance.HandleToolSetDown(ToolManager.ToolType.UITablet);
+        Object.Destroy(fifth.gameObject);
+        Frames();
+        tablet.OnPageSwitch?.Invoke(UITabletManager.State.ShopEquipment);
+        Assert.True(tools.TabletEnabled);
+
+        // Put down at once and again from the recipe listing: the round's start records it once, and the next round's not at all.
+        fifth = Object.Instantiate(fifthPrefab);
+        Frames();
+        GameInstance.Instance.HandleToolSetDown(ToolManager.ToolType.UITablet);
+        GameInstance.Instance.HandleToolPickedUp(ToolManager.ToolType.UITablet);
+        tablet.OnPageSwitch(UITabletManager.State.RecipeListing);
+        GameInstance.Instance.HandleToolSetDown(ToolManager.ToolType.UITablet);
+        GameInstance.Instance.HandleGameSessionStarted(session);
+        Frames();
+        Assert.False(fifth);
+        GameInstance.Instance.HandleGameSessionStarted(session);
+        Assert.True(PersistentData.Instance.TryGetAchievementValue("Tutorial", "FifthRun", out int done));
+        Assert.Equal(1, done);
+
+        // The soda machine tutorial gone with its scene before the tablet was picked up leaves the tablet free.
+        BuySodaMachineTutorial soda = Object.Instantiate(TutorialPrefab<BuySodaMachineTutorial>("BuySodaMachineTutorial"));
+        Frames();
+        Object.Destroy(soda.gameObject);
+        Frames();
+        GameInstance.Instance.HandleToolPickedUp?.Invoke(ToolManager.ToolType.UITablet);
+        Assert.True(tools.TabletEnabled);
     }
 
     static void InCulture(string culture, System.Action action)
