@@ -89,8 +89,8 @@ public class GoBuySodaMachine : MonoBehaviour {
 		{
 			_ClickSodaMachineInstruct.SetActive(false);
 			_SodaMachineListingInstruct.SetActive(true);
-			// This subscribes each time the listing page opens, so repeated visits add the handler
-			// more than once until the purchase removes it.
+			// Removed first, so repeated visits to the listing page add the handler only once.
+			GameInstance.Instance.HandleItemPurchaseSuccessful -= HandlePurchaseSuccessful;
 			GameInstance.Instance.HandleItemPurchaseSuccessful += HandlePurchaseSuccessful;
 		}
 		else if(inState == UITabletManager.State.Home)
@@ -117,13 +117,15 @@ public class GoBuySodaMachine : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only the tool handlers are removed here; the page and purchase handlers are removed on a
-	/// successful purchase.
+	/// The page and purchase handlers are also removed on a successful purchase; they are removed
+	/// here too, for a step that ends before the purchase.
 	/// </summary>
 	private void OnDestroy()
 	{
 		GameInstance.Instance.HandleToolPickedUp -= HandleToolPickedUp;
 		GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
+		GameInstance.Instance.CurrentUITabletManager.OnPageSwitch -= OnPageSwitch;
+		GameInstance.Instance.HandleItemPurchaseSuccessful -= HandlePurchaseSuccessful;
 	}
 
 	#endregion //Non-Unity Lifecycle

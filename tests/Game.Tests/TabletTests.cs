@@ -622,6 +622,21 @@ public class TabletTests : GameTest
         GameInstance.Instance.CurrentToolManager = tools;
         Make<MapCanvas>("MapCanvas");
         BuildTablet();
+
+        // With the tablet in hand from the start it may go down before the purchase: that step ends and
+        // follows neither the pages nor the purchase (the next step it hands on to is not under test here).
+        tools.TabletEnabled = true;
+        GoBuySodaMachine early = UnityEngine.Object.Instantiate(prompt);
+        Frames();
+        Go(ShopTab);
+        Go(Icon("SodaMachine"));
+        GameInstance.Instance.HandleToolSetDown(ToolManager.ToolType.UITablet);
+        Frames();
+        UnityEngine.Object.Destroy(GameObject.Find("FourthRun(Clone)"));
+        Go(ListingBack);
+        Go(ShopBack);
+        Assert.True(tools.TabletEnabled);
+
         GoBuySodaMachine run = UnityEngine.Object.Instantiate(prompt);
         Frames();
         Assert.True(Get<GameObject>(run, "_PickUpTabletInstruct").activeSelf);
@@ -641,6 +656,7 @@ public class TabletTests : GameTest
         Assert.True(Get<GameObject>(run, "_SodaMachineListingInstruct").activeSelf);
         Press(Buy);
         Assert.True(Get<GameObject>(run, "_OnBoughtInstruct").activeSelf);
+        Assert.False(Get<GameObject>(early, "_OnBoughtInstruct").activeSelf);
         Assert.True(tools.TabletEnabled);
         Assert.True(P.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out int bought));
         Assert.Equal(1, bought);
