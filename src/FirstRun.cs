@@ -372,6 +372,9 @@ public class FirstRun : MonoBehaviour {
 		GameInstance.Instance.HandleChoosableItemReleased -= OnAsadaReleased;
 		GameInstance.Instance.HandleCookingComplete -= HandleCookingComplete; 
 		GameInstance.Instance.HandleItemSetOnCooktop -= HandleItemSetOnCooktop; 
+		GameInstance.Instance.HandleReadyToFlip -= HandleReadyToFlip;
+		GameInstance.Instance.HandleStagingItemSelected -= HandleStagingItemSelected;
+		GameInstance.Instance.HandleItemStaged -= HandleItemStaged;
 	}
 
 	/// <summary>
@@ -408,8 +411,8 @@ public class FirstRun : MonoBehaviour {
 	{
 		PersistentData.Instance.SetItemAvailability ("Asada", "Asada00", 3);
 		GameInstance.Instance.HandleItemPurchaseSuccessful.Invoke("Asada", "Asada00");
-		GameInstance.Instance.HandleItemPurchaseSuccessful.Invoke("Postcard00", "Postcard00");
 		PersistentData.Instance.SetItemAvailability ("Postcard00", "Postcard00", 3);
+		GameInstance.Instance.HandleItemPurchaseSuccessful.Invoke("Postcard00", "Postcard00");
 
 		PersistentData.Instance.UpdateAchievementValue ("Tutorial", "FirstRun", 1, true);
 		PersistentData.Instance.UpdateAchievementValue ("Shop", "Asada00", 1, true);

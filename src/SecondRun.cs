@@ -243,6 +243,12 @@ public class SecondRun : MonoBehaviour {
 		GameInstance.Instance.HandleToolSetDown -= HandleToolSetDown;
 		GameInstance.Instance.HandleChoosableItemSelected -= OnCebollaSelected;
 		GameInstance.Instance.HandleChoosableItemReleased -= OnCebollaReleased;
+		GameInstance.Instance.HandleStagingItemSelected -= HandleStagingItemSelected;
+		GameInstance.Instance.HandleItemStaged -= HandleItemStaged;
+		if(_ChoppingBlock != null)
+		{
+			_ChoppingBlock.OnChoppableSet -= OnChoppableSet;
+		}
 	}
 
 	#endregion //Unity Lifecycle

@@ -124,6 +124,7 @@ public class ThirdRun : MonoBehaviour {
 		_DestroyOrderObject.SetActive(true);
 		_PushDestroyVFX.SetActive(true);
 		_ShouldShowPickupSalsa = false;
+		GameInstance.Instance.HandleOrderTrashed -= HandleOrderTrashed;
 		GameInstance.Instance.HandleOrderTrashed += HandleOrderTrashed;
 		_SalsaSpawnPoint.InstaniatedItem.OnDestroyed -= OnSalsaDestroyed;
 		_PullCordVFX.SetActive(false);
