@@ -55,8 +55,10 @@ public class UITabletPageButton : UITabletButton
     void OnDisable()
     {
         // The strip is reset when the arrow is hidden, since the carousel is rebuilt starting at
-        // page 0.
+        // page 0. Hiding also stops a slide still running, so the arrow is freed for the next press.
         _LerpThis.transform.localPosition = _OriginalPos;
+        timer = 0;
+        tween = false;
     }
 
     void Start()

@@ -406,6 +406,14 @@ public class TabletTests : GameTest
         Assert.Equal(0, PreviewParent.transform.childCount);
         Assert.True(PreviewParent.GetComponent<Animation>().enabled);
         Assert.Equal(10, Icons.Count);
+
+        // Leaving the shop in the middle of a slide leaves the arrow working on the way back.
+        Press(Right);
+        Go(ShopBack);
+        Go(ShopTab);
+        Press(Right);
+        Assert.Equal(1, M._CurrentPageNum);
+        Assert.Equal("2/2", PageNum.text);
     }
 
     // ---- J3: buy with cash ----
