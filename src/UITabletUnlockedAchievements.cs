@@ -42,13 +42,11 @@ public class UITabletUnlockedAchievements : MonoBehaviour {
 
 	/// <summary>
 	/// Gives out achievements from the end of the list and marks each one seen. With 2 entries, the
-	/// first call marks index 1, drops the count to 1 and returns index 1. At zero, the continue
-	/// button shows.
+	/// first call drops the count to 1, marks index 1 and returns it. At zero, the continue button
+	/// shows; with none left it returns null.
 	/// </summary>
 	public string GetCurrentAchievement()
 	{
-		//Hack for Achievement Manager
-		PersistentData.Instance.UpdateAchievementStatusSeen(achievements[achievementCount - 1]);
 		achievementCount -= 1;
 		if(achievementCount >= 0)
 		{
@@ -67,6 +65,8 @@ public class UITabletUnlockedAchievements : MonoBehaviour {
 			return null;
 		}
 
+		//Hack for Achievement Manager
+		PersistentData.Instance.UpdateAchievementStatusSeen(achievements[achievementCount]);
 		return achievements[achievementCount];
 	}	
 

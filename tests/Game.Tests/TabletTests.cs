@@ -520,6 +520,11 @@ public class TabletTests : GameTest
         Assert.False(On(Trophy));
         Press(Trophy);
         Assert.False(DescBox.activeSelf);
+        // A list whose achievements were all seen already leaves none to give out.
+        Unlocked.SetNewAchievements(new List<string> { order[0] }, State.Listing);
+        Assert.Equal("0", NumNew.text);
+        Assert.Null(Unlocked.GetCurrentAchievement());
+        Assert.True(ContinueGo.activeSelf);
 
         Go(Continue);
         Assert.Equal(State.Listing, M.CurrentState);
