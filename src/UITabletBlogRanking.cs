@@ -37,6 +37,11 @@ public class UITabletBlogRanking : MonoBehaviour
 		}
 	}
 
+	void OnDestroy()
+	{
+		GameInstance.Instance.HandleGameSessionEnded -= HandleGameSessionEnded;
+	}
+
 	public void HandleGameSessionEnded(GameSession inGameSession)
 	{
 		ShuffleList();
