@@ -15,6 +15,11 @@ public class UITabletDisplayCash : MonoBehaviour
         GameInstance.Instance.HandleItemPurchaseSuccessful += HandlePurchaseSuccessful;
     }
 
+    private void OnDestroy()
+    {
+        GameInstance.Instance.HandleItemPurchaseSuccessful -= HandlePurchaseSuccessful;
+    }
+
     private void OnEnable()
     {       
         RefreshLabel();
@@ -30,7 +35,9 @@ public class UITabletDisplayCash : MonoBehaviour
 
     public void HandlePurchaseSuccessful(string parent, string id)
     {
-        StartCoroutine(UpdateAmount(currentCash,PersistentData.Instance.Cash));
+        // While hidden nothing counts up; OnEnable shows the new amount.
+        if (isActiveAndEnabled)
+            StartCoroutine(UpdateAmount(currentCash,PersistentData.Instance.Cash));
         currentCash = PersistentData.Instance.Cash;
     }
 

@@ -331,6 +331,8 @@ public class TabletTests : GameTest
 
     static int Availability(string parent, string id) => P.ReturnItemAvailability(parent, id);
 
+    static IEnumerable<object> Listeners(Delegate handlers) => handlers?.GetInvocationList().Select(h => h.Target) ?? new object[0];
+
     static void Tutorials(params string[] done)
     {
         foreach (string step in done) P.UpdateAchievementValue("Tutorial", step, 1);
@@ -465,6 +467,13 @@ public class TabletTests : GameTest
         Assert.Equal(10, P.Cash);
         Assert.Equal(Owned, Availability("Plate", "Plate01"));
         Assert.True(Get<GameObject>(Tiers[1], "_BoughtIcon").activeSelf);
+
+        // Once the page with the cash label is gone, later purchases no longer reach the label.
+        UITabletDisplayCash cash = ListingPage.GetComponent<UITabletDisplayCash>();
+        Go(ListingBack);
+        UnityEngine.Object.Destroy(ListingPage.gameObject);
+        Frames(1);
+        Assert.DoesNotContain(cash, Listeners(GameInstance.Instance.HandleItemPurchaseSuccessful));
     }
 
     /// <summary>Presses the popup for its next notice and returns what it shows.</summary>
@@ -918,5 +927,11 @@ public class TabletTests : GameTest
         Assert.Equal("1. " + L("TacoTruck01"), rows[0].text);
         Assert.Equal("3. Taco Sloth", rows[2].text);
         Assert.Equal(9, rows.Select(r => r.text).Distinct().Count(t => t != "3. Taco Sloth"));
+
+        // Once the scene is gone, a later round's end no longer reaches the blog.
+        UITabletBlogRanking ranking = scene.GetComponentInChildren<UITabletBlogRanking>();
+        UnityEngine.Object.Destroy(scene);
+        Frames(1);
+        Assert.DoesNotContain(ranking, Listeners(GameInstance.Instance.HandleGameSessionEnded));
     }
 }
