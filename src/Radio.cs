@@ -83,6 +83,7 @@ public class Radio : MonoBehaviour
         _Text.text = string.Empty;
         _PauseIcon.SetActive(true);
         _PlayIcon.SetActive(false);
+        _PlayRepeatIcon.SetActive(false);
     }
 
     // Update is called once per frame
