@@ -147,10 +147,9 @@ public class UIWrapupScreen : MonoBehaviour {
 				elapsedTime = 0.0f;
 				while(elapsedTime < 1.0f)
 				{
-						// The running total counts money plus tips only, while the final line also
-						// adds the bonus. Money 100, tips 20 and bonus 30 count up to 120, then
-						// show 150.
-						_TotalEarnings.text = Mathf.Lerp(0.0f, (float)_LastGameSession.MoneyEarned + (float)_LastGameSession.TipsEarned, elapsedTime / 1.0f).ToString("C");
+						// The running total counts money, tips and the bonus, as the final line shows.
+						// Money 100, tips 20 and bonus 30 count up to 150.
+						_TotalEarnings.text = Mathf.Lerp(0.0f, (float)_LastGameSession.MoneyEarned + (float)_LastGameSession.TipsEarned + (float)_LastGameSession.AchievementBonusEarned, elapsedTime / 1.0f).ToString("C");
 						elapsedTime += Time.deltaTime;
 						yield return null;
 				}
