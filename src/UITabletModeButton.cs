@@ -77,7 +77,11 @@ public class UITabletModeButton : UITabletButton
         if (_StoreTab)
         {
             int hasBought;
-            if (PersistentData.Instance.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out hasBought) && hasBought > 0)
+            int roundsPlayed = 0;
+            PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out roundsPlayed);
+            // The round lock from Start still holds until enough rounds are played.
+            if (PersistentData.Instance.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out hasBought) && hasBought > 0
+                && (_NumberOfRoundsForActivation <= 0 || roundsPlayed >= _NumberOfRoundsForActivation))
             {
                 ButtonReset();
             }
