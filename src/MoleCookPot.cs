@@ -193,9 +193,9 @@ public class MoleCookPot : MonoBehaviour
 
     void OnLidOpen()
     {
-        // Opening the lid before the burn time has passed marks the chicken as burning anyway;
-        // this assumes a chicken is in the pot.
-        if(!_HasBurnedChicken)
+        // Opening the lid before the burn time has passed leaves the chicken unburnt; this
+        // assumes a chicken is in the pot.
+        if(!_HasBurnedChicken && _TimeCooked >= _TimeToBurn)
         {
             _MoleChicken.GetComponentInParent<BurntItem>().SetIsBurning(true);
         }
@@ -276,9 +276,8 @@ public class MoleCookPot : MonoBehaviour
                 _CookingAudioSource.Play();
             }
 
-            // Raises the sauce level for each item added; going past the last sauce position
-            // throws out of range.
-            _SauceSurface.transform.position = _SaucePositions[_SpicesAdded].position;
+            // Raises the sauce level for each item added, up to the last sauce position.
+            _SauceSurface.transform.position = _SaucePositions[System.Math.Min(_SpicesAdded, _SaucePositions.Length - 1)].position;
 
             if (HasAllIngredientForCooking)
             {

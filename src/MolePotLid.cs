@@ -79,6 +79,7 @@ public class MolePotLid : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
         enabled = true;
 
         transform.localPosition = _LidOpenTransform.localPosition;
+        _CurrentStatus = Status.Open;
     }
     /// <summary>
     /// Snaps the lid to the closed pose and disables Update, so a pending selection is not cleared

@@ -56,13 +56,14 @@ public class MoleSpiceBowl : MonoBehaviour
         StopAllCoroutines();
         if(_InBowlMoleSpice != null)
         {
-            // Destroy on the component removes only the MoleSpice component, not its GameObject.
-            Destroy(_InBowlMoleSpice);
+            Destroy(_InBowlMoleSpice.gameObject);
         }
     }
 
     private void HandleGameSessionEnded(GameSession inGameSession)
     {
+        // A pending respawn is dropped; the next session start spawns a fresh piece.
+        StopAllCoroutines();
         if (_InBowlMoleSpice != null)
         {
             Destroy(_InBowlMoleSpice.gameObject);
@@ -111,7 +112,7 @@ public class MoleSpiceBowl : MonoBehaviour
     }
 
     /// <summary>
-    /// StopAllCoroutines in OnDestroy cancels a pending respawn.
+    /// StopAllCoroutines in OnDestroy and at session end cancels a pending respawn.
     /// </summary>
     private IEnumerator DelayedMoleSpawn()
     {

@@ -115,14 +115,15 @@ public class MoleSpoon : MonoBehaviour {
 
         if (spiceBowl != null)
         {
-            // Hides every spice mesh, then shows only the one matching the bowl and refills the
-            // pour time.
+            // Hides every spice mesh, then shows only the one matching the bowl, full size, and
+            // refills the pour time.
             foreach (SpiceInfo mesh in _SpiceMeshes)
             {
                 mesh.Mesh.SetActive(false);
                 if(spiceBowl.Spice == mesh.SpiceType)
                 {
                     mesh.Mesh.SetActive(true);
+                    mesh.Mesh.transform.localScale = Vector3.one;
                     _CurrentlyActiveSpiceInfo = mesh;
                     _TimeOfPouring = 0;
                 }

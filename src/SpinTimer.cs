@@ -82,6 +82,10 @@ public class SpinTimer : MonoBehaviour
 				_TimerBellSFX.clip = _TimerSpeedsSFX[3];
 				_TimerBellSFX.loop = false;
 				_TimerBellSFX.Play();
+				if (OnTimerFinished != null)
+				{
+					OnTimerFinished();
+				}
             }
 		}
 	}

@@ -621,6 +621,8 @@ public class StationTests : GameTest
         splash.AddComponent<ParticleSystem>();
         ToolSelector spoonSelector = ToolSelector(Obj("SpoonSelector", pot.transform, x: 1), ToolManager.ToolType.Spoon);
         SpinTimer timer = Set(Obj("Timer", pot.transform).AddComponent<SpinTimer>());
+        int rings = 0;
+        timer.OnTimerFinished += () => rings++;
         Activate(Set(pot, ("_SurfaceCollider", Surface(pot, 0.4f)), ("_ChickenPrefab", chickenPrefab), ("_ChickenSplashParticle", splash), ("_MolePotLid", lid), ("_LidSelector", Box(lid.gameObject, false)),
             ("_MoleSpoon", spoonSelector), ("_SauceSurface", sauce), ("_SaucePositions", Enumerable.Range(0, 4).Select(i => Obj("Level", pot.transform, y: i * 0.01f).transform).ToArray()), ("_Timer", timer)));
         StagingTaco taco = Taco(20);
@@ -639,10 +641,23 @@ public class StationTests : GameTest
         Frames(1);
         GvrControllerInput.SetOrientation(Quaternion.identity);
         Frames(2);
+        // Emptied away from the pot and dipped again, the spoon shows a full scoop.
+        Set(spoon.GetComponent<MoleSpoon>(), "_TimeUntilSpiceEmpty", 0.5f);
+        MoveTo(spoon.transform, 45, 0.5f);
+        GvrControllerInput.SetOrientation(Quaternion.Euler(180, 0, 0));
+        Seconds(0.5f);
+        GvrControllerInput.SetOrientation(Quaternion.identity);
+        MoveTo(spoon.transform, 42, 0);
+        Frames(1);
+        Assert.Equal(Vector3.one, spoon.transform.Find("Mesh").localScale);
         ClickController();
         Assert.False(pot.HasAllIngredientForCooking);
         PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40);
         Assert.True(pot.HasAllIngredientForCooking);
+        Assert.Equal(0.03f, sauce.transform.position.y, 3);
+        // A spare spice keeps the sauce at its top level.
+        Seconds(2f);
+        PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40);
         Assert.Equal(0.03f, sauce.transform.position.y, 3);
 
         Assert.True(Get<Collider>(pot, "_LidSelector").enabled);
@@ -652,15 +667,28 @@ public class StationTests : GameTest
         Assert.Equal(SpinTimer.Status.Started, timer.CurrentStatus);
         Seconds(5.1f);
         Assert.True(chicken.FinishedChicken.activeInHierarchy);
+        Assert.Equal(1, rings);
+        // With 8 s before it burns, the mole opened at once and taken out at 7 s is unburnt.
+        Set(pot, "_TimeToBurn", 8f);
         Click(lid.gameObject);
+        Seconds(7f);
+        Assert.False(chicken.GetComponent<BurntItem>().IsBurnt);
         PutDown(chicken.FinishedChicken.GetComponent<StagingItem>(), 20);
         Assert.Equal("Mole", taco.CurrentTaco.Filling);
         Assert.NotNull(iceBox.GetComponentInChildren<MoleChicken>());
 
-        // At the round's end each bowl's waiting spice goes.
+        // At the round's end each bowl's waiting spice goes, and a spice just taken is not replaced
+        // until the next round; the lid shut then opens with that round.
+        Click(lid.gameObject);
+        PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40);
         GameInstance.Instance.HandleGameSessionEnded(session);
         Frames(1);
         Assert.Null(bowls[0].GetComponentInChildren<ChoosableItem>(true));
+        Seconds(2.5f);
+        StartSession();
+        Assert.Single(bowls[1].GetComponentsInChildren<MoleSpice>(true));
+        Click(lid.gameObject);
+        Assert.Equal(MolePotLid.Status.Closed, lid.CurrentStatus);
     }
 
     // The drink machine at x = 50: Cola (default) and Orange, a handle, a button; the drink area at x = 55.
