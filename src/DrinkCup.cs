@@ -103,7 +103,10 @@ public class DrinkCup : MonoBehaviour
 
     private void OnDestroy()
     {
-        _DrinkMachine.OnFlavorSelected -= OnFlavorSelected;
+        if (_DrinkMachine != null)
+        {
+            _DrinkMachine.OnFlavorSelected -= OnFlavorSelected;
+        }
         GameInstance.Instance.HandleGameSessionStarted -= HandleGameSessionStarted;
         GameInstance.Instance.HandleGameSessionEnded -= HandleGameSessionEnded;
         GameInstance.Instance.HandleOrderComplete -= HandleOrderComplete;
@@ -129,7 +132,11 @@ public class DrinkCup : MonoBehaviour
 
     private void OnFlavorSelected(string inName, Color inDrinkColor)
     {
-        _DrinkFillRenderer.material.SetColor("_Color", inDrinkColor);
+        // Only an empty cup shows the chosen colour; a poured or "Mixed" drink keeps its own.
+        if (string.IsNullOrEmpty(_ItemInfo.UniqueName))
+        {
+            _DrinkFillRenderer.material.SetColor("_Color", inDrinkColor);
+        }
     }
 
     private void OnSelected()

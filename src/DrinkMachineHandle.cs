@@ -26,7 +26,7 @@ public class DrinkMachineHandle : MonoBehaviour, IPointerEnterHandler, IPointerE
         GameInstance.Instance.HandleGameSessionStarted += HandleGameSessionStarted;
         GameInstance.Instance.HandleGameSessionEnded += HandleGameSessionEnded;
 
-        // This flag is read only here in Start, so calling SetCanBeSelectedOutOfGameSession
+        // This flag is read only here and at session end, so calling SetCanBeSelectedOutOfGameSession
         // afterwards does not re-enable the handle outside a session.
         if (!_CanBeSelectedOutOfGameSession)
         {
@@ -58,8 +58,11 @@ public class DrinkMachineHandle : MonoBehaviour, IPointerEnterHandler, IPointerE
 
     private void HandleGameSessionEnded(GameSession inGameSession)
     {
-        enabled = false;
-        _InteractiveObject.enabled = false;
+        if (!_CanBeSelectedOutOfGameSession)
+        {
+            enabled = false;
+            _InteractiveObject.enabled = false;
+        }
     }
 
     void OnReleased()

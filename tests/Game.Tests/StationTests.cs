@@ -735,7 +735,7 @@ public class StationTests : GameTest
     {
         DrinkMachine machine = Machine(out StagingDrinkArea area);
         Frames(1);
-        StartSession();
+        GameSession session = StartSession();
         DrinkCup first = machine.DrinkCup;
         Click(machine.transform.Find("Orange").gameObject);
         Pull(machine, 4.2f);
@@ -753,6 +753,18 @@ public class StationTests : GameTest
         Seconds(5f);
         Assert.True(second.IsCorrectFill);
         Assert.Equal("Orange", Name(second));
+
+        // A cup the spot spawns on its own goes cleanly; a handle free outside rounds stays free at the end.
+        EquipmentSpawnPoint spot = machine.GetComponentInChildren<EquipmentSpawnPoint>();
+        spot.SpawnItem();
+        Frames(1);
+        spot.DestroyOldEquipment();
+        Frames(1);
+        Transform handle = machine.transform.Find("Handle");
+        handle.GetComponent<DrinkMachineHandle>().SetCanBeSelectedOutOfGameSession(true);
+        GameInstance.Instance.HandleGameSessionEnded(session);
+        Select(handle);
+        Assert.Equal(BaseInteractiveObject.ObjectState.Selected, handle.GetComponent<BaseInteractiveObject>().State);
     }
 
     [Fact]
@@ -776,6 +788,8 @@ public class StationTests : GameTest
         Pull(machine, 2.2f);
         Assert.True(mixed.IsCorrectFill);
         Assert.Equal("Mixed", Name(mixed));
+        Assert.Equal(Color.black, Fill(mixed));
+        Click(machine.transform.Find("Cola").gameObject);
         Assert.Equal(Color.black, Fill(mixed));
     }
 
