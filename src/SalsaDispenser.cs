@@ -124,6 +124,10 @@ public class SalsaDispenser : MonoBehaviour, IPointerEnterHandler, IPointerExitH
         _SqueezedSalsa.SetActive(false);
         _SqueezedSalsaLeft.SetActive(false);
         GetComponent<Renderer>().enabled = true;
+        _SalsaParticle.gameObject.SetActive(false);
+        _SalsaParticleLeft.gameObject.SetActive(false);
+        _StagingCollider.enabled = false;
+        _StagingColliderLeft.enabled = false;
     }
 
     public void OnPointerEnter(PointerEventData eventData)

@@ -24,8 +24,8 @@ public class Shaker : MonoBehaviour
         _RigidBody.MoveRotation(Normalize(GvrControllerInput.Orientation));
         Vector3 euler = transform.localEulerAngles;
         // Pitch clamped to 0-145 degrees so the shaker cannot tip past that angle. Local euler x
-        // reads 0-360, so a small upward tilt such as 350 is clamped to 145.
-        transform.localRotation = Quaternion.Euler(Mathf.Clamp(euler.x, 0f, 145f), euler.y, euler.z);
+        // reads 0-360, so a small upward tilt such as 350 is read as -10 and held level at 0.
+        transform.localRotation = Quaternion.Euler(Mathf.Clamp(euler.x > 180f ? euler.x - 360f : euler.x, 0f, 145f), euler.y, euler.z);
     }
 
     /// <summary>

@@ -855,6 +855,23 @@ public class StationTests : GameTest
         Assert.Equal("Roja", rojaTaco.CurrentTaco.Salsa);
         Assert.True(rojaTaco.CurrentTaco.IsSalsaFilled);
         Assert.NotEqual(verde, spots[0].InstaniatedItem);
+
+        // A bottle let go while tipped pours no more where it lands.
+        Select(roja);
+        GvrControllerInput.SetOrientation(Quaternion.Euler(90, 0, 0));
+        Frames(1);
+        Release(roja);
+        GvrControllerInput.SetOrientation(Quaternion.identity);
+        MoveTo(roja, 20, 0.2f);
+        Frames(5);
+        Assert.Equal("Verde", verdeTaco.CurrentTaco.Salsa);
+
+        // A shaker tipped a little upward stays level.
+        GameObject shaker = new GameObject("Shaker");
+        Set(shaker.AddComponent<Shaker>(), ("_RigidBody", Body(shaker)));
+        GvrControllerInput.SetOrientation(Quaternion.Euler(-10, 0, 0));
+        Frames(1);
+        Assert.Equal(0f, shaker.transform.localEulerAngles.x, 1);
     }
 
     [Fact]
