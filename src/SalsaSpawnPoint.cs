@@ -25,9 +25,10 @@ public class SalsaSpawnPoint : MonoBehaviour
         // respawn.
         if(_RespawnParticlePrefab == null)
         {
-            _RespawnParticlePrefab = transform.Find("Particle").gameObject;
-            if (_RespawnParticlePrefab != null)
+            Transform particle = transform.Find("Particle");
+            if (particle != null)
             {
+                _RespawnParticlePrefab = particle.gameObject;
                 _RespawnParticlePrefab.SetActive(false);
             }
         }

@@ -212,6 +212,8 @@ public class StagingTaco : MonoBehaviour
 
 			UnityEngine.Object obj = Resources.Load("PlatedItems/" + stagingItem.UniqueName + "Plated");
 			_Salsa = Instantiate(obj, transform) as GameObject;
+			// Starts at zero scale and grows with pour time in OnTriggerStay.
+			_Salsa.transform.localScale = Vector3.zero;
 
 			//Broadcast Add Item
 			if (GameInstance.Instance.HandleItemStaged != null)
