@@ -677,18 +677,18 @@ public class StationTests : GameTest
         Assert.Equal("Mole", taco.CurrentTaco.Filling);
         Assert.NotNull(iceBox.GetComponentInChildren<MoleChicken>());
 
-        // At the round's end each bowl's waiting spice goes, and a spice just taken is not replaced
-        // until the next round; the lid shut then opens with that round.
+        // A second batch shut in as the round ends: each bowl's waiting spice goes, a spice just
+        // taken is not replaced until the next round, and that round opens with the lid open.
+        PutDown(iceBox.GetComponentInChildren<MoleChicken>(), 40);
+        foreach (MoleSpiceBowl bowl in bowls) PutDown(bowl.GetComponentInChildren<MoleSpice>(), 40);
         Click(lid.gameObject);
-        PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40);
         GameInstance.Instance.HandleGameSessionEnded(session);
         Frames(1);
         Assert.Null(bowls[0].GetComponentInChildren<ChoosableItem>(true));
         Seconds(2.5f);
         StartSession();
         Assert.Single(bowls[1].GetComponentsInChildren<MoleSpice>(true));
-        Click(lid.gameObject);
-        Assert.Equal(MolePotLid.Status.Closed, lid.CurrentStatus);
+        Assert.Equal(MolePotLid.Status.Open, lid.CurrentStatus);
     }
 
     // The drink machine at x = 50: Cola (default) and Orange, a handle, a button; the drink area at x = 55.
