@@ -652,6 +652,8 @@ public class StationTests : GameTest
         splash.AddComponent<ParticleSystem>();
         ToolSelector spoonSelector = ToolSelector(Obj("SpoonSelector", pot.transform, x: 1), ToolManager.ToolType.Spoon);
         SpinTimer timer = Set(Obj("Timer", pot.transform).AddComponent<SpinTimer>());
+        int rings = 0;
+        timer.OnTimerFinished += () => rings++;
         Activate(Set(pot, ("_SurfaceCollider", Surface(pot, 0.4f)), ("_ChickenPrefab", chickenPrefab), ("_ChickenSplashParticle", splash), ("_MolePotLid", lid), ("_LidSelector", Box(lid.gameObject, false)),
             ("_MoleSpoon", spoonSelector), ("_SauceSurface", sauce), ("_SaucePositions", Enumerable.Range(0, 4).Select(i => Obj("Level", pot.transform, y: i * 0.01f).transform).ToArray()), ("_Timer", timer)));
         StagingTaco taco = Taco(20);
@@ -670,10 +672,23 @@ public class StationTests : GameTest
         Frames(1);
         GvrControllerInput.SetOrientation(Quaternion.identity);
         Frames(2);
+        // Emptied away from the pot and dipped again, the spoon shows a full scoop.
+        Set(spoon.GetComponent<MoleSpoon>(), "_TimeUntilSpiceEmpty", 0.5f);
+        MoveTo(spoon.transform, 45, 0.5f);
+        GvrControllerInput.SetOrientation(Quaternion.Euler(180, 0, 0));
+        Seconds(0.5f);
+        GvrControllerInput.SetOrientation(Quaternion.identity);
+        MoveTo(spoon.transform, 42, 0);
+        Frames(1);
+        Assert.Equal(Vector3.one, spoon.transform.Find("Mesh").localScale);
         ClickController();
         Assert.False(pot.HasAllIngredientForCooking);
         PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40);
         Assert.True(pot.HasAllIngredientForCooking);
+        Assert.Equal(0.03f, sauce.transform.position.y, 3);
+        // A spare spice keeps the sauce at its top level.
+        Seconds(2f);
+        PutDown(bowls[1].GetComponentInChildren<MoleSpice>(), 40);
         Assert.Equal(0.03f, sauce.transform.position.y, 3);
 
         Assert.True(Get<Collider>(pot, "_LidSelector").enabled);
@@ -683,15 +698,28 @@ public class StationTests : GameTest
         Assert.Equal(SpinTimer.Status.Started, timer.CurrentStatus);
         Seconds(5.1f);
         Assert.True(chicken.FinishedChicken.activeInHierarchy);
+        Assert.Equal(1, rings);
+        // With 8 s before it burns, the mole opened at once and taken out at 7 s is unburnt.
+        Set(pot, "_TimeToBurn", 8f);
         Click(lid.gameObject);
+        Seconds(7f);
+        Assert.False(chicken.GetComponent<BurntItem>().IsBurnt);
         PutDown(chicken.FinishedChicken.GetComponent<StagingItem>(), 20);
         Assert.Equal("Mole", taco.CurrentTaco.Filling);
         Assert.NotNull(iceBox.GetComponentInChildren<MoleChicken>());
 
-        // At the round's end each bowl's waiting spice goes.
+        // A second batch shut in as the round ends: each bowl's waiting spice goes, a spice just
+        // taken is not replaced until the next round, and that round opens with the lid open.
+        PutDown(iceBox.GetComponentInChildren<MoleChicken>(), 40);
+        foreach (MoleSpiceBowl bowl in bowls) PutDown(bowl.GetComponentInChildren<MoleSpice>(), 40);
+        Click(lid.gameObject);
         GameInstance.Instance.HandleGameSessionEnded(session);
         Frames(1);
         Assert.Null(bowls[0].GetComponentInChildren<ChoosableItem>(true));
+        Seconds(2.5f);
+        StartSession();
+        Assert.Single(bowls[1].GetComponentsInChildren<MoleSpice>(true));
+        Assert.Equal(MolePotLid.Status.Open, lid.CurrentStatus);
     }
 
     // The drink machine at x = 50: Cola (default) and Orange, a handle, a button; the drink area at x = 55.
@@ -738,7 +766,7 @@ public class StationTests : GameTest
     {
         DrinkMachine machine = Machine(out StagingDrinkArea area);
         Frames(1);
-        StartSession();
+        GameSession session = StartSession();
         DrinkCup first = machine.DrinkCup;
         Click(machine.transform.Find("Orange").gameObject);
         Pull(machine, 4.2f);
@@ -756,6 +784,18 @@ public class StationTests : GameTest
         Seconds(5f);
         Assert.True(second.IsCorrectFill);
         Assert.Equal("Orange", Name(second));
+
+        // A cup the spot spawns on its own goes cleanly; a handle free outside rounds stays free at the end.
+        EquipmentSpawnPoint spot = machine.GetComponentInChildren<EquipmentSpawnPoint>();
+        spot.SpawnItem();
+        Frames(1);
+        spot.DestroyOldEquipment();
+        Frames(1);
+        Transform handle = machine.transform.Find("Handle");
+        handle.GetComponent<DrinkMachineHandle>().SetCanBeSelectedOutOfGameSession(true);
+        GameInstance.Instance.HandleGameSessionEnded(session);
+        Select(handle);
+        Assert.Equal(BaseInteractiveObject.ObjectState.Selected, handle.GetComponent<BaseInteractiveObject>().State);
     }
 
     [Fact]
@@ -779,6 +819,8 @@ public class StationTests : GameTest
         Pull(machine, 2.2f);
         Assert.True(mixed.IsCorrectFill);
         Assert.Equal("Mixed", Name(mixed));
+        Assert.Equal(Color.black, Fill(mixed));
+        Click(machine.transform.Find("Cola").gameObject);
         Assert.Equal(Color.black, Fill(mixed));
     }
 
@@ -844,6 +886,23 @@ public class StationTests : GameTest
         Assert.Equal("Roja", rojaTaco.CurrentTaco.Salsa);
         Assert.True(rojaTaco.CurrentTaco.IsSalsaFilled);
         Assert.NotEqual(verde, spots[0].InstaniatedItem);
+
+        // A bottle let go while tipped pours no more where it lands.
+        Select(roja);
+        GvrControllerInput.SetOrientation(Quaternion.Euler(90, 0, 0));
+        Frames(1);
+        Release(roja);
+        GvrControllerInput.SetOrientation(Quaternion.identity);
+        MoveTo(roja, 20, 0.2f);
+        Frames(5);
+        Assert.Equal("Verde", verdeTaco.CurrentTaco.Salsa);
+
+        // A shaker tipped a little upward stays level.
+        GameObject shaker = new GameObject("Shaker");
+        Set(shaker.AddComponent<Shaker>(), ("_RigidBody", Body(shaker)));
+        GvrControllerInput.SetOrientation(Quaternion.Euler(-10, 0, 0));
+        Frames(1);
+        Assert.Equal(0f, shaker.transform.localEulerAngles.x, 1);
     }
 
     [Fact]
