@@ -277,7 +277,7 @@ public class MoleCookPot : MonoBehaviour
             }
 
             // Raises the sauce level for each item added, up to the last sauce position.
-            _SauceSurface.transform.position = _SaucePositions[System.Math.Min(_SpicesAdded, _SaucePositions.Length - 1)].position;
+            _SauceSurface.transform.position = _SaucePositions[Mathf.Min(_SpicesAdded, _SaucePositions.Length - 1)].position;
 
             if (HasAllIngredientForCooking)
             {
