@@ -145,25 +145,25 @@ public class CharacterSpawner : MonoBehaviour
 
         int prefabIndex = Random.Range(0, _CharacterPrefabs.Count);
 
-        Character smoothie = Instantiate(_CharacterPrefabs[prefabIndex]);
-        smoothie.transform.SetPositionAndRotation(_NavigationData.SpawnPoint.position, _NavigationData.SpawnPoint.rotation);
+        Character spawnedCharacter = Instantiate(_CharacterPrefabs[prefabIndex]);
+        spawnedCharacter.transform.SetPositionAndRotation(_NavigationData.SpawnPoint.position, _NavigationData.SpawnPoint.rotation);
 
         // The customer walks every walk point in order and then its queue point, so the queue
         // point is enqueued last.
         foreach(CharacterWaypoint waypoint in _NavigationData.WalkPoints)
         {
-            smoothie.EnqueueWaypoint(waypoint);
+            spawnedCharacter.EnqueueWaypoint(waypoint);
         }
 
-        smoothie.EnqueueWaypoint(_NavigationData.QueuePoints[freeIndex]);
-        smoothie.StartWalking();
+        spawnedCharacter.EnqueueWaypoint(_NavigationData.QueuePoints[freeIndex]);
+        spawnedCharacter.StartWalking();
 
         // The customer is added to the list right after being spawned, so it is already in the
         // queue before any left-line event can mention it.
-        _CharacterQueueList.Add(new CharacterQueueSpot(smoothie, freeIndex));
+        _CharacterQueueList.Add(new CharacterQueueSpot(spawnedCharacter, freeIndex));
 
-        // Pass the navigation data off to the smoothie
-        smoothie.SetNavigationData(_NavigationData);
+        // Pass the navigation data off to the spawned character
+        spawnedCharacter.SetNavigationData(_NavigationData);
         _TimeSinceLastSpawn = 0.0f;
         ++_CharactersSpawned;
     }
