@@ -22,32 +22,32 @@ public class Order
 
         for (int i = 0; i < inOrder.Tacos.Count; i++)
         {
-            Taco tacoOne = Tacos[i];
-            Taco tacoTwo = inOrder.Tacos[i];
+            Taco expectedTaco = Tacos[i];
+            Taco servedTaco = inOrder.Tacos[i];
 
             // A served taco with no filling never matches.
-            if (string.IsNullOrEmpty(tacoTwo.Filling) == true)
+            if (string.IsNullOrEmpty(servedTaco.Filling) == true)
             {
                 return false;
             }
 
-            if (tacoTwo.Filling != tacoOne.Filling)
+            if (servedTaco.Filling != expectedTaco.Filling)
             {
                 return false;
             }
 
             // Null and empty salsa count as the same.
-            if (tacoTwo.Salsa != tacoOne.Salsa)
+            if (servedTaco.Salsa != expectedTaco.Salsa)
             {
-                if(string.IsNullOrEmpty(tacoOne.Salsa) == false || string.IsNullOrEmpty(tacoTwo.Salsa) == false)
+                if(string.IsNullOrEmpty(expectedTaco.Salsa) == false || string.IsNullOrEmpty(servedTaco.Salsa) == false)
                 {
                     return false;
                 }
             }
             // Only checks that required toppings are present; extra served toppings are allowed.
-            foreach (string topping in tacoOne.Toppings)
+            foreach (string topping in expectedTaco.Toppings)
             {
-                if (tacoTwo.Toppings.Contains(topping) == false)
+                if (servedTaco.Toppings.Contains(topping) == false)
                 {
                     return false;
                 }
