@@ -134,7 +134,7 @@ public class Order
             else if (numberCompleted == 2)
             {
                 taco.Salsa = "Verde";
-                taco.SinCon = " con " + LocalizationManager.Instance.GetSpanish("Verde"); ;
+                taco.SinCon = " con " + LocalizationManager.Instance.GetSpanish("Verde");
             }
             else
             {

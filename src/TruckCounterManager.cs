@@ -97,7 +97,7 @@ public class TruckCounterManager : MonoBehaviour
                 if (PersistentData.Instance.ReturnItemAvailability("Trompo", "Trompo00") == 3)
                 {
                     _LoadedStation = 1;
-                    _BoxLid.mesh = _SpecialtyBoxLids[0]; ;
+                    _BoxLid.mesh = _SpecialtyBoxLids[0];
                     _SpecialtySpawned = true;
                 }
 
