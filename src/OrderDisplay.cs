@@ -84,10 +84,10 @@ public class OrderDisplay : MonoBehaviour
         _Order.GenerateOrder(_CurrentCharacter);
         if(_Order.Drink != null)
         {
-            Drink testDrink = ItemData.Instance.Drinks.Find( d => d.ItemID == _Order.Drink);
+            Drink drinkData = ItemData.Instance.Drinks.Find( d => d.ItemID == _Order.Drink);
             // Opens bold and colour tags with the drink's colour value. The matching closing tags
             // are added where the drink name is typed out.
-            _DrinkColor = "<b><color=" + testDrink.Color + ">";
+            _DrinkColor = "<b><color=" + drinkData.Color + ">";
             _DrinkName = "\"" + LocalizationManager.Instance.GetSpanish(_Order.Drink) + "\"";
             
         }
