@@ -11,10 +11,10 @@ public class DemoMode : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        int val;
-        PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out val);
-        print("PLAYED THIS MANY ROUNDS: " + val);
-        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 10 - val);
+        int roundsPlayed;
+        PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out roundsPlayed);
+        print("PLAYED THIS MANY ROUNDS: " + roundsPlayed);
+        PersistentData.Instance.UpdateAchievementValue("Stats", "RoundsPlayed", 10 - roundsPlayed);
 
     }
 
@@ -28,10 +28,10 @@ public class DemoMode : MonoBehaviour
 
         PersistentData.Instance.SetItemAvailability("Verde", "Verde00", 3);
 
-        List<string> temp;
+        List<string> unlockedRecipes;
         // Runs after the ingredients are made available so the recipe unlock check sees them; the
         // list of unlocked recipes is not used.
-        RecipeManager.Instance.CheckRecipeUnlocks(out temp);
+        RecipeManager.Instance.CheckRecipeUnlocks(out unlockedRecipes);
 
         PersistentData.Instance.TutorialPopupsOn = false;
 
