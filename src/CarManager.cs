@@ -7,16 +7,16 @@ public class CarManager : MonoBehaviour {
 
     private CarMovement[] _SpawnedCars;
     private float timer;
-    private float time;
+    private float spawnDelay;
 
     private void Update() {
         timer += Time.deltaTime;
 
-        // time starts at zero, so the first car spawns on the first frame; after that every gap is
-        // a random 3 to 8 seconds.
-        if (timer > time) {
+        // spawnDelay starts at zero, so the first car spawns on the first frame; after that every
+        // gap is a random 3 to 8 seconds.
+        if (timer > spawnDelay) {
             timer = 0;
-            time = Random.Range(3f, 8f);
+            spawnDelay = Random.Range(3f, 8f);
 
             GameObject car = Instantiate(_CarPrefabs[Random.Range(0, _CarPrefabs.Length)].gameObject);
             BezierCurve path = _Paths[Random.Range(0, _Paths.Length)];
