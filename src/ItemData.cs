@@ -447,7 +447,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Equipment equip in Equipment)
         {
-            tempBaseList.Add((BaseItem)equip);
+            tempBaseList.Add(equip);
         }
         return tempBaseList;
     }
@@ -457,7 +457,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Accessories accessories in Accessories)
         {
-            tempBaseList.Add((BaseItem)accessories);
+            tempBaseList.Add(accessories);
         }
         return tempBaseList;
     }
@@ -467,7 +467,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Music music in Music)
         {
-            tempBaseList.Add((BaseItem)music);
+            tempBaseList.Add(music);
         }
         return tempBaseList;
     }
@@ -477,7 +477,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Filling filling in Fillings)
         {
-            tempBaseList.Add((BaseItem)filling);
+            tempBaseList.Add(filling);
         }
         return tempBaseList;
     }
@@ -487,7 +487,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Topping topping in Toppings)
         {
-            tempBaseList.Add((BaseItem)topping);
+            tempBaseList.Add(topping);
         }
         return tempBaseList;
     }
@@ -497,7 +497,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Salsa salsa in Salsas)
         {
-            tempBaseList.Add((BaseItem)salsa);
+            tempBaseList.Add(salsa);
         }
         return tempBaseList;
     }
@@ -507,7 +507,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Drink drink in Drinks)
         {
-            tempBaseList.Add((BaseItem)drink);
+            tempBaseList.Add(drink);
         }
         return tempBaseList;
     }
@@ -517,7 +517,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Decoration dec in Decorations)
         {
-            tempBaseList.Add((BaseItem)dec);
+            tempBaseList.Add(dec);
         }
         return tempBaseList;
     }
@@ -527,7 +527,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Postcard cards in Postcards)
         {
-            tempBaseList.Add((BaseItem)cards);
+            tempBaseList.Add(cards);
         }
         return tempBaseList;
     }
