@@ -141,10 +141,10 @@ public class ItemData {
 	/// ignored. Availability keys are (parent id, upgrade id), or (id, id) for items without
 	/// upgrades. This matches the shape built in IterateThroughCategory.
 	/// </summary>
-	void CheckCategoryForUpdate(List<BaseItem> equipList, List<string> achievements, bool decoration = false){
+	void CheckCategoryForUpdate(List<BaseItem> categoryList, List<string> achievements, bool decoration = false){
 		
 		for (int i = 0; i < achievements.Count; i++) {
-            foreach (BaseItem item in equipList) {
+            foreach (BaseItem item in categoryList) {
 				if (item.Upgrades != null && item.Upgrades.Length > 0) {
 					foreach (BaseItem upgradeItem in item.Upgrades) {
 						if (upgradeItem.AchievementID == achievements[i]) {
@@ -171,9 +171,9 @@ public class ItemData {
 	/// overwritten, so stored availability keeps its value. Upgrades added to an existing item get
 	/// their InitialAvailability.
 	/// </summary>
-	AchievementDictionary IterateThroughCategory(AchievementDictionary existingDictionary, List<BaseItem> equipList){
+	AchievementDictionary IterateThroughCategory(AchievementDictionary existingDictionary, List<BaseItem> categoryList){
 		StringIntDictionary usedDict = null;
-        foreach (BaseItem item in equipList)
+        foreach (BaseItem item in categoryList)
         {
             if (!existingDictionary.TryGetValue(item.ItemID, out usedDict))
             {
