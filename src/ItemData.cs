@@ -172,28 +172,28 @@ public class ItemData {
 	/// their InitialAvailability.
 	/// </summary>
 	AchievementDictionary IterateThroughCategory(AchievementDictionary existingDictionary, List<BaseItem> categoryList){
-		StringIntDictionary usedDict = null;
+		StringIntDictionary itemAvailability = null;
         foreach (BaseItem item in categoryList)
         {
-            if (!existingDictionary.TryGetValue(item.ItemID, out usedDict))
+            if (!existingDictionary.TryGetValue(item.ItemID, out itemAvailability))
             {
-                usedDict = new StringIntDictionary();
+                itemAvailability = new StringIntDictionary();
                 if (item.Upgrades != null && item.Upgrades.Length > 0)
                 {
                     foreach (BaseItem upgrade in item.Upgrades)
                     {
                         Debug.Log(item.ItemID + ", " + upgrade.ItemID + ": " + upgrade.InitialAvailability);
-                        usedDict.Add(upgrade.ItemID, upgrade.InitialAvailability);
+                        itemAvailability.Add(upgrade.ItemID, upgrade.InitialAvailability);
                     }
 
                 }
                 else
                 {
-                    usedDict.Add(item.ItemID, item.InitialAvailability);
+                    itemAvailability.Add(item.ItemID, item.InitialAvailability);
                 }
                 // An item id repeated across categories is added only once, because later copies
                 // take the else branch.
-                existingDictionary.Add(item.ItemID, usedDict);
+                existingDictionary.Add(item.ItemID, itemAvailability);
             }
             else if (item.Upgrades != null && item.Upgrades.Length > 0)
             {
@@ -201,13 +201,13 @@ public class ItemData {
                 foreach (BaseItem upgrade in item.Upgrades)
                 {
                     // The ContainsKey guard keeps Add from throwing on upgrades already recorded.
-                    if (!usedDict.ContainsKey(upgrade.ItemID))
+                    if (!itemAvailability.ContainsKey(upgrade.ItemID))
                     {
-                        usedDict.Add(upgrade.ItemID, upgrade.InitialAvailability);
+                        itemAvailability.Add(upgrade.ItemID, upgrade.InitialAvailability);
 
                     }
                 }
-                existingDictionary[item.ItemID] = usedDict;
+                existingDictionary[item.ItemID] = itemAvailability;
             }
         }
 		
