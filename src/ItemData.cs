@@ -60,28 +60,28 @@ public class ItemData {
 		switch(itemType){
 		case ItemType.Drink:
 			foreach(Drink current in Drinks){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
 			break;
 		case ItemType.Filling:
 			foreach(Filling current in Fillings){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
 			break;
 		case ItemType.Salsa:
 			foreach(Salsa current in Salsas){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
 			break;
 		case ItemType.Topping:
 			foreach(Topping current in Toppings){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
@@ -151,15 +151,15 @@ public class ItemData {
 							Debug.Log("THIS ITEM CAN NOW BE BOUGHT: " + upgradeItem.ItemID);
                             if (decoration)
                             {
-                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, 3);
+                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, (int)ItemIndicator.OWNED);
                             }else{
-                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, 1);
+                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, (int)ItemIndicator.NEW);
                             }
 						}
 					}
 				} else if (item.AchievementID == achievements[i]) {
                     Debug.Log("THIS ITEM CAN NOW BE BOUGHT: " + item.ItemID);
-					PersistentData.Instance.SetItemAvailability(item.ItemID, item.ItemID, 1);
+					PersistentData.Instance.SetItemAvailability(item.ItemID, item.ItemID, (int)ItemIndicator.NEW);
 				}
 			}
         }

@@ -109,13 +109,13 @@ public class TutorialScriptLoader : MonoBehaviour
             _CurrentTutorialName = lastProgressionItem.PrefabToActivate;
             Instantiate(prefabToLoad);
         }
-        else if (sodaMachineLevel != 3 && PersistentData.Instance.Cash >= sodae.Upgrades[0].Price)
+        else if (sodaMachineLevel != (int)ItemIndicator.OWNED && PersistentData.Instance.Cash >= sodae.Upgrades[0].Price)
         {
             UnityEngine.Object prefabToLoad = Resources.Load("Tutorial/GoBuySodaMachine");
             _CurrentTutorialName = "GoBuySodaMachine";
             Instantiate(prefabToLoad);
         }
-        else if (sodaMachineLevel == 3)
+        else if (sodaMachineLevel == (int)ItemIndicator.OWNED)
         {
             if (!PersistentData.Instance.TryGetAchievementValue("Tutorial", "FourthRun", out runNum) || runNum < 1)
             {
