@@ -73,11 +73,11 @@ public class TutorialScriptLoader : MonoBehaviour
     {
         ProgressionInfo lastProgressionItem;
         int runNum = -1;
-        BaseItem sodae;
+        BaseItem sodaMachine;
 
         // The result of this lookup is not checked, so the soda branch below reads
-        // sodae.Upgrades[0] and needs a SodaMachine item with at least one upgrade.
-        ItemData.Instance.TryGetItem("SodaMachine", out sodae);
+        // sodaMachine.Upgrades[0] and needs a SodaMachine item with at least one upgrade.
+        ItemData.Instance.TryGetItem("SodaMachine", out sodaMachine);
         int sodaMachineLevel = PersistentData.Instance.ReturnItemAvailability("SodaMachine", "SodaMachine00");
 
         // Cleared first so CurrentTutorial returns null when no branch matches.
@@ -109,7 +109,7 @@ public class TutorialScriptLoader : MonoBehaviour
             _CurrentTutorialName = lastProgressionItem.PrefabToActivate;
             Instantiate(prefabToLoad);
         }
-        else if (sodaMachineLevel != (int)ItemIndicator.OWNED && PersistentData.Instance.Cash >= sodae.Upgrades[0].Price)
+        else if (sodaMachineLevel != (int)ItemIndicator.OWNED && PersistentData.Instance.Cash >= sodaMachine.Upgrades[0].Price)
         {
             UnityEngine.Object prefabToLoad = Resources.Load("Tutorial/GoBuySodaMachine");
             _CurrentTutorialName = "GoBuySodaMachine";
