@@ -60,28 +60,28 @@ public class ItemData {
 		switch(itemType){
 		case ItemType.Drink:
 			foreach(Drink current in Drinks){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
 			break;
 		case ItemType.Filling:
 			foreach(Filling current in Fillings){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
 			break;
 		case ItemType.Salsa:
 			foreach(Salsa current in Salsas){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
 			break;
 		case ItemType.Topping:
 			foreach(Topping current in Toppings){
-				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == 3){
+				if(PersistentData.Instance.ReturnItemAvailability(current.ItemID, current.ItemID + "00") == (int)ItemIndicator.OWNED){
 					names.Add(current.ItemID);
 				}
 			}
@@ -141,25 +141,25 @@ public class ItemData {
 	/// ignored. Availability keys are (parent id, upgrade id), or (id, id) for items without
 	/// upgrades. This matches the shape built in IterateThroughCategory.
 	/// </summary>
-	void CheckCategoryForUpdate(List<BaseItem> equipList, List<string> achievements, bool decoration = false){
+	void CheckCategoryForUpdate(List<BaseItem> categoryList, List<string> achievements, bool decoration = false){
 		
 		for (int i = 0; i < achievements.Count; i++) {
-            foreach (BaseItem item in equipList) {
+            foreach (BaseItem item in categoryList) {
 				if (item.Upgrades != null && item.Upgrades.Length > 0) {
 					foreach (BaseItem upgradeItem in item.Upgrades) {
 						if (upgradeItem.AchievementID == achievements[i]) {
 							Debug.Log("THIS ITEM CAN NOW BE BOUGHT: " + upgradeItem.ItemID);
                             if (decoration)
                             {
-                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, 3);
+                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, (int)ItemIndicator.OWNED);
                             }else{
-                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, 1);
+                                PersistentData.Instance.SetItemAvailability(item.ItemID, upgradeItem.ItemID, (int)ItemIndicator.NEW);
                             }
 						}
 					}
 				} else if (item.AchievementID == achievements[i]) {
                     Debug.Log("THIS ITEM CAN NOW BE BOUGHT: " + item.ItemID);
-					PersistentData.Instance.SetItemAvailability(item.ItemID, item.ItemID, 1);
+					PersistentData.Instance.SetItemAvailability(item.ItemID, item.ItemID, (int)ItemIndicator.NEW);
 				}
 			}
         }
@@ -171,29 +171,29 @@ public class ItemData {
 	/// overwritten, so stored availability keeps its value. Upgrades added to an existing item get
 	/// their InitialAvailability.
 	/// </summary>
-	AchievementDictionary IterateThroughCategory(AchievementDictionary existingDictionary, List<BaseItem> equipList){
-		StringIntDictionary usedDict = null;
-        foreach (BaseItem item in equipList)
+	AchievementDictionary IterateThroughCategory(AchievementDictionary existingDictionary, List<BaseItem> categoryList){
+		StringIntDictionary itemAvailability = null;
+        foreach (BaseItem item in categoryList)
         {
-            if (!existingDictionary.TryGetValue(item.ItemID, out usedDict))
+            if (!existingDictionary.TryGetValue(item.ItemID, out itemAvailability))
             {
-                usedDict = new StringIntDictionary();
+                itemAvailability = new StringIntDictionary();
                 if (item.Upgrades != null && item.Upgrades.Length > 0)
                 {
                     foreach (BaseItem upgrade in item.Upgrades)
                     {
                         Debug.Log(item.ItemID + ", " + upgrade.ItemID + ": " + upgrade.InitialAvailability);
-                        usedDict.Add(upgrade.ItemID, upgrade.InitialAvailability);
+                        itemAvailability.Add(upgrade.ItemID, upgrade.InitialAvailability);
                     }
 
                 }
                 else
                 {
-                    usedDict.Add(item.ItemID, item.InitialAvailability);
+                    itemAvailability.Add(item.ItemID, item.InitialAvailability);
                 }
                 // An item id repeated across categories is added only once, because later copies
                 // take the else branch.
-                existingDictionary.Add(item.ItemID, usedDict);
+                existingDictionary.Add(item.ItemID, itemAvailability);
             }
             else if (item.Upgrades != null && item.Upgrades.Length > 0)
             {
@@ -201,13 +201,13 @@ public class ItemData {
                 foreach (BaseItem upgrade in item.Upgrades)
                 {
                     // The ContainsKey guard keeps Add from throwing on upgrades already recorded.
-                    if (!usedDict.ContainsKey(upgrade.ItemID))
+                    if (!itemAvailability.ContainsKey(upgrade.ItemID))
                     {
-                        usedDict.Add(upgrade.ItemID, upgrade.InitialAvailability);
+                        itemAvailability.Add(upgrade.ItemID, upgrade.InitialAvailability);
 
                     }
                 }
-                existingDictionary[item.ItemID] = usedDict;
+                existingDictionary[item.ItemID] = itemAvailability;
             }
         }
 		
@@ -447,7 +447,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Equipment equip in Equipment)
         {
-            tempBaseList.Add((BaseItem)equip);
+            tempBaseList.Add(equip);
         }
         return tempBaseList;
     }
@@ -457,7 +457,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Accessories accessories in Accessories)
         {
-            tempBaseList.Add((BaseItem)accessories);
+            tempBaseList.Add(accessories);
         }
         return tempBaseList;
     }
@@ -467,7 +467,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Music music in Music)
         {
-            tempBaseList.Add((BaseItem)music);
+            tempBaseList.Add(music);
         }
         return tempBaseList;
     }
@@ -477,7 +477,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Filling filling in Fillings)
         {
-            tempBaseList.Add((BaseItem)filling);
+            tempBaseList.Add(filling);
         }
         return tempBaseList;
     }
@@ -487,7 +487,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Topping topping in Toppings)
         {
-            tempBaseList.Add((BaseItem)topping);
+            tempBaseList.Add(topping);
         }
         return tempBaseList;
     }
@@ -497,7 +497,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Salsa salsa in Salsas)
         {
-            tempBaseList.Add((BaseItem)salsa);
+            tempBaseList.Add(salsa);
         }
         return tempBaseList;
     }
@@ -507,7 +507,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Drink drink in Drinks)
         {
-            tempBaseList.Add((BaseItem)drink);
+            tempBaseList.Add(drink);
         }
         return tempBaseList;
     }
@@ -517,7 +517,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Decoration dec in Decorations)
         {
-            tempBaseList.Add((BaseItem)dec);
+            tempBaseList.Add(dec);
         }
         return tempBaseList;
     }
@@ -527,7 +527,7 @@ public class ItemData {
         List<BaseItem> tempBaseList = new List<BaseItem>();
         foreach (Postcard cards in Postcards)
         {
-            tempBaseList.Add((BaseItem)cards);
+            tempBaseList.Add(cards);
         }
         return tempBaseList;
     }
