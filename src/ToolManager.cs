@@ -357,10 +357,10 @@ public class ToolManager : MonoBehaviour {
         // and the rig is rotated from world right toward it, so the held tool stays aligned with
         // the head.
         if (GvrControllerInput.Recentered) {
-            Vector3 averageController = rightBuffer[bufferIx];
-            averageController.y = 0;
-            averageController.Normalize();
-            transform.rotation *= Quaternion.FromToRotation(Vector3.right, averageController);
+            Vector3 oldestHeadRight = rightBuffer[bufferIx];
+            oldestHeadRight.y = 0;
+            oldestHeadRight.Normalize();
+            transform.rotation *= Quaternion.FromToRotation(Vector3.right, oldestHeadRight);
         }
 
         rightBuffer[bufferIx] = InputTracking.GetLocalRotation(VRNode.Head) * Vector3.right;
