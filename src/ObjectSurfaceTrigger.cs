@@ -22,9 +22,9 @@ public class ObjectSurfaceTrigger : MonoBehaviour
             // Positive when the entering object's pivot lies on the side transform.up points to;
             // an object exactly at the surface origin normalizes to zero and gets 0, so it is
             // rejected.
-            float result = Vector3.Dot(transform.up, (inCollider.gameObject.transform.position - transform.position).normalized);
+            float surfaceSideDot = Vector3.Dot(transform.up, (inCollider.gameObject.transform.position - transform.position).normalized);
 
-            if (result > 0.0f)
+            if (surfaceSideDot > 0.0f)
             {
                 // Invoked without a null check, so a trigger with no subscriber throws here.
                 OnSurfaceEntered(inCollider.gameObject);
@@ -42,11 +42,11 @@ public class ObjectSurfaceTrigger : MonoBehaviour
     {
         if (_DotCheckForSurfaceSide)
         {
-            float result = Vector3.Dot(transform.up, (inCollider.gameObject.transform.position - transform.position).normalized);
+            float surfaceSideDot = Vector3.Dot(transform.up, (inCollider.gameObject.transform.position - transform.position).normalized);
 
             // The exit uses the position at exit time, so an object that leaves from below never
             // reports exit even if it entered from above.
-            if (_DotCheckForSurfaceSide && result > 0.0f)
+            if (_DotCheckForSurfaceSide && surfaceSideDot > 0.0f)
             {
                 OnSurfaceExit(inCollider.gameObject);
             }
