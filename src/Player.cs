@@ -201,9 +201,7 @@ public class Player : MonoBehaviour
         _TimeSinceLastSwap += Time.deltaTime;
 
         // RayGiver is set in Start, so this must not run before Start.
-        Ray currentRay = RayGiver.GetRay();
-
-        UpdateSelectableHandling(currentRay);
+        UpdateSelectableHandling(RayGiver.GetRay());
 
         //Handle Keyboard Inputs for zone changes
         if (Input.GetKeyDown(KeyCode.I))
