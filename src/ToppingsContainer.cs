@@ -34,8 +34,8 @@ public class ToppingsContainer : MonoBehaviour {
             if (_ToppingSpawnPoints[i].SpawnItem == null 
                 && PersistentData.Instance.ReturnItemAvailability(ItemData.Instance.Toppings[i].ItemID, ItemData.Instance.Toppings[i].ItemID + "00") 
                 == (int)ItemIndicator.OWNED) {
-                string name = "Toppings" + Path.DirectorySeparatorChar + ItemData.Instance.Toppings[i].ItemID;
-                UnityEngine.Object loadedObj = Resources.Load(name);
+                string filePath = "Toppings" + Path.DirectorySeparatorChar + ItemData.Instance.Toppings[i].ItemID;
+                UnityEngine.Object loadedObj = Resources.Load(filePath);
                 if (loadedObj == null) {
                     Debug.LogError("Unable to load Topping: " + ItemData.Instance.Toppings[i].ItemID);
                     continue;
