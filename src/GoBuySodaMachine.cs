@@ -71,8 +71,7 @@ public class GoBuySodaMachine : MonoBehaviour {
 			GameInstance.Instance.UICanvas.SetActive(true);
 			// The next step is loaded by resource path, so renaming or moving that prefab breaks
 			// the chain.
-			Object step4 = Resources.Load("Tutorial/FourthRun");
-			Instantiate(step4);
+			Instantiate(Resources.Load("Tutorial/FourthRun"));
 			Destroy(this.gameObject);
 		}
 	}
