@@ -118,22 +118,22 @@ public class UITabletRecipeListing : MonoBehaviour {
 			{
 				print ("LENGTH OF RECIPE: " + newRecipe[6].Length + " WHAT THIS: " + newRecipe[6]);
 				// A trailing carriage return is stripped before loading, so "X\r" loads "X".
-				string whatthisshit = newRecipe[6].Substring(newRecipe[6].Length - 1);
-				if(whatthisshit == "\r")
+				string secondTopping = newRecipe[6].Substring(newRecipe[6].Length - 1);
+				if(secondTopping == "\r")
 				{
-					whatthisshit = newRecipe[6].Substring(0, _CurrentRecipe[6].Length - 1);
+					secondTopping = newRecipe[6].Substring(0, _CurrentRecipe[6].Length - 1);
 				}
 				else
 				{
-					whatthisshit = newRecipe[6];
+					secondTopping = newRecipe[6];
 				}
-				print ("LOADING THIS: " + whatthisshit);
-				tempImg = Resources.Load<Sprite>("RecipeIngredients/" + whatthisshit);
+				print ("LOADING THIS: " + secondTopping);
+				tempImg = Resources.Load<Sprite>("RecipeIngredients/" + secondTopping);
 				if(tempImg == null)
 				{
 					print("Oops. Load " + newRecipe[6] + " Image Fail.");
 				}
-				_ToppingImg[2].GetComponent<ShowSpanishSub>().SetLabel(whatthisshit);
+				_ToppingImg[2].GetComponent<ShowSpanishSub>().SetLabel(secondTopping);
 				_ToppingImg[2].sprite = tempImg;
 
 			}
