@@ -53,7 +53,7 @@ public class UITabletItemListing : MonoBehaviour {
         _BackButton.ButtonReset();
         BaseItemID = newListing.ItemID;
 
-        int tmpInt = -1;
+        int upgradeIndex = -1;
         for(int i = 0; i < _UpgradeButtons.Length; i++)
         {
             _UpgradeButtons[i].ButtonReset();
@@ -67,7 +67,7 @@ public class UITabletItemListing : MonoBehaviour {
             {
                 if(PersistentData.Instance.ReturnItemAvailability(newListing.ItemID,item.ItemID) == 3)
                 {
-                    tmpInt++;
+                    upgradeIndex++;
                 }
                 else
                 {
@@ -75,21 +75,21 @@ public class UITabletItemListing : MonoBehaviour {
                 }
             }
 
-            if (tmpInt+1< newListing.Upgrades.Length && PersistentData.Instance.ReturnItemAvailability(newListing.ItemID, newListing.Upgrades[tmpInt + 1].ItemID)>0)
+            if (upgradeIndex+1< newListing.Upgrades.Length && PersistentData.Instance.ReturnItemAvailability(newListing.ItemID, newListing.Upgrades[upgradeIndex + 1].ItemID)>0)
             {
-                tmpInt++;
-                _PriceLabel.text = newListing.Upgrades[tmpInt].Price.ToString();
-                _BuyButton.SetInfo(newListing.Upgrades[tmpInt],newListing.ItemID,_UpgradeButtons[tmpInt]);
-                _UpgradeButtons[tmpInt].SetUnlockedBuyable();
+                upgradeIndex++;
+                _PriceLabel.text = newListing.Upgrades[upgradeIndex].Price.ToString();
+                _BuyButton.SetInfo(newListing.Upgrades[upgradeIndex],newListing.ItemID,_UpgradeButtons[upgradeIndex]);
+                _UpgradeButtons[upgradeIndex].SetUnlockedBuyable();
             }
             else
             {
                 FullyUpgraded = true;
             }
 
-            _HeaderLabel.text = LocalizationManager.Instance.Get(newListing.Upgrades[tmpInt].ItemID);
-            _Description.text = LocalizationManager.Instance.Get(newListing.Upgrades[tmpInt].Description);           
-            _UpgradeButtons[tmpInt].ButtonActivated();
+            _HeaderLabel.text = LocalizationManager.Instance.Get(newListing.Upgrades[upgradeIndex].ItemID);
+            _Description.text = LocalizationManager.Instance.Get(newListing.Upgrades[upgradeIndex].Description);           
+            _UpgradeButtons[upgradeIndex].ButtonActivated();
 
 
             for (int i = 0; i < newListing.Upgrades.Length; i++)
@@ -102,7 +102,7 @@ public class UITabletItemListing : MonoBehaviour {
                     if (tmpStatus > 0)
                     {
                         _UpgradeButtons[i].gameObject.SetActive(true);
-                        if(i == tmpInt)
+                        if(i == upgradeIndex)
                         {
                             _UpgradeButtons[i].SetInfo(newListing.ItemID, newListing.Upgrades[i], 1);
                         }
@@ -114,9 +114,9 @@ public class UITabletItemListing : MonoBehaviour {
                 }   
             }
 
-            PrevButton = _UpgradeButtons[tmpInt];
-            LoadNewPreviewObj(newListing.Upgrades[tmpInt].ItemID);
-            CurrentListing = newListing.Upgrades[tmpInt];
+            PrevButton = _UpgradeButtons[upgradeIndex];
+            LoadNewPreviewObj(newListing.Upgrades[upgradeIndex].ItemID);
+            CurrentListing = newListing.Upgrades[upgradeIndex];
         }
         else
         {
@@ -196,9 +196,9 @@ public class UITabletItemListing : MonoBehaviour {
 
     public int GetPrice()
     {
-        int tmpInt = 0;
-        int.TryParse(_PriceLabel.text, out tmpInt);
-        return tmpInt;
+        int price = 0;
+        int.TryParse(_PriceLabel.text, out price);
+        return price;
     }
 
     private void SetSkinButton(bool setBtn)
