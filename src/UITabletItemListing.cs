@@ -124,7 +124,7 @@ public class UITabletItemListing : MonoBehaviour {
 			if (PersistentData.Instance.ReturnItemAvailability (newListing.ItemID, newListing.ItemID) == 3) 
 			{
 				FullyUpgraded = true;
-			};
+			}
             _HeaderLabel.text = LocalizationManager.Instance.Get(newListing.ItemID);
             _Description.text = LocalizationManager.Instance.Get(newListing.Description);
             _PriceLabel.text = newListing.Price.ToString();

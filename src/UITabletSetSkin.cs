@@ -70,7 +70,7 @@ public class UITabletSetSkin : UITabletButton {
 		// The ID must end in one separator character and a single digit, so "Wall_3" gives type
 		// "Wall" and number 3. If the digit does not parse, the number is 0.
 		_SkinType = stringID.Substring(0, stringID.Length - 2);
-		int.TryParse(stringID.Substring(stringID.Length - 1), out _SkinNum);;
+		int.TryParse(stringID.Substring(stringID.Length - 1), out _SkinNum);
 
 		// The button starts as Remove only when this skin is the saved one for its type. Unknown
 		// types start as Set.
