@@ -278,7 +278,7 @@ public class UITabletItemListing : MonoBehaviour {
             tmpPreviewObj = Resources.Load("Shop/Temp") as GameObject;
         }
         Destroy(_CurrentPreviewObj);
-        _CurrentPreviewObj = Instantiate(tmpPreviewObj) as GameObject;
+        _CurrentPreviewObj = Instantiate(tmpPreviewObj);
         _CurrentPreviewObj.transform.parent = _ObjPreviewParent.transform;
         _CurrentPreviewObj.transform.localPosition = Vector3.zero;
         _CurrentPreviewObj.layer = 17;

@@ -447,7 +447,7 @@ public class UITabletManager : MonoBehaviour
         int currentAchievementNum = AchievementManager.Instance.NumAchievements;
 
         //calculate how many pages there'll be
-        _NumPages = Mathf.FloorToInt((float)((currentAchievementNum - 1) / 8));
+        _NumPages = Mathf.FloorToInt((currentAchievementNum - 1) / 8);
 
         //using travel variable to move the individual listing icons
         Vector3 achDefaultSpot = new Vector3(0.13f, 0.0747f, 0.0f);
@@ -456,7 +456,7 @@ public class UITabletManager : MonoBehaviour
         // loop through all stats and add them into carousel slots
         for (int i = 0; i < currentAchievementNum; ++i)
         {
-            GameObject ListingIcon = Instantiate(_AchievementListingIcon) as GameObject;
+            GameObject ListingIcon = Instantiate(_AchievementListingIcon);
 
             //assign info to listing carousel icon
             if (i < 10)
@@ -519,7 +519,7 @@ public class UITabletManager : MonoBehaviour
         int currentNumofRecipes = viableRecipes.Count;
 
         //calculate how many pages there'll be
-        _NumPages = Mathf.FloorToInt((float)((currentNumofRecipes - 1) / 6));
+        _NumPages = Mathf.FloorToInt((currentNumofRecipes - 1) / 6);
 
         Debug.Log("Num Recipes: " + currentNumofRecipes + " NumPage: " + _NumPages);
 
@@ -534,7 +534,7 @@ public class UITabletManager : MonoBehaviour
 
         foreach (KeyValuePair<string, int> recipe in viableRecipes)
         {
-            ListingIcon = Instantiate(_RecipeListingIcon) as GameObject;
+            ListingIcon = Instantiate(_RecipeListingIcon);
 
             //assign info to listing carousel icon
             ListingIcon.GetComponent<UITabletItemListingButton>().SetRecipeInfo(recipe.Key);
@@ -655,7 +655,7 @@ public class UITabletManager : MonoBehaviour
         if (CurrentState == State.ShopMusic)
         {
             //calculate how many pages there'll be
-            _NumPages = Mathf.FloorToInt((float)((itemList.Count - 1) / 5));
+            _NumPages = Mathf.FloorToInt((itemList.Count - 1) / 5);
             
             defaultSpot = new Vector3(0.129f, 0.0565f, 0.0f);
             travel = defaultSpot;
@@ -663,7 +663,7 @@ public class UITabletManager : MonoBehaviour
             // loop through all stats and add them into carousel slots
             foreach (BaseItem listing in itemList)
             {
-                ListingIcon = Instantiate(_MusicListingIcon) as GameObject;
+                ListingIcon = Instantiate(_MusicListingIcon);
 
                 //assign info to listing carousel icon
                 ListingIcon.GetComponent<UITabletItemListingButton>().SetItemInfo(listing, CurrentState);
@@ -701,7 +701,7 @@ public class UITabletManager : MonoBehaviour
         else
         {
             //calculate how many pages there'll be
-            _NumPages = Mathf.FloorToInt((float)((itemList.Count - 1) / 6));
+            _NumPages = Mathf.FloorToInt((itemList.Count - 1) / 6);
 
             defaultSpot = new Vector3(0.0f - 0.00137f, 0.0336f, 0.0f);
             travel = defaultSpot;
@@ -709,7 +709,7 @@ public class UITabletManager : MonoBehaviour
             // loop through all stats and add them into carousel slots
             foreach (BaseItem listing in itemList)
             {
-                ListingIcon = Instantiate(_ItemListingIcon) as GameObject;
+                ListingIcon = Instantiate(_ItemListingIcon);
 
                 //assign info to listing carousel icon
                 ListingIcon.GetComponent<UITabletItemListingButton>().SetItemInfo(listing, CurrentState);
