@@ -113,7 +113,7 @@ public class UIWrapupScreen : MonoBehaviour {
 
 				while(elapsedTime < unitDuration)
 				{
-						_PesosEarned.text = Mathf.Lerp( 0.0f, (float)_LastGameSession.MoneyEarned, elapsedTime / unitDuration).ToString("C");
+						_PesosEarned.text = Mathf.Lerp( 0.0f, _LastGameSession.MoneyEarned, elapsedTime / unitDuration).ToString("C");
 						elapsedTime += Time.deltaTime;
 						yield return null;
 				}
@@ -124,7 +124,7 @@ public class UIWrapupScreen : MonoBehaviour {
 				elapsedTime = 0.0f;
 				while(elapsedTime < unitDuration)
 				{
-						_Tips.text = Mathf.Lerp(0.0f, (float)_LastGameSession.TipsEarned, elapsedTime / unitDuration).ToString("C");
+						_Tips.text = Mathf.Lerp(0.0f, _LastGameSession.TipsEarned, elapsedTime / unitDuration).ToString("C");
 						elapsedTime += Time.deltaTime;
 						yield return null;
 				}
@@ -136,7 +136,7 @@ public class UIWrapupScreen : MonoBehaviour {
 				elapsedTime = 0.0f;
 				while(elapsedTime < unitDuration)
 				{
-						_SessionAchievementBonus.text = Mathf.Lerp(0.0f, (float)_LastGameSession.AchievementBonusEarned, elapsedTime / unitDuration).ToString("C");
+						_SessionAchievementBonus.text = Mathf.Lerp(0.0f, _LastGameSession.AchievementBonusEarned, elapsedTime / unitDuration).ToString("C");
 						elapsedTime += Time.deltaTime;
 						yield return null;
 				}
@@ -149,7 +149,7 @@ public class UIWrapupScreen : MonoBehaviour {
 				{
 						// The running total counts money, tips and the bonus, as the final line shows.
 						// Money 100, tips 20 and bonus 30 count up to 150.
-						_TotalEarnings.text = Mathf.Lerp(0.0f, (float)_LastGameSession.MoneyEarned + (float)_LastGameSession.TipsEarned + (float)_LastGameSession.AchievementBonusEarned, elapsedTime / 1.0f).ToString("C");
+						_TotalEarnings.text = Mathf.Lerp(0.0f, _LastGameSession.MoneyEarned + _LastGameSession.TipsEarned + _LastGameSession.AchievementBonusEarned, elapsedTime / 1.0f).ToString("C");
 						elapsedTime += Time.deltaTime;
 						yield return null;
 				}
