@@ -252,12 +252,12 @@ public class UITabletManager : MonoBehaviour
             case State.Wrapup:
                 _WrapupScreen.gameObject.SetActive(false);
 
-                int temp;
+                int statValue;
                 // The tutorial check runs while fewer than 8 rounds have been played or the
                 // soda-machine tutorial is not done. A missing stat key counts as not meeting the
                 // condition.
-                if ((PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out temp) && temp < 8)
-                    || (PersistentData.Instance.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out temp) && temp < 1))
+                if ((PersistentData.Instance.TryGetAchievementValue("Stats", "RoundsPlayed", out statValue) && statValue < 8)
+                    || (PersistentData.Instance.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out statValue) && statValue < 1))
                 {
                     GameObject.Find("TutorialScriptLoader").GetComponent<TutorialScriptLoader>().CheckForTutorialToLoad();
                 }
