@@ -143,7 +143,7 @@ public class Radio : MonoBehaviour
             index = 0;
         }
 
-        while (PersistentData.Instance.ReturnItemAvailability(_MusicTracks[index].ItemID, _MusicTracks[index].ItemID) < 3)
+        while (PersistentData.Instance.ReturnItemAvailability(_MusicTracks[index].ItemID, _MusicTracks[index].ItemID) < (int)ItemIndicator.OWNED)
         {
             index += dir;
             if (index < 0)

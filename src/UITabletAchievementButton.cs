@@ -50,11 +50,11 @@ public class UITabletAchievementButton : UITabletButton
 					{
 						// Items with no upgrades unlock themselves; items with upgrades unlock
 						// their first upgrade under the base ID.
-						PersistentData.Instance.SetItemAvailability(itemID, itemID, 1);
+						PersistentData.Instance.SetItemAvailability(itemID, itemID, (int)ItemIndicator.NEW);
 					}
 					else
 					{
-						PersistentData.Instance.SetItemAvailability(itemID, item.Upgrades [0].ItemID, 1);
+						PersistentData.Instance.SetItemAvailability(itemID, item.Upgrades [0].ItemID, (int)ItemIndicator.NEW);
 					}
 
 					//To Check for things that are unlockable and buyable
@@ -62,7 +62,7 @@ public class UITabletAchievementButton : UITabletButton
 					{
 						// Postcards are given level 3 on top of the level 1 set above and are
 						// placed as a decoration at once.
-						PersistentData.Instance.SetItemAvailability(itemID, itemID, 3 );
+						PersistentData.Instance.SetItemAvailability(itemID, itemID, (int)ItemIndicator.OWNED );
 						_NewPostcard.SetDecorationID( itemID ) ; 
 						_NewPostcard.gameObject.SetActive(true);
 					}

@@ -60,31 +60,31 @@ public class UITabletBuyButton : UITabletButton
 			// Each soda machine sets availability level 3 on specific flavour entries;
 			// SodaMachine03 adds nothing.
 			case "SodaMachine00":
-				PersistentData.Instance.SetItemAvailability("Cola", "Cola00", 3);
+				PersistentData.Instance.SetItemAvailability("Cola", "Cola00", (int)ItemIndicator.OWNED);
 				break;
 				
 			case "SodaMachine01":
-				PersistentData.Instance.SetItemAvailability("Orange", "Orange00", 3);
+				PersistentData.Instance.SetItemAvailability("Orange", "Orange00", (int)ItemIndicator.OWNED);
 				break;
 				
 			case "SodaMachine02":
-				PersistentData.Instance.SetItemAvailability("Tamarind", "Tamarind00", 3);
-				PersistentData.Instance.SetItemAvailability("Tamarind", "Tamarind01", 3);
-				PersistentData.Instance.SetItemAvailability("Cola", "Cola01", 3);
-				PersistentData.Instance.SetItemAvailability("Orange", "Orange01", 3);
+				PersistentData.Instance.SetItemAvailability("Tamarind", "Tamarind00", (int)ItemIndicator.OWNED);
+				PersistentData.Instance.SetItemAvailability("Tamarind", "Tamarind01", (int)ItemIndicator.OWNED);
+				PersistentData.Instance.SetItemAvailability("Cola", "Cola01", (int)ItemIndicator.OWNED);
+				PersistentData.Instance.SetItemAvailability("Orange", "Orange01", (int)ItemIndicator.OWNED);
 				break;
 				
 			case "SodaMachine03":
 				break;
 				
 			case "SodaMachine04":
-				PersistentData.Instance.SetItemAvailability("Horchata", "Horchata00", 3);
-				PersistentData.Instance.SetItemAvailability("Horchata", "Horchata01", 3);
-				PersistentData.Instance.SetItemAvailability("Horchata", "Horchata02", 3);
+				PersistentData.Instance.SetItemAvailability("Horchata", "Horchata00", (int)ItemIndicator.OWNED);
+				PersistentData.Instance.SetItemAvailability("Horchata", "Horchata01", (int)ItemIndicator.OWNED);
+				PersistentData.Instance.SetItemAvailability("Horchata", "Horchata02", (int)ItemIndicator.OWNED);
 				
-				PersistentData.Instance.SetItemAvailability("Tamarind", "Tamarind02", 3);
-				PersistentData.Instance.SetItemAvailability("Cola", "Cola02", 3);
-				PersistentData.Instance.SetItemAvailability("Orange", "Orange02", 3);
+				PersistentData.Instance.SetItemAvailability("Tamarind", "Tamarind02", (int)ItemIndicator.OWNED);
+				PersistentData.Instance.SetItemAvailability("Cola", "Cola02", (int)ItemIndicator.OWNED);
+				PersistentData.Instance.SetItemAvailability("Orange", "Orange02", (int)ItemIndicator.OWNED);
 				break;
 				
 			default:

@@ -65,7 +65,7 @@ public class UITabletItemListing : MonoBehaviour {
 			FullyUpgraded = true;
 			foreach (BaseItem item in newListing.Upgrades)
             {
-                if(PersistentData.Instance.ReturnItemAvailability(newListing.ItemID,item.ItemID) == 3)
+                if(PersistentData.Instance.ReturnItemAvailability(newListing.ItemID,item.ItemID) == (int)ItemIndicator.OWNED)
                 {
                     upgradeIndex++;
                 }
@@ -121,7 +121,7 @@ public class UITabletItemListing : MonoBehaviour {
         else
         {
 			FullyUpgraded = false;
-			if (PersistentData.Instance.ReturnItemAvailability (newListing.ItemID, newListing.ItemID) == 3) 
+			if (PersistentData.Instance.ReturnItemAvailability (newListing.ItemID, newListing.ItemID) == (int)ItemIndicator.OWNED) 
 			{
 				FullyUpgraded = true;
 			}
@@ -132,9 +132,9 @@ public class UITabletItemListing : MonoBehaviour {
             LoadNewPreviewObj(newListing.ItemID);
             CurrentListing = newListing;
 
-            if(PersistentData.Instance.ReturnItemAvailability(newListing.ItemID, newListing.ItemID) == 1)
+            if(PersistentData.Instance.ReturnItemAvailability(newListing.ItemID, newListing.ItemID) == (int)ItemIndicator.NEW)
             {
-                PersistentData.Instance.SetItemAvailability(newListing.ItemID, newListing.ItemID, 2);
+                PersistentData.Instance.SetItemAvailability(newListing.ItemID, newListing.ItemID, (int)ItemIndicator.SEEN);
             }
 
         }
