@@ -6,7 +6,7 @@ using GVR.Samples.Pancakes;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16 hold tools and change zones, J17 pick up and point, J30 the controller pan sample.</summary>
+/// <summary>Holding tools and changing zones, picking up and pointing, and the controller pan sample.</summary>
 public class PlayerTests : GameTest
 {
     public PlayerTests()
@@ -146,10 +146,10 @@ public class PlayerTests : GameTest
     GameObject Spatula => Get<GameObject>(_Cooking, "_SpatulaSelector");
     GameObject Specials => Get<GameObject>(_Special, "_SpecialGameObject");
 
-    // ---- J16 ----
+    // ---- holding tools and changing zones ----
 
     [Fact]
-    public void J16_TabletButtonAndToolSelectorPutToolsInHand()
+    public void TabletButtonAndToolSelectorPutToolsInHand()
     {
         BuildTools();
         ToolSelector knifeSelector = BuildSelector(ToolManager.ToolType.Knife);
@@ -203,7 +203,7 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void J16_SwipeMovesToTheNextCounterOnceADelayAndNeverWhileHolding()
+    public void SwipeMovesToTheNextCounterOnceADelayAndNeverWhileHolding()
     {
         BuildCounters();
         Player player = BuildPlayer();
@@ -241,7 +241,7 @@ public class PlayerTests : GameTest
         Assert.True(Vector3.Distance(new Vector3(4, 0, 0), Specials.transform.position) < 0.15f);
     }
 
-    // ---- J17 ----
+    // ---- picking up and pointing ----
 
     ChoosableItem BuildIngredient(string inName, Vector3 inPosition, int inLayer)
     {
@@ -265,7 +265,7 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void J17_RayHighlightsClickPicksUpReleasePutsDown()
+    public void RayHighlightsClickPicksUpReleasePutsDown()
     {
         int cookable = LayerMask.NameToLayer("Cookable");
         Player player = BuildPlayer(LayerMask.GetMask("Cookable"));
@@ -308,7 +308,7 @@ public class PlayerTests : GameTest
         Assert.True(onion.GetComponent<BoxCollider>().enabled);
     }
 
-    // ---- the rules J16 rests on ----
+    // ---- the rules holding tools and changing zones rest on ----
 
     [Fact]
     public void ToolRules_KnifeUpgradeTabletLimitsHoldingAndSessionEnd()
@@ -424,7 +424,7 @@ public class PlayerTests : GameTest
         Assert.True(Vector3.Distance(new Vector3(3, 0, 0), Spatula.transform.position) < 0.15f);
     }
 
-    // ---- the rules J17 rests on ----
+    // ---- the rules picking up and pointing rest on ----
 
     [Fact]
     public void PointingRules_LayerSwapHeldClickSessionAndKeys()
@@ -552,10 +552,10 @@ public class PlayerTests : GameTest
         Assert.False(Get<GameObject>(hands, "_SlothHand").activeSelf);
     }
 
-    // ---- J30 ----
+    // ---- the controller pan sample ----
 
     [Fact]
-    public void J30_PanFollowsTheControllerAndAClickDispenses()
+    public void PanFollowsTheControllerAndAClickDispenses()
     {
         PanController pan = MakeInactive<PanController>("Pan");
         pan.ActiveRigidbody = pan.gameObject.AddComponent<Rigidbody>();

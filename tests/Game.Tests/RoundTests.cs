@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Hand;
 
-/// <summary>J4 start a round, J5 customers, J12 build tacos, J13 serve, J14 trash, J15 end a round.</summary>
+/// <summary>Start a round, customers, build tacos, serve, trash, end a round.</summary>
 public class RoundTests : GameTest
 {
     readonly List<Order> _Orders = new List<Order>();

@@ -3,7 +3,7 @@ using System.IO;
 using System.Reflection;
 using Xunit;
 
-/// <summary>J1 save slots and J2 the item catalogue and shop unlocks.</summary>
+/// <summary>Save slots, and the item catalogue and shop unlocks.</summary>
 public class SaveAndCatalogueTests : GameTest
 {
     static PersistentData Restart()

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J6 to J11, the kitchen stations, each driven as a player would to a staged result; then their rules.
+// The kitchen stations, each driven as a player would to a staged result; then their rules.
 public class StationTests : GameTest
 {
     public StationTests()

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using State = UITabletManager.State;
 
-/// <summary>The tablet (J3, J18 to J24), built as its scene would be; the hand presses a button by touching it and clicking.</summary>
+/// <summary>The tablet, built as its scene would be; the hand presses a button by touching it and clicking.</summary>
 public class TabletTests : GameTest
 {
     static readonly Vector3 Away = new Vector3(-100, -100, -100);
@@ -338,7 +338,7 @@ public class TabletTests : GameTest
         foreach (string step in done) P.UpdateAchievementValue("Tutorial", step, 1);
     }
 
-    // ---- J18: pages ----
+    // ---- pages ----
 
     [Fact]
     public void TabsArrowsAndAnItemPage()
@@ -418,7 +418,7 @@ public class TabletTests : GameTest
         Assert.Equal("2/2", PageNum.text);
     }
 
-    // ---- J3: buy with cash ----
+    // ---- buy with cash ----
 
     [Fact]
     public void BuyAnItemAndAnUpgradeWithCashAndNotWithout()
@@ -484,7 +484,7 @@ public class TabletTests : GameTest
         return PopupLabel.text;
     }
 
-    // ---- J22: achievements (and J20's postcard, which an achievement places) ----
+    // ---- achievements (and the truck's postcard, which an achievement places) ----
 
     [Fact]
     public void NewAchievementsShownOneAtATimeAndMarkedSeen()
@@ -549,7 +549,7 @@ public class TabletTests : GameTest
         Assert.False(Part(Icons[8], "_Fill").activeSelf);
     }
 
-    // ---- J20: truck skins ----
+    // ---- truck skins ----
 
     [Fact]
     public void SetAndRemoveAWallSkinKeptForTheNextStart()
@@ -596,7 +596,7 @@ public class TabletTests : GameTest
         Assert.Equal("Floor1", Get<Renderer>(Truck, "_FloorRenderer").material.name);
     }
 
-    // ---- J21: recipes book ----
+    // ---- recipes book ----
 
     [Fact]
     public void RecipeBookShowsARecipeWithItsIngredients()
@@ -632,7 +632,7 @@ public class TabletTests : GameTest
         Assert.Contains(icon, Icons);
     }
 
-    // ---- J25: the soda-machine tutorial steers the player through the shop ----
+    // ---- the soda-machine tutorial steers the player through the shop ----
 
     [Fact]
     public void SodaPromptRecordsThePurchaseAndHandsOnToTheDrinkTutorial()
@@ -689,7 +689,7 @@ public class TabletTests : GameTest
         Assert.NotNull(GameObject.Find("FourthRun(Clone)"));
     }
 
-    // ---- J23: blog ranking ----
+    // ---- blog ranking ----
 
     [Fact]
     public void BlogListsTheRankingWithThePlayersTruck()
@@ -721,7 +721,7 @@ public class TabletTests : GameTest
         Assert.Equal("#5", RankLabel.text);
     }
 
-    // ---- J24: radio ----
+    // ---- radio ----
 
     static void ClickOn(Component target)
     {
@@ -787,7 +787,7 @@ public class TabletTests : GameTest
         Assert.True(radio.IsPlaying);
     }
 
-    // ---- J19: buy with real money ----
+    // ---- buy with real money ----
 
     [Fact]
     public void StoreRefusesTheFullGameAndNothingUnlocks()
@@ -849,7 +849,7 @@ public class TabletTests : GameTest
         Assert.False(FullGameTab.gameObject.activeSelf);
     }
 
-    // ---- the rules the jobs rest on ----
+    // ---- the rules the tablet rests on ----
 
     [Fact]
     public void ItemPageOffersOnlyWhatCanBeBoughtAndPreviewsMusic()

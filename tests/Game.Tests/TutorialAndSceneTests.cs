@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J25 tutorials, J26 languages, J27 customer accessories, J28 street traffic, J29 demo mode and
-/// J31 the session achievement.</summary>
+/// <summary>Tutorials, languages, customer accessories, street traffic, demo mode and the session
+/// achievement.</summary>
 public class TutorialAndSceneTests : GameTest
 {
     /// <summary>Gives each empty serialized GameObject field a blank inactive child, as a prefab's instruction objects.</summary>
