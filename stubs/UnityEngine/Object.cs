@@ -191,7 +191,7 @@ namespace UnityEngine
                 bool match = true;
                 for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
                     if (t == null || t.name != parts[i]) { match = false; break; }
-                if (match && (!rooted || t == null) && (parts.Length == 1 || true)) return go;
+                if (match && (!rooted || t == null)) return go;
             }
             return null;
         }
