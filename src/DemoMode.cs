@@ -22,11 +22,11 @@ public class DemoMode : MonoBehaviour
     {   
         PersistentData.Instance.UpdateAchievementValue("Tutorial", "GoBuySodaMachine", 1);
 
-        PersistentData.Instance.SetItemAvailability("Asada", "Asada00", 3);
+        PersistentData.Instance.SetItemAvailability("Asada", "Asada00", (int)ItemIndicator.OWNED);
 
-        PersistentData.Instance.SetItemAvailability("Onion", "Onion00", 3);
+        PersistentData.Instance.SetItemAvailability("Onion", "Onion00", (int)ItemIndicator.OWNED);
 
-        PersistentData.Instance.SetItemAvailability("Verde", "Verde00", 3);
+        PersistentData.Instance.SetItemAvailability("Verde", "Verde00", (int)ItemIndicator.OWNED);
 
         List<string> unlockedRecipes;
         // Runs after the ingredients are made available so the recipe unlock check sees them; the

@@ -33,7 +33,7 @@ public class FillingsContainer : MonoBehaviour
         {
             // A slot is filled only when it is empty and the availability check returns 3;
             // anything else leaves it bare until a later purchase reruns this.
-            if (_FillingSpawnPoints[i].SpawnItem == null && PersistentData.Instance.ReturnItemAvailability(ItemData.Instance.Fillings[i].ItemID, ItemData.Instance.Fillings[i].ItemID + "00") == 3)
+            if (_FillingSpawnPoints[i].SpawnItem == null && PersistentData.Instance.ReturnItemAvailability(ItemData.Instance.Fillings[i].ItemID, ItemData.Instance.Fillings[i].ItemID + "00") == (int)ItemIndicator.OWNED)
             {
                 // Prefabs are loaded through Resources from a "Fillings" folder, so each prefab's
                 // name must equal its ItemID.

@@ -256,7 +256,7 @@ public class Order
                     //Getting upgrade availability
                     foreach (BaseItem upgrade in item.Upgrades)
                     {
-                        if (PersistentData.Instance.ReturnItemAvailability(taco.Filling, upgrade.ItemID) == 3)
+                        if (PersistentData.Instance.ReturnItemAvailability(taco.Filling, upgrade.ItemID) == (int)ItemIndicator.OWNED)
                         {
                             itemAvailability++;
                         }
@@ -285,7 +285,7 @@ public class Order
                     //Getting upgrade availability
                     foreach (BaseItem upgrade in item.Upgrades)
                     {
-                        if (PersistentData.Instance.ReturnItemAvailability(topping, upgrade.ItemID) == 3)
+                        if (PersistentData.Instance.ReturnItemAvailability(topping, upgrade.ItemID) == (int)ItemIndicator.OWNED)
                         {
                             itemAvailability++;
                         }
@@ -307,7 +307,7 @@ public class Order
                 ItemData.Instance.TryGetItem(taco.Salsa, out item);
                 foreach (BaseItem upgrade in item.Upgrades)
                 {
-                    if (PersistentData.Instance.ReturnItemAvailability(taco.Salsa, upgrade.ItemID) == 3)
+                    if (PersistentData.Instance.ReturnItemAvailability(taco.Salsa, upgrade.ItemID) == (int)ItemIndicator.OWNED)
                     {
                         itemAvailability++;
                     }
@@ -331,7 +331,7 @@ public class Order
                 //Getting item availability
                 for (int i = 0; i < item.Upgrades.Length; i++)
                 {
-                    if (PersistentData.Instance.ReturnItemAvailability(Drink, item.Upgrades[i].ItemID) == 3)
+                    if (PersistentData.Instance.ReturnItemAvailability(Drink, item.Upgrades[i].ItemID) == (int)ItemIndicator.OWNED)
                     {
                         drinkValue = item.Upgrades[i].SellPrice;
                     }

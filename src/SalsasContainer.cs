@@ -32,7 +32,7 @@ public class SalsasContainer : MonoBehaviour
     {
         for (int i = 0; i < ItemData.Instance.Salsas.Count; ++i)
         {
-            if (_SalsasSpawnPoints[i].SpawnItem == null && PersistentData.Instance.ReturnItemAvailability(ItemData.Instance.Salsas[i].ItemID, ItemData.Instance.Salsas[i].ItemID + "00") == 3)
+            if (_SalsasSpawnPoints[i].SpawnItem == null && PersistentData.Instance.ReturnItemAvailability(ItemData.Instance.Salsas[i].ItemID, ItemData.Instance.Salsas[i].ItemID + "00") == (int)ItemIndicator.OWNED)
             {
                 string finalPath = Path.Combine("Salsas", ItemData.Instance.Salsas[i].ItemID);
                 GameObject loadedSalsa = Resources.Load(finalPath) as GameObject;

@@ -223,7 +223,7 @@ public class SecondRun : MonoBehaviour {
 	{
 		// Onion is made available and reported as purchased when the session starts, then recipe
 		// unlocks are checked against it.
-		PersistentData.Instance.SetItemAvailability("Onion", "Onion00", 3);
+		PersistentData.Instance.SetItemAvailability("Onion", "Onion00", (int)ItemIndicator.OWNED);
 		GameInstance.Instance.HandleItemPurchaseSuccessful(  "Onion", "Onion00");
 		List<string> addedRecipes;
 		RecipeManager.Instance.CheckRecipeUnlocks(out addedRecipes);

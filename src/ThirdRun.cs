@@ -145,7 +145,7 @@ public class ThirdRun : MonoBehaviour {
 
 	private void HandleGameSessionStarted(GameSession inSession)
 	{
-		PersistentData.Instance.SetItemAvailability("Verde", "Verde00", 3);
+		PersistentData.Instance.SetItemAvailability("Verde", "Verde00", (int)ItemIndicator.OWNED);
 		GameInstance.Instance.HandleItemPurchaseSuccessful(  "Verde", "Verde00");
 		PersistentData.Instance.UpdateAchievementValue("Tutorial", "ThirdRun", 1, true);
 		PersistentData.Instance.UpdateAchievementValue("Shop", "Verde00", 1, true);

@@ -85,7 +85,7 @@ public class TruckCounterManager : MonoBehaviour
             case "Baja":
                 // A result of 3 from ReturnItemAvailability is treated as owned; any other value
                 // leaves no station for this environment.
-                if (PersistentData.Instance.ReturnItemAvailability("DeepFryer", "DeepFryer00") == 3)
+                if (PersistentData.Instance.ReturnItemAvailability("DeepFryer", "DeepFryer00") == (int)ItemIndicator.OWNED)
                 {
                     _LoadedStation = 0;
                     _BoxLid.mesh = _SpecialtyBoxLids[1];
@@ -94,7 +94,7 @@ public class TruckCounterManager : MonoBehaviour
 
                 break;
             case "MexicoCity":
-                if (PersistentData.Instance.ReturnItemAvailability("Trompo", "Trompo00") == 3)
+                if (PersistentData.Instance.ReturnItemAvailability("Trompo", "Trompo00") == (int)ItemIndicator.OWNED)
                 {
                     _LoadedStation = 1;
                     _BoxLid.mesh = _SpecialtyBoxLids[0];
@@ -103,7 +103,7 @@ public class TruckCounterManager : MonoBehaviour
 
                 break;
             case "Oaxaca":
-                if (PersistentData.Instance.ReturnItemAvailability("MoleStation", "MoleStation00") == 3)
+                if (PersistentData.Instance.ReturnItemAvailability("MoleStation", "MoleStation00") == (int)ItemIndicator.OWNED)
                 {
                     _LoadedStation = 2;
                     _BoxLid.mesh = _SpecialtyBoxLids[2];
