@@ -42,13 +42,13 @@ public class SalsasContainer : MonoBehaviour
                     // A bad entry is logged and skipped so the remaining salsas still spawn.
                     continue;
                 }
-                SalsaDispenser saslaSpawnItem = loadedSalsa.GetComponent<SalsaDispenser>();
-                if (saslaSpawnItem == null)
+                SalsaDispenser salsaSpawnItem = loadedSalsa.GetComponent<SalsaDispenser>();
+                if (salsaSpawnItem == null)
                 {
-                    Debug.LogError("Created a salsa that is missing a choosable item! (" + saslaSpawnItem + ")");
+                    Debug.LogError("Created a salsa that is missing a choosable item! (" + salsaSpawnItem + ")");
                     continue;
                 }
-                _SalsasSpawnPoints[i].SetAndSpawn(saslaSpawnItem);
+                _SalsasSpawnPoints[i].SetAndSpawn(salsaSpawnItem);
             }
         }
     }
