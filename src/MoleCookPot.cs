@@ -355,7 +355,7 @@ public class MoleCookPot : MonoBehaviour
         _TimeCooked = 0;
         _HasBurnedChicken = false;
         StartCoroutine(LerpSauceColor(false));
-        StartCoroutine(LerpDownOil());
+        StartCoroutine(LerpDownSauce());
 
         _CookingParticleSystem.SetActive(false);
     }
@@ -387,7 +387,7 @@ public class MoleCookPot : MonoBehaviour
 
     }
 
-    IEnumerator LerpDownOil()
+    IEnumerator LerpDownSauce()
     {
         float timeElapsed = 0;
         while (timeElapsed < 2.0f)
