@@ -20,7 +20,7 @@ namespace UnityEngine
             GameObject root = null;
             foreach (Transform t in source.transform.Subtree())
             {
-                GameObject copy = new GameObject(t.name, false) { layer = t.gameObject.layer, tag = t.gameObject.tag };
+                GameObject copy = new GameObject(t.name) { layer = t.gameObject.layer, tag = t.gameObject.tag };
                 copy._ActiveSelf = t.gameObject._ActiveSelf;
                 copy._IsAsset = true;
                 map[t.gameObject] = copy;

@@ -80,8 +80,7 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, true) { }
-        internal GameObject(string name, bool register)
+        public GameObject(string name)
         {
             this.name = name;
             _Scene = Engine.CreationScene;
