@@ -16,7 +16,7 @@ public class TabletTests : GameTest
     static int _Spot;
 
     GameObject Hand, Root;
-    UITabletManager M;
+    UITabletManager Manager;
     Animation Home, Shop, ShopItems, ListingPage, RecipesPage, RecipeListingPage, AchPage, BlogPage, UnlockedPage, FullGamePage;
     UITabletModeButton ShopTab, RecipesTab, AchTab, BlogTab, FoodTab, EquipTab, AccessTab, MusicTab, ShopBack, ListingBack, RecipeBack, Continue, FullGameTab;
     UITabletPageButton Left, Right;
@@ -52,10 +52,10 @@ public class TabletTests : GameTest
         return go;
     }
 
-    static T C<T>(string name, Transform parent, params object[] fields) where T : Component
+    static T Child<T>(string name, Transform parent, params object[] fields) where T : Component
     {
         T c = Go(name, parent).AddComponent<T>();
-        F(c, fields);
+        SetFields(c, fields);
         return c;
     }
 
@@ -65,17 +65,17 @@ public class TabletTests : GameTest
         go.AddComponent<Image>();
         go.AddComponent<BoxCollider>().size = Vector3.one * 0.05f;
         T c = go.AddComponent<T>();
-        F(c, fields);
+        SetFields(c, fields);
         return c;
     }
 
-    static Text T(string name, Transform parent) => C<Text>(name, parent);
-    static string L(string key) => LocalizationManager.Instance.Get(key);
-    static PersistentData P => PersistentData.Instance;
+    static Text TextChild(string name, Transform parent) => Child<Text>(name, parent);
+    static string Localized(string key) => LocalizationManager.Instance.Get(key);
+    static PersistentData Data => PersistentData.Instance;
     static bool On(Component c) => c.GetComponent<Collider>().enabled;
     static bool On(GameObject go) => go.GetComponent<Collider>().enabled;
 
-    static void F(object c, params object[] fields)
+    static void SetFields(object c, params object[] fields)
     {
         for (int i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
     }
@@ -96,12 +96,12 @@ public class TabletTests : GameTest
         p.AddComponent<Image>();
         p.AddComponent<BoxCollider>().size = Vector3.one * 0.05f;
         UITabletItemListingButton b = p.AddComponent<UITabletItemListingButton>();
-        Set(b, "_IconLabel", T("Label", p.transform));
+        Set(b, "_IconLabel", TextChild("Label", p.transform));
         GameObject banner = Go("New", p.transform, false);
         banner.AddComponent<Image>();
         banner.AddComponent<UIAnimateBorder>();
-        T("NewText", banner.transform).gameObject.AddComponent<UITabletFlashingColors>();
-        F(b, "_NewLabel", banner, "_IconImage", p.GetComponent<Image>(), "_Frames", new[] { new Sprite(), new Sprite() }, "_IsRecipe", recipe,
+        TextChild("NewText", banner.transform).gameObject.AddComponent<UITabletFlashingColors>();
+        SetFields(b, "_NewLabel", banner, "_IconImage", p.GetComponent<Image>(), "_Frames", new[] { new Sprite(), new Sprite() }, "_IsRecipe", recipe,
             "_IsMusic", music);
         return p;
     }
@@ -109,7 +109,7 @@ public class TabletTests : GameTest
     static ShowSpanishSub Sub(Image image)
     {
         ShowSpanishSub sub = image.gameObject.AddComponent<ShowSpanishSub>();
-        Set(sub, "_TextLabel", T("Sub", image.transform));
+        Set(sub, "_TextLabel", TextChild("Sub", image.transform));
         Set(sub, "_2DObj", true);
         return sub;
     }
@@ -129,7 +129,7 @@ public class TabletTests : GameTest
         EngineHost.AddAsset("Shop/Temp", EngineHost.NewPrefab("Temp"));
 
         Root = Go("Tablet", null, false);
-        M = Root.AddComponent<UITabletManager>();
+        Manager = Root.AddComponent<UITabletManager>();
         IAPPurchaser purchaser = Root.AddComponent<IAPPurchaser>();
 
         Home = Page("Home", true);
@@ -154,7 +154,7 @@ public class TabletTests : GameTest
         AccessTab = Tab("AccessoriesTab", Shop.transform, State.ShopAccessories, true);
         MusicTab = Tab("MusicTab", Shop.transform, State.ShopMusic, true);
         ShopBack = Tab("ShopBack", Shop.transform, State.Home);
-        PageNum = T("PageNum", Shop.transform);
+        PageNum = TextChild("PageNum", Shop.transform);
         Left = Btn<UITabletPageButton>("Left", Shop.transform, "_LerpThis", ShopItems.gameObject, "_PageNumTracker", PageNum);
         Right = Btn<UITabletPageButton>("Right", Shop.transform, "_LerpThis", ShopItems.gameObject, "_PageNumTracker", PageNum, "_RightButton", true);
         Set(Left, "_OtherArrowButton", Right);
@@ -162,46 +162,46 @@ public class TabletTests : GameTest
 
         // The item page: name, price, tiers, buy and skin buttons, and the turning preview.
         Listing = ListingPage.gameObject.AddComponent<UITabletItemListing>();
-        CashLabel = T("Cash", ListingPage.transform);
+        CashLabel = TextChild("Cash", ListingPage.transform);
         Set(ListingPage.gameObject.AddComponent<UITabletDisplayCash>(), "_Label", CashLabel);
-        Header = T("Header", ListingPage.transform);
-        Price = T("Price", ListingPage.transform);
+        Header = TextChild("Header", ListingPage.transform);
+        Price = TextChild("Price", ListingPage.transform);
         PreviewParent = Go("PreviewParent", ListingPage.transform);
         PreviewParent.AddComponent<Animation>();
         Tiers = Enumerable.Range(0, 3).Select(i => Btn<UITabletUpgradeButton>("Tier" + i, ListingPage.transform,
-            "_Label", T("Label", Root.transform), "_LockIcon", Go("Lock", Root.transform), "_BoughtIcon", Go("Bought", Root.transform),
+            "_Label", TextChild("Label", Root.transform), "_LockIcon", Go("Lock", Root.transform), "_BoughtIcon", Go("Bought", Root.transform),
             "_NewIcon", Go("New", Root.transform))).ToArray();
         ListingBack = Tab("ListingBack", ListingPage.transform, State.ShopFood);
         PriceGroup = Go("PriceGroup", ListingPage.transform);
         Buy = Btn<UITabletBuyButton>("Buy", PriceGroup.transform, "_CashLabel", ListingPage.GetComponent<UITabletDisplayCash>(), "_ItemListingManager", Listing);
-        SkinLabel = T("SkinLabel", Root.transform);
+        SkinLabel = TextChild("SkinLabel", Root.transform);
         SetSkin = Btn<UITabletSetSkin>("SetSkin", ListingPage.transform, "_Label", SkinLabel,
             "SetThisColors", new[] { Color.white, Color.yellow }, "RemoveThisColors", new[] { Color.red, Color.yellow });
-        Preview = C<AudioSource>("Preview", ListingPage.transform);
-        F(Listing, "_HeaderLabel", Header, "_Description", T("Description", ListingPage.transform), "_ObjPreviewParent", PreviewParent,
+        Preview = Child<AudioSource>("Preview", ListingPage.transform);
+        SetFields(Listing, "_HeaderLabel", Header, "_Description", TextChild("Description", ListingPage.transform), "_ObjPreviewParent", PreviewParent,
             "_ObjPreviewGroup", Go("PreviewGroup", ListingPage.transform), "_UpgradeButtons", Tiers, "_PriceLabel", Price, "_BackButton", ListingBack,
             "_PriceButtonGroup", PriceGroup, "_BuyButton", Buy, "_AudioSource", Preview, "_SetSkinBtn", SetSkin);
 
         // The popup and the page of new achievements with its trophy.
-        PopupLabel = T("PopupLabel", Root.transform);
+        PopupLabel = TextChild("PopupLabel", Root.transform);
         Popup = Btn<UITabletPopupNotification>("Popup", Root.transform, "_Label", PopupLabel,
             "_PopupAnim", Anim(Go("PopupAnim", Root.transform), "UITablet_NewRecipePopup"), "_DisableColliders", new Collider[0]);
         Popup.gameObject.SetActive(false);
         Unlocked = UnlockedPage.gameObject.AddComponent<UITabletUnlockedAchievements>();
-        NumNew = T("NumNew", UnlockedPage.transform);
+        NumNew = TextChild("NumNew", UnlockedPage.transform);
         Continue = Tab("Continue", UnlockedPage.transform, State.Home);
         ContinueGo = Continue.gameObject;
         ContinueGo.SetActive(false);
         Exclamation = Go("Exclamation", UnlockedPage.transform);
-        F(Unlocked, "_NumNewAchievements", NumNew, "_ContinueButton", ContinueGo, "_SetNextPage", Continue, "_ExclamationPoint", Exclamation,
+        SetFields(Unlocked, "_NumNewAchievements", NumNew, "_ContinueButton", ContinueGo, "_SetNextPage", Continue, "_ExclamationPoint", Exclamation,
             "_ParticleEffect", Go("Particles", UnlockedPage.transform));
         DescBox = Go("DescBox", UnlockedPage.transform, false);
         Anim(DescBox, "Appear");
-        DescLabel = T("DescLabel", UnlockedPage.transform);
-        PostcardSpot = C<DecorationSpawnPoint>("PostcardSpot", null);
+        DescLabel = TextChild("DescLabel", UnlockedPage.transform);
+        PostcardSpot = Child<DecorationSpawnPoint>("PostcardSpot", null);
         PostcardSpot.gameObject.SetActive(false);
         Trophy = Btn<UITabletAchievementButton>("Trophy", UnlockedPage.transform, "_Trophy", true, "_PageScript", Unlocked,
-            "_DescBox", DescBox, "_DescLabel", DescLabel, "_ConfettiVFX", C<ParticleSystem>("Confetti", UnlockedPage.transform),
+            "_DescBox", DescBox, "_DescLabel", DescLabel, "_ConfettiVFX", Child<ParticleSystem>("Confetti", UnlockedPage.transform),
             "_NewPostcard", PostcardSpot);
         CloseDesc = Btn<UITabletAchievementButton>("CloseDesc", DescBox.transform, "_PageScript", Unlocked, "_DescBox", DescBox, "_ResetMe", Trophy);
         Set(Trophy, "_ResetMe", CloseDesc);
@@ -210,18 +210,18 @@ public class TabletTests : GameTest
 
         // Recipes: the book and one recipe's card.
         UITabletRecipeListing card = RecipeListingPage.gameObject.AddComponent<UITabletRecipeListing>();
-        RecipeHeader = T("RecipeHeader", RecipeListingPage.transform);
-        Filling = C<Image>("Filling", RecipeListingPage.transform);
-        Salsa = C<Image>("Salsa", RecipeListingPage.transform);
-        Toppings = Enumerable.Range(0, 3).Select(i => C<Image>("Topping" + i, RecipeListingPage.transform)).ToArray();
+        RecipeHeader = TextChild("RecipeHeader", RecipeListingPage.transform);
+        Filling = Child<Image>("Filling", RecipeListingPage.transform);
+        Salsa = Child<Image>("Salsa", RecipeListingPage.transform);
+        Toppings = Enumerable.Range(0, 3).Select(i => Child<Image>("Topping" + i, RecipeListingPage.transform)).ToArray();
         foreach (Image image in Toppings.Append(Filling).Append(Salsa)) Sub(image);
-        F(card, "_HeaderLabel", RecipeHeader, "_FillingImg", Filling, "_SalsaImg", Salsa, "_ToppingImg", Toppings);
+        SetFields(card, "_HeaderLabel", RecipeHeader, "_FillingImg", Filling, "_SalsaImg", Salsa, "_ToppingImg", Toppings);
         RecipeBack = Tab("RecipeBack", RecipeListingPage.transform, State.Recipes);
 
         // The blog's ranking and the full-game page.
-        Rows = Enumerable.Range(0, 10).Select(i => T("Row" + i, BlogPage.transform)).ToArray();
+        Rows = Enumerable.Range(0, 10).Select(i => TextChild("Row" + i, BlogPage.transform)).ToArray();
         Set(BlogPage.gameObject.AddComponent<UITabletBlogRanking>(), "_TextObjs", Rows);
-        RankLabel = T("Rank", BlogPage.transform);
+        RankLabel = TextChild("Rank", BlogPage.transform);
         Reviews = Go("Reviews", BlogPage.transform, false);
         RankingsBtn = Btn<UITabletBlogButton>("RankingsButton", BlogPage.transform, "_TurnOn", Rows[0].gameObject, "_TurnOff", Reviews);
         ReviewsBtn = Btn<UITabletBlogButton>("ReviewsButton", BlogPage.transform, "_TurnOn", Reviews, "_TurnOff", Rows[0].gameObject, "_ResetThis", RankingsBtn);
@@ -229,16 +229,16 @@ public class TabletTests : GameTest
         Set(BlogPage.gameObject.AddComponent<UITabletBlogSetRank>(), "_RankLabel", RankLabel);
         SuccessFX = Go("SuccessFX", FullGamePage.transform, false);
         IAPButton = Btn<UITabletIAPButton>("IAP", FullGamePage.transform, "_PopupNotification", Popup, "_AchievementsPage", Unlocked,
-            "_PriceLabel", T("IAPPrice", FullGamePage.transform), "_IAPPurchaser", purchaser, "_ProductID", "full_game_unlock", "_SuccessFX", SuccessFX);
+            "_PriceLabel", TextChild("IAPPrice", FullGamePage.transform), "_IAPPurchaser", purchaser, "_ProductID", "full_game_unlock", "_SuccessFX", SuccessFX);
         Set(IAPButton, "_ButtonCollider", IAPButton.GetComponent<Collider>());
         FullGameBack = Tab("FullGameBack", FullGamePage.transform, State.Home);
 
         GameObject achIcon = EngineHost.NewPrefab("AchievementIcon");
         UITabletAchievementListing achListing = achIcon.AddComponent<UITabletAchievementListing>();
-        F(achListing, "_NameLabel", T("Name", achIcon.transform), "_Fill", Go("Fill", achIcon.transform),
+        SetFields(achListing, "_NameLabel", TextChild("Name", achIcon.transform), "_Fill", Go("Fill", achIcon.transform),
             "_EarnedIcon", Go("Earned", achIcon.transform), "_NewLabel", Go("New", achIcon.transform));
 
-        F(M, "_TabletAnimation", Anim(Root, "UITablet_SessionPos"), "_HomePage", Home, "_ShopPage", Shop, "_ShopItemPage", ShopItems,
+        SetFields(Manager, "_TabletAnimation", Anim(Root, "UITablet_SessionPos"), "_HomePage", Home, "_ShopPage", Shop, "_ShopItemPage", ShopItems,
             "_BlogPage", BlogPage, "_AchievementsPage", AchPage, "_RecipesPage", RecipesPage, "_UnlockFullGame", FullGamePage,
             "_RecipesListingGroup", Go("RecipeGroup", RecipesPage.transform).transform,
             "_AchievementsListingGroup", Go("AchievementGroup", AchPage.transform).transform, "_ListingPage", ListingPage,
@@ -261,11 +261,11 @@ public class TabletTests : GameTest
         GameObject truck = Go("Truck", null, false);
         Truck = truck.AddComponent<TruckDecoration>();
         Walls = Enumerable.Range(0, 3).Select(i => Go("Wall" + i, truck.transform)).ToArray();
-        F(Truck, "_WallOptions", Walls, "_WallMaterials", Mats("Wall", 3), "_ShelfMaterials", Mats("Shelf", 3), "_FloorMaterials", Mats("Floor", 3),
+        SetFields(Truck, "_WallOptions", Walls, "_WallMaterials", Mats("Wall", 3), "_ShelfMaterials", Mats("Shelf", 3), "_FloorMaterials", Mats("Floor", 3),
             "_LightingOptions", new[] { Go("Light0", truck.transform), Go("Light1", truck.transform) }, "_CounterOptions", new GameObject[0],
-            "_WallRenderers", new Renderer[] { C<MeshRenderer>("WallMesh", truck.transform) },
-            "_ShelfRenderers", new Renderer[] { C<MeshRenderer>("ShelfMesh", truck.transform) },
-            "_FloorRenderer", C<MeshRenderer>("FloorMesh", truck.transform));
+            "_WallRenderers", new Renderer[] { Child<MeshRenderer>("WallMesh", truck.transform) },
+            "_ShelfRenderers", new Renderer[] { Child<MeshRenderer>("ShelfMesh", truck.transform) },
+            "_FloorRenderer", Child<MeshRenderer>("FloorMesh", truck.transform));
         truck.SetActive(true);
         Frames(1);
     }
@@ -274,14 +274,14 @@ public class TabletTests : GameTest
     (UIUnlockGamePoster poster, UIMapCityLock cityLock, GameObject city) BuildStoreEntries()
     {
         GameObject scene = Go("Scene", null, false);
-        ToolManager tools = C<ToolManager>("Tools", scene.transform, "_UITablet", Anim(Go("TabletModel", scene.transform), "UITablet_PickUp").gameObject);
+        ToolManager tools = Child<ToolManager>("Tools", scene.transform, "_UITablet", Anim(Go("TabletModel", scene.transform), "UITablet_PickUp").gameObject);
         foreach (string f in new[] { "_UITabletArm", "_UITabletHand", "_Selector", "_NonSelectorParent", "_PointerVisual" }) Set(tools, f, Go(f, scene.transform));
-        UIUnlockGamePoster poster = C<UIUnlockGamePoster>("Poster", scene.transform, "_UITabletManager", M, "_IAPProductIDToCheck", "full_game_unlock",
-            "_ClickSFX", C<AudioSource>("PosterClick", scene.transform), "_HoverSFX", C<AudioSource>("PosterHover", scene.transform));
+        UIUnlockGamePoster poster = Child<UIUnlockGamePoster>("Poster", scene.transform, "_UITabletManager", Manager, "_IAPProductIDToCheck", "full_game_unlock",
+            "_ClickSFX", Child<AudioSource>("PosterClick", scene.transform), "_HoverSFX", Child<AudioSource>("PosterHover", scene.transform));
         poster.gameObject.AddComponent<Image>();
         GameObject city = Go("Oaxaca", scene.transform, false);
-        UIMapCityLock cityLock = C<UIMapCityLock>("OaxacaLock", scene.transform, "_CityButton", city.AddComponent<UIMapCityButton>(),
-            "_TextLabel", T("LockLabel", scene.transform), "_RequiredRank", 100, "_ThisCityName", "Oaxaca", "_IAPProductIDToCheck", "full_game_unlock");
+        UIMapCityLock cityLock = Child<UIMapCityLock>("OaxacaLock", scene.transform, "_CityButton", city.AddComponent<UIMapCityButton>(),
+            "_TextLabel", TextChild("LockLabel", scene.transform), "_RequiredRank", 100, "_ThisCityName", "Oaxaca", "_IAPProductIDToCheck", "full_game_unlock");
         cityLock.gameObject.AddComponent<Image>();
         scene.SetActive(true);
         Frames(1);
@@ -297,7 +297,7 @@ public class TabletTests : GameTest
         EngineHost.ReleaseMouseButton(0);
         PointerExit(poster.gameObject);
         Seconds(1.8f);
-        Assert.Equal(State.UnlockFullGame, M.CurrentState);
+        Assert.Equal(State.UnlockFullGame, Manager.CurrentState);
         Assert.True(FullGamePage.gameObject.activeSelf);
     }
 
@@ -322,20 +322,20 @@ public class TabletTests : GameTest
         Seconds(1.2f);
     }
 
-    List<GameObject> Icons => Get<List<GameObject>>(M, "_ItemListingIcons");
+    List<GameObject> Icons => Get<List<GameObject>>(Manager, "_ItemListingIcons");
 
     UITabletItemListingButton Icon(string itemID) => Icons.Select(i => i.GetComponent<UITabletItemListingButton>())
         .First(b => Get<BaseItem>(b, "_ItemInfo").ItemID == itemID);
 
     static GameObject Part(GameObject icon, string field) => Get<GameObject>(icon.GetComponent<UITabletAchievementListing>(), field);
 
-    static int Availability(string parent, string id) => P.ReturnItemAvailability(parent, id);
+    static int Availability(string parent, string id) => Data.ReturnItemAvailability(parent, id);
 
     static IEnumerable<object> Listeners(Delegate handlers) => handlers?.GetInvocationList().Select(h => h.Target) ?? new object[0];
 
     static void Tutorials(params string[] done)
     {
-        foreach (string step in done) P.UpdateAchievementValue("Tutorial", step, 1);
+        foreach (string step in done) Data.UpdateAchievementValue("Tutorial", step, 1);
     }
 
     // ---- pages ----
@@ -344,22 +344,22 @@ public class TabletTests : GameTest
     public void TabsArrowsAndAnItemPage()
     {
         Tutorials("GoBuySodaMachine");
-        P.Cash = 100;
+        Data.Cash = 100;
         GameObject preview = EngineHost.NewPrefab("PolloPreview");
         preview.AddComponent<ShopPreviewNoRotation>();
         EngineHost.AddAsset("Shop/Pollo", preview);
         BuildTablet();
-        Assert.Same(M, GameInstance.Instance.CurrentUITabletManager);
+        Assert.Same(Manager, GameInstance.Instance.CurrentUITabletManager);
 
         Go(ShopTab);
-        Assert.Equal(State.ShopEquipment, M.CurrentState);
+        Assert.Equal(State.ShopEquipment, Manager.CurrentState);
         Assert.False(Home.gameObject.activeSelf);
         Assert.Equal(8, Icons.Count);
 
         Go(FoodTab);
-        Assert.Equal(State.ShopFood, M.CurrentState);
+        Assert.Equal(State.ShopFood, Manager.CurrentState);
         Assert.Equal(10, Icons.Count);
-        Assert.Equal(1, M._NumPages);
+        Assert.Equal(1, Manager._NumPages);
         // A new item's banner blinks and its text flashes through its colours.
         GameObject banner = Get<GameObject>(Icon("Pollo"), "_NewLabel");
         Assert.True(banner.activeSelf);
@@ -377,7 +377,7 @@ public class TabletTests : GameTest
         Assert.False(On(Left));
 
         Press(Right);
-        Assert.Equal(1, M._CurrentPageNum);
+        Assert.Equal(1, Manager._CurrentPageNum);
         Assert.Equal("2/2", PageNum.text);
         Seconds(1.5f);
         Assert.False(On(Icon("Pollo")));
@@ -386,14 +386,14 @@ public class TabletTests : GameTest
         Assert.False(On(Right));
 
         Press(Left);
-        Assert.Equal(0, M._CurrentPageNum);
+        Assert.Equal(0, Manager._CurrentPageNum);
         Assert.Equal("1/2", PageNum.text);
         Seconds(1.5f);
         Assert.True(On(Icon("Pollo")));
 
         Go(Icon("Pollo"));
-        Assert.Equal(State.Listing, M.CurrentState);
-        Assert.Equal(L("Pollo00"), Header.text);
+        Assert.Equal(State.Listing, Manager.CurrentState);
+        Assert.Equal(Localized("Pollo00"), Header.text);
         Assert.Equal("40", Price.text);
         Assert.True(Tiers[0].gameObject.activeSelf);
         Assert.False(Tiers[1].gameObject.activeSelf);
@@ -403,7 +403,7 @@ public class TabletTests : GameTest
         Assert.Equal(1, PreviewParent.transform.childCount);
 
         Go(ListingBack);
-        Assert.Equal(State.ShopFood, M.CurrentState);
+        Assert.Equal(State.ShopFood, Manager.CurrentState);
         Assert.False(ListingPage.gameObject.activeSelf);
         Assert.Equal(0, PreviewParent.transform.childCount);
         Assert.True(PreviewParent.GetComponent<Animation>().enabled);
@@ -414,7 +414,7 @@ public class TabletTests : GameTest
         Go(ShopBack);
         Go(ShopTab);
         Press(Right);
-        Assert.Equal(1, M._CurrentPageNum);
+        Assert.Equal(1, Manager._CurrentPageNum);
         Assert.Equal("2/2", PageNum.text);
     }
 
@@ -424,8 +424,8 @@ public class TabletTests : GameTest
     public void BuyAnItemAndAnUpgradeWithCashAndNotWithout()
     {
         Tutorials("GoBuySodaMachine");
-        P.Cash = 30;
-        P.SetItemAvailability("Plate", "Plate01", New);
+        Data.Cash = 30;
+        Data.SetItemAvailability("Plate", "Plate01", New);
         BuildTablet();
         Go(ShopTab);
         Go(FoodTab);
@@ -435,15 +435,15 @@ public class TabletTests : GameTest
         Assert.True(PriceGroup.activeSelf);
         Assert.False(On(Buy));
         Press(Buy);
-        Assert.Equal(30, P.Cash);
+        Assert.Equal(30, Data.Cash);
         Assert.Equal(New, Availability("Pollo", "Pollo00"));
 
         // With the cash: bought, the label counts down, and the recipes it completes pop up.
-        P.Cash = 200;
+        Data.Cash = 200;
         Go(ListingBack);
         Go(Icon("Pollo"));
         Press(Buy);
-        Assert.Equal(160, P.Cash);
+        Assert.Equal(160, Data.Cash);
         Assert.Equal(Owned, Availability("Pollo", "Pollo00"));
         Assert.True(Get<GameObject>(Tiers[0], "_BoughtIcon").activeSelf);
         Frames(10);
@@ -452,7 +452,7 @@ public class TabletTests : GameTest
         Seconds(2);
         Assert.Equal("$160", CashLabel.text);
         Assert.True(Popup.gameObject.activeSelf);
-        Assert.Contains("\"" + L("Recipe05") + "\"", PopupLabel.text + NextPopup() + NextPopup());
+        Assert.Contains("\"" + Localized("Recipe05") + "\"", PopupLabel.text + NextPopup() + NextPopup());
 
         // An upgrade: pick its tier on the item page, then buy it.
         Go(ListingBack);
@@ -464,7 +464,7 @@ public class TabletTests : GameTest
         Press(Tiers[1]);
         Assert.True(PriceGroup.activeSelf);
         Press(Buy);
-        Assert.Equal(10, P.Cash);
+        Assert.Equal(10, Data.Cash);
         Assert.Equal(Owned, Availability("Plate", "Plate01"));
         Assert.True(Get<GameObject>(Tiers[1], "_BoughtIcon").activeSelf);
 
@@ -490,8 +490,8 @@ public class TabletTests : GameTest
     public void NewAchievementsShownOneAtATimeAndMarkedSeen()
     {
         Tutorials("GoBuySodaMachine", "AchievementsPage", "FirstRun");
-        P.UpdateAchievementValue("Shop", "Buy", 9);
-        P.Cash = 100;
+        Data.UpdateAchievementValue("Shop", "Buy", 9);
+        Data.Cash = 100;
         EngineHost.AddAsset("Decorations/Postcard01", EngineHost.NewPrefab("Postcard01"));
         BuildTablet();
         Go(ShopTab);
@@ -499,19 +499,19 @@ public class TabletTests : GameTest
         Go(Icon("Sombrero"));
         Press(Buy);
         Seconds(1.2f);
-        Assert.Equal(60, P.Cash);
-        Assert.Equal(State.UnlockedAchievements, M.CurrentState);
+        Assert.Equal(60, Data.Cash);
+        Assert.Equal(State.UnlockedAchievements, Manager.CurrentState);
         Assert.Equal("3", NumNew.text);
         Assert.False(ContinueGo.activeSelf);
 
         string[] order = { "RankAchievement028", "RankAchievement027", "RankAchievement000" };
         for (int i = 0; i < order.Length; i++)
         {
-            Assert.Equal(1, P.ReturnAchievementStatus()[order[i]]);
+            Assert.Equal(1, Data.ReturnAchievementStatus()[order[i]]);
             Press(Trophy);
-            Assert.Equal(2, P.ReturnAchievementStatus()[order[i]]);
+            Assert.Equal(2, Data.ReturnAchievementStatus()[order[i]]);
             Assert.Equal((2 - i).ToString(), NumNew.text);
-            Assert.Contains(L(order[i]), DescLabel.text);
+            Assert.Contains(Localized(order[i]), DescLabel.text);
             Assert.True(DescBox.activeSelf);
             Press(CloseDesc);
             Assert.False(DescBox.activeSelf);
@@ -536,7 +536,7 @@ public class TabletTests : GameTest
         Assert.True(ContinueGo.activeSelf);
 
         Go(Continue);
-        Assert.Equal(State.Listing, M.CurrentState);
+        Assert.Equal(State.Listing, Manager.CurrentState);
         Assert.False(PriceGroup.activeSelf);
         Go(ListingBack);
         Go(ShopBack);
@@ -554,7 +554,7 @@ public class TabletTests : GameTest
     [Fact]
     public void SetAndRemoveAWallSkinKeptForTheNextStart()
     {
-        foreach (string wall in new[] { "Wall01", "Wall02" }) P.SetItemAvailability("WallSkin", wall, 3);
+        foreach (string wall in new[] { "Wall01", "Wall02" }) Data.SetItemAvailability("WallSkin", wall, 3);
         BuildTruck();
         Assert.True(Walls[0].activeSelf);
         BuildTablet();
@@ -565,20 +565,20 @@ public class TabletTests : GameTest
         Go(Icon("WallSkin"));
         Assert.False(PriceGroup.activeSelf);
         Assert.True(SetSkin.gameObject.activeSelf);
-        Assert.Equal(L("SetSkin"), SkinLabel.text);
+        Assert.Equal(Localized("SetSkin"), SkinLabel.text);
 
         Press(SetSkin);
         Assert.True(Walls[2].activeSelf);
         Assert.False(Walls[0].activeSelf);
         Assert.Equal("Wall2", Get<Renderer[]>(Truck, "_WallRenderers")[0].material.name);
-        Assert.Equal(2, P.TruckWall);
+        Assert.Equal(2, Data.TruckWall);
         Seconds(0.5f);
-        Assert.Equal(L("RemoveSkin"), SkinLabel.text);
+        Assert.Equal(Localized("RemoveSkin"), SkinLabel.text);
 
         Press(SetSkin);
         Assert.True(Walls[0].activeSelf);
         Assert.False(Walls[2].activeSelf);
-        Assert.Equal(0, P.TruckWall);
+        Assert.Equal(0, Data.TruckWall);
         Seconds(0.5f);
 
         // Another tier of the same skin, picked on the item page.
@@ -601,20 +601,20 @@ public class TabletTests : GameTest
     [Fact]
     public void RecipeBookShowsARecipeWithItsIngredients()
     {
-        foreach (string recipe in new[] { "Recipe05", "Recipe10", "Recipe12" }) P.UpdateRecipeAvailability(recipe, 1);
+        foreach (string recipe in new[] { "Recipe05", "Recipe10", "Recipe12" }) Data.UpdateRecipeAvailability(recipe, 1);
         Dictionary<string, Sprite> art = new[] { "Asada", "Roja", "Onion", "Cilantro" }.ToDictionary(n => n, n => new Sprite { name = n });
         foreach (var pair in art) EngineHost.AddAsset("RecipeIngredients/" + pair.Key, pair.Value);
         BuildTablet();
 
         Go(RecipesTab);
-        Assert.Equal(State.Recipes, M.CurrentState);
+        Assert.Equal(State.Recipes, Manager.CurrentState);
         Assert.Equal(2, Icons.Count);
         UITabletItemListingButton street = Icons.Select(i => i.GetComponent<UITabletItemListingButton>())
             .Single(b => Get<Text>(b, "_IconLabel").text == "Street Taco");
         Assert.True(Get<GameObject>(street, "_NewLabel").activeSelf);
 
         Go(street);
-        Assert.Equal(State.RecipeListing, M.CurrentState);
+        Assert.Equal(State.RecipeListing, Manager.CurrentState);
         Assert.Equal("Street Taco", RecipeHeader.text);
         Assert.Same(art["Asada"], Filling.sprite);
         Assert.Same(art["Roja"], Salsa.sprite);
@@ -623,12 +623,12 @@ public class TabletTests : GameTest
         Assert.Same(art["Cilantro"], Toppings[2].sprite);
         Assert.True(Toppings[2].gameObject.activeSelf);
         Assert.Equal(LocalizationManager.Instance.GetSpanish("Cilantro"), Get<string>(Toppings[2].GetComponent<ShowSpanishSub>(), "_TranslatedName"));
-        Assert.True(P.TryGetRecipeAvailability("Recipe10", out int seen));
+        Assert.True(Data.TryGetRecipeAvailability("Recipe10", out int seen));
         Assert.Equal(2, seen);
 
         GameObject icon = street.gameObject;
         Go(RecipeBack);
-        Assert.Equal(State.Recipes, M.CurrentState);
+        Assert.Equal(State.Recipes, Manager.CurrentState);
         Assert.Contains(icon, Icons);
     }
 
@@ -639,7 +639,7 @@ public class TabletTests : GameTest
     {
         GoBuySodaMachine prompt = TutorialAndSceneTests.TutorialPrefab<GoBuySodaMachine>("GoBuySodaMachine");
         EngineHost.AddAsset("Tutorial/FourthRun", EngineHost.NewPrefab("FourthRun"));
-        P.Cash = 40;
+        Data.Cash = 40;
         ToolManager tools = MakeInactive<ToolManager>("ToolManager");
         GameInstance.Instance.CurrentToolManager = tools;
         Make<MapCanvas>("MapCanvas");
@@ -680,7 +680,7 @@ public class TabletTests : GameTest
         Assert.True(Get<GameObject>(run, "_OnBoughtInstruct").activeSelf);
         Assert.False(Get<GameObject>(early, "_OnBoughtInstruct").activeSelf);
         Assert.True(tools.TabletEnabled);
-        Assert.True(P.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out int bought));
+        Assert.True(Data.TryGetAchievementValue("Tutorial", "GoBuySodaMachine", out int bought));
         Assert.Equal(1, bought);
 
         GameInstance.Instance.HandleToolSetDown(ToolManager.ToolType.UITablet);
@@ -695,12 +695,12 @@ public class TabletTests : GameTest
     public void BlogListsTheRankingWithThePlayersTruck()
     {
         Tutorials("RankingsPage");
-        P.Rank = 7;
+        Data.Rank = 7;
         BuildTablet();
         Go(BlogTab);
-        Assert.Equal(State.Blog, M.CurrentState);
-        Assert.Equal("1. " + L("TacoTruck01"), Rows[0].text);
-        Assert.Equal("6. " + L("TacoTruck06"), Rows[5].text);
+        Assert.Equal(State.Blog, Manager.CurrentState);
+        Assert.Equal("1. " + Localized("TacoTruck01"), Rows[0].text);
+        Assert.Equal("6. " + Localized("TacoTruck06"), Rows[5].text);
         Assert.Equal("7. Taco Sloth", Rows[6].text);
         Assert.Equal("#7", RankLabel.text);
 
@@ -712,9 +712,9 @@ public class TabletTests : GameTest
         Assert.False(Reviews.activeSelf);
 
         // After a round the truck moves up; the page shown again gives the new rank in the list and the label.
-        P.Rank = 5;
+        Data.Rank = 5;
         BlogPage.GetComponent<UITabletBlogRanking>().HandleGameSessionEnded(null);
-        M.ResetTablet();
+        Manager.ResetTablet();
         Seconds(1.2f);
         Go(BlogTab);
         Assert.Equal("5. Taco Sloth", Rows[4].text);
@@ -735,17 +735,17 @@ public class TabletTests : GameTest
     [Fact]
     public void RadioPlaysPausesSkipsAndAdvances()
     {
-        P.SetItemAvailability("Music02", "Music02", 3);
+        Data.SetItemAvailability("Music02", "Music02", 3);
         AudioClip[] songs = Enumerable.Range(0, 3).Select(i => AudioClip.Create("Song" + i, 44100 * 3, 1, 44100, false)).ToArray();
         GameObject cab = Go("Cab", null, false);
         Radio radio = cab.AddComponent<Radio>();
         AudioSource speaker = cab.AddComponent<AudioSource>();
-        Text title = T("Title", cab.transform);
+        Text title = TextChild("Title", cab.transform);
         GameObject pauseIcon = Go("Pause", cab.transform), playIcon = Go("Play", cab.transform), repeatIcon = Go("Repeat", cab.transform);
-        F(radio, "_AudioSource", speaker, "_ButtonSFX", C<AudioSource>("Click", cab.transform), "_PauseIcon", pauseIcon, "_PlayIcon", playIcon,
+        SetFields(radio, "_AudioSource", speaker, "_ButtonSFX", Child<AudioSource>("Click", cab.transform), "_PauseIcon", pauseIcon, "_PlayIcon", playIcon,
             "_PlayRepeatIcon", repeatIcon, "_Songs", songs, "_Text", title);
-        PlayPauseButton playPause = C<PlayPauseButton>("PlayPause", cab.transform, "_Radio", radio, "_HighlightMat", new Material((Shader)null));
-        NextTrackButton next = C<NextTrackButton>("Next", cab.transform, "_Radio", radio, "_RightButton", true, "_HighlightMat", new Material((Shader)null));
+        PlayPauseButton playPause = Child<PlayPauseButton>("PlayPause", cab.transform, "_Radio", radio, "_HighlightMat", new Material((Shader)null));
+        NextTrackButton next = Child<NextTrackButton>("Next", cab.transform, "_Radio", radio, "_RightButton", true, "_HighlightMat", new Material((Shader)null));
         foreach (Component button in new Component[] { playPause, next })
         {
             Anim(button.gameObject, "Press");
@@ -756,12 +756,12 @@ public class TabletTests : GameTest
 
         Assert.True(radio.IsPlaying);
         Assert.Same(songs[0], speaker.clip);
-        Assert.Equal("• " + L("Music00") + " ", title.text);
+        Assert.Equal("• " + Localized("Music00") + " ", title.text);
 
         // Next skips the track not owned.
         ClickOn(next);
         Assert.Same(songs[2], speaker.clip);
-        Assert.Equal("• " + L("Music02") + " ", title.text);
+        Assert.Equal("• " + Localized("Music02") + " ", title.text);
         Assert.Equal(1, SessionAchievementManager.Instance.SessionTracking["Special"]["Music"]);
 
         ClickOn(playPause);
@@ -792,7 +792,7 @@ public class TabletTests : GameTest
     [Fact]
     public void StoreRefusesTheFullGameAndNothingUnlocks()
     {
-        P.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
+        Data.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
         BuildTablet();
         var (poster, cityLock, city) = BuildStoreEntries();
         int purchases = 0;
@@ -802,8 +802,8 @@ public class TabletTests : GameTest
         Press(IAPButton);
         Frames(2);
         Assert.True(Popup.gameObject.activeSelf);
-        Assert.Contains(L("PurchaseFailureTitle"), PopupLabel.text);
-        Assert.Contains(L("PurchaseFailureMessage"), PopupLabel.text);
+        Assert.Contains(Localized("PurchaseFailureTitle"), PopupLabel.text);
+        Assert.Contains(Localized("PurchaseFailureMessage"), PopupLabel.text);
         Assert.Equal(Locked, Availability("TruckEngine", "TruckEngine"));
         Assert.Equal(0, purchases);
         Assert.False(SuccessFX.activeSelf);
@@ -820,7 +820,7 @@ public class TabletTests : GameTest
     [Fact]
     public void StoreApprovingUnlocksTheFullGame()
     {
-        P.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
+        Data.UpdateAchievementValue("Stats", "RoundsPlayed", 5);
         BuildTablet();
         var (poster, _, _) = BuildStoreEntries();
         List<string> purchases = new List<string>();
@@ -833,19 +833,19 @@ public class TabletTests : GameTest
         Assert.Equal(Owned, Availability("TruckEngine", "TruckEngine"));
         Assert.Equal(new[] { "TruckEngine/TruckEngine" }, purchases);
         Assert.True(Popup.gameObject.activeSelf);
-        Assert.Contains(L("PurchaseSuccessTitle"), PopupLabel.text);
-        Assert.Contains(L("TruckEngine"), PopupLabel.text);
+        Assert.Contains(Localized("PurchaseSuccessTitle"), PopupLabel.text);
+        Assert.Contains(Localized("TruckEngine"), PopupLabel.text);
         Assert.True(SuccessFX.activeSelf);
         Assert.False(poster);
 
         // Five rounds played earned an achievement, shown next; then home, where the offer is gone.
         Seconds(1.2f);
-        Assert.Equal(State.UnlockedAchievements, M.CurrentState);
+        Assert.Equal(State.UnlockedAchievements, Manager.CurrentState);
         Assert.Equal("1", NumNew.text);
         Press(Trophy);
         Press(CloseDesc);
         Go(Continue);
-        Assert.Equal(State.Home, M.CurrentState);
+        Assert.Equal(State.Home, Manager.CurrentState);
         Assert.False(FullGameTab.gameObject.activeSelf);
     }
 
@@ -854,7 +854,7 @@ public class TabletTests : GameTest
     [Fact]
     public void ItemPageOffersOnlyWhatCanBeBoughtAndPreviewsMusic()
     {
-        P.Cash = 100;
+        Data.Cash = 100;
         AudioClip track = AudioClip.Create("Music01", 44100 * 5, 1, 44100, false);
         EngineHost.AddAsset("Music/Music01", track);
         BuildTablet();
@@ -867,7 +867,7 @@ public class TabletTests : GameTest
         Tutorials("GoBuySodaMachine");
         Go(EquipTab);
         Go(Icon("Knife"));
-        Assert.Equal(L("Knife00"), Header.text);
+        Assert.Equal(Localized("Knife00"), Header.text);
         Assert.False(PriceGroup.activeSelf);
 
         Go(ListingBack);
@@ -887,19 +887,19 @@ public class TabletTests : GameTest
         Go(ListingBack);
         Assert.False(Preview.isPlaying);
         Assert.Null(Preview.clip);
-        Assert.Equal(100, P.Cash);
+        Assert.Equal(100, Data.Cash);
     }
 
     [Fact]
     public void PurchasesNeedTheCashAndBringTheirExtras()
     {
         Tutorials("GoBuySodaMachine");
-        P.Cash = 50;
-        P.SetItemAvailability("Plate", "Plate01", New);
+        Data.Cash = 50;
+        Data.SetItemAvailability("Plate", "Plate01", New);
         Assert.False(PurchaseManager.Instance.TryPurchaseItem("Wristwatch", null));
         Assert.False(PurchaseManager.Instance.TryPurchaseItem("Plate01", "Plate"));
         Assert.False(PurchaseManager.Instance.TryPurchaseItem("Nothing", null));
-        Assert.Equal(50, P.Cash);
+        Assert.Equal(50, Data.Cash);
         Assert.Equal(New, Availability("Wristwatch", "Wristwatch"));
         Assert.Equal(New, Availability("Plate", "Plate01"));
 
@@ -908,39 +908,39 @@ public class TabletTests : GameTest
         Go(ShopTab);
         Go(Icon("SodaMachine"));
         Press(Buy);
-        Assert.Equal(10, P.Cash);
+        Assert.Equal(10, Data.Cash);
         Assert.Equal(Owned, Availability("SodaMachine", "SodaMachine00"));
         Assert.Equal(Owned, Availability("Cola", "Cola00"));
-        Assert.True(P.TryGetAchievementValue("Money", "TotalSpent", out int spent));
+        Assert.True(Data.TryGetAchievementValue("Money", "TotalSpent", out int spent));
         Assert.Equal(40, spent);
     }
 
     [Fact]
     public void TabletPiecesOpenWithRoundsPlayedAndKeepTheRank()
     {
-        P.Rank = 3;
+        Data.Rank = 3;
         GameObject scene = Go("Scene", null, false);
         UITabletModeButton tab = Btn<UITabletModeButton>("Tab", scene.transform, "_ButtonFunction", State.Blog, "_NumberOfRoundsForActivation", 5);
-        UIUnlockGamePoster poster = C<UIUnlockGamePoster>("Poster", scene.transform, "_IAPProductIDToCheck", "full_game_unlock");
-        Text[] rows = Enumerable.Range(0, 10).Select(i => T("Row" + i, scene.transform)).ToArray();
-        C<UITabletBlogRanking>("Ranking", scene.transform, "_TextObjs", rows);
+        UIUnlockGamePoster poster = Child<UIUnlockGamePoster>("Poster", scene.transform, "_IAPProductIDToCheck", "full_game_unlock");
+        Text[] rows = Enumerable.Range(0, 10).Select(i => TextChild("Row" + i, scene.transform)).ToArray();
+        Child<UITabletBlogRanking>("Ranking", scene.transform, "_TextObjs", rows);
         scene.SetActive(true);
         Frames(1);
         Assert.False(On(tab));
         Assert.False(poster.gameObject.activeSelf);
         Assert.Equal("3. Taco Sloth", rows[2].text);
 
-        P.UpdateAchievementValue("Stats", "RoundsPlayed", 4);
+        Data.UpdateAchievementValue("Stats", "RoundsPlayed", 4);
         GameInstance.Instance.HandleGameSessionEnded(null);
         Assert.False(On(tab));
         Assert.False(poster.gameObject.activeSelf);
 
-        P.UpdateAchievementValue("Stats", "RoundsPlayed", 1);
+        Data.UpdateAchievementValue("Stats", "RoundsPlayed", 1);
         GameInstance.Instance.HandleGameSessionEnded(null);
         Assert.True(On(tab));
         Assert.True(poster.gameObject.activeSelf);
         // The blog reshuffles the other trucks after a round; the leader and the player keep their rows.
-        Assert.Equal("1. " + L("TacoTruck01"), rows[0].text);
+        Assert.Equal("1. " + Localized("TacoTruck01"), rows[0].text);
         Assert.Equal("3. Taco Sloth", rows[2].text);
         Assert.Equal(9, rows.Select(r => r.text).Distinct().Count(t => t != "3. Taco Sloth"));
 
